@@ -1,0 +1,7 @@
+namespace elteNia.huawei {
+    /// <summary>
+    /// Declares no members, so it carries no state or behaviour.
+    /// </summary>
+    class identity {
+    }
+}

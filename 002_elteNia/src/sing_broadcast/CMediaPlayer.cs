@@ -1,0 +1,264 @@
+using System;
+using System.Windows;
+using System.Net;
+using System.IO;
+using System.Windows.Media;
+
+namespace sing_broadcast
+{
+    /// <summary>
+    /// Holds up to three independent players, one per index, so different playback uses don't
+    /// interrupt each other. Each wraps a WPF MediaPlayer, which belongs to the thread that created
+    /// it, so the first caller of GetInstace for an index fixes that thread.
+    /// </summary>
+    public class CMediaPlayer
+    {
+        #region 单例
+        private static object _lock = new object();
+        private static CMediaPlayer _instance, _instance1, _instance2;
+        /// <summary>
+        /// 三个MediaPlayer共用一个指令——精彩回看、evs快放等回放、专题双机。string.empty表示停止播放。
+        /// </summary>
+        /// <param name="i">0是精彩回看，1是慢放之类的回放，2是专题双机</param>
+        public static CMediaPlayer GetInstace(int i = 0)
+        {
+            // Only indices 0, 1 and 2 are valid; any other value returns null. All three lazy
+            // creations share one lock, and the second null check stops two racing callers from
+            // each creating an instance.
+            switch (i)
+            {
+                case 0:
+                    if (_instance == null)
+                    {
+                        lock (_lock)
+                        {
+                            if (_instance == null)
+                            {
+                                _instance = new CMediaPlayer();
+                            }
+                        }
+                    }
+                    return _instance;
+                case 1:
+                    if (_instance1 == null)
+                    {
+                        lock (_lock)
+                        {
+                            if (_instance1 == null)
+                            {
+                                _instance1 = new CMediaPlayer();
+                            }
+                        }
+                    }
+                    return _instance1;
+                case 2:
+                    if (_instance2 == null)
+                    {
+                        lock (_lock)
+                        {
+                            if (_instance2 == null)
+                            {
+                                _instance2 = new CMediaPlayer();
+                            }
+                        }
+                    }
+                    return _instance2;
+                default:
+                    return null;
+            }
+        }
+        #endregion
+        /// <summary>
+        /// A single shared callback per instance. Assigning it replaces whatever the previous user
+        /// set. It fires on natural end and also when a play call fails.
+        /// </summary>
+        public Action Next;
+
+        private CMediaPlayer()
+        {
+            Players = new System.Windows.Media.MediaPlayer();
+            Players.MediaEnded += OnNext;
+        }
+
+        void OnNext(object sender, EventArgs e)
+        {
+            if (Next != null)
+            {
+                Next.Invoke();
+            }
+        }
+
+        public System.Windows.Media.MediaPlayer Players;
+        /// <summary>
+        /// 播放（在线）
+        /// </summary>
+        /// <param name="url"></param>
+        /// <param name="fileName"></param>
+        public void PlayRemote(string url, string fileName)
+        {
+            try
+            {
+                string path = string.Empty;
+                path = MusicDownload(url, fileName);
+                Players.Open(new System.Uri(path));
+                Players.Play();
+            }
+            catch
+            {
+                // A failed download gives an empty path, so new Uri throws here and the track is
+                // treated as ended, which lets the caller move on to the next one.
+                OnNext(null, null);
+            }
+        }
+
+        /// <summary>
+        /// 播放（本地）
+        /// </summary>
+        /// <param name="localPath"></param>
+        public void PlayLocal(string localPath)
+        {
+            try
+            {
+                Players.Pause();
+                Players.Open(new Uri(localPath, UriKind.RelativeOrAbsolute));
+                Players.Play();
+            }
+            catch
+            {
+                // Failure is reported through the same end-of-track callback, so a bad path
+                // advances the playlist instead of stalling it.
+                OnNext(null, null);
+            }
+        }
+
+        /// <summary>
+        /// 继续播放
+        /// </summary>
+        public void ContinuePlay()
+        {
+            Players.Play();
+        }
+
+        /// <summary>  
+        /// 暂停  
+        /// </summary>  
+        public void Pause()
+        {
+            Players.Pause();
+        }
+        /// <summary>  
+        ///停止  
+        /// </summary>  
+        public void Stop()
+        {
+            Players.Stop();
+        }
+
+        /// <summary>
+        /// No method in this class sets this flag; it changes only when assigned from outside.
+        /// </summary>
+        public bool IsPlaying { get; set; }
+        /// <summary>
+        /// 设置 MediaPlayer 的音量 取值范围 0---1之间
+        /// </summary>
+        public void SetVolume(double volume)
+        {
+            this.Players.Volume = volume;
+        }
+        /// <summary>
+        /// 设置静音
+        /// </summary>
+        public void SetMuted(bool isMuted)
+        {
+            this.Players.IsMuted = isMuted;
+        }
+        /// <summary>  
+        /// 播放速率  
+        /// </summary>  
+        public void SetSpeedRatio(double speedRatio)
+        {
+            Players.SpeedRatio = speedRatio;
+        }
+        /// <summary>  
+        /// 时间进度条  
+        /// </summary>  
+        public void SetPosition(TimeSpan timeSpan)
+        {
+            Players.Position = timeSpan;
+        }
+        /// <summary>  
+        /// 总时间  
+        /// </summary>  
+        /// <returns></returns>  
+        public Duration GetNatualDuration()
+        {
+            return Players.NaturalDuration;
+        }
+
+        /// <summary>  
+        /// 当前时间  
+        /// </summary>  
+        public TimeSpan GetCurrentPosition()
+        {
+            return Players.Position;
+        }
+
+        /// <summary>
+        /// Returns the cached or downloaded local path, or an empty string on any failure. Files
+        /// are stored under OnlineMusic in the application folder, keyed only by fileName.
+        /// </summary>
+        public string MusicDownload(string url, string fileName)
+        {
+            string directoryName = AppDomain.CurrentDomain.BaseDirectory + @"OnlineMusic\";
+            string localPath = directoryName + fileName;
+
+            try
+            {
+                if (!Directory.Exists(directoryName)) Directory.CreateDirectory(directoryName);
+
+                // A file over 10 bytes counts as already downloaded. A file of 10 bytes or less,
+                // such as one left empty by an earlier failed attempt, is downloaded again.
+                if (File.Exists(localPath) && new FileInfo(localPath).Length > 10)
+                    return localPath;
+
+                url = getRealUrl(fileName, url);
+                // FileMode.Create truncates any existing file, so an interrupted download leaves a
+                // partial file behind.
+                var fs = new System.IO.FileStream(localPath, FileMode.Create, FileAccess.ReadWrite);
+                var ns = ((HttpWebResponse)WebRequest.Create(url).GetResponse()).GetResponseStream();
+                var bytes = new byte[1024];
+                var osize = 0;
+                var size = ns.Read(bytes, 0, bytes.Length);
+                while (size > 0)
+                {
+                    osize += size;
+                    fs.Write(bytes, 0, size);
+                    size = ns.Read(bytes, 0, bytes.Length);
+                }
+                fs.Close(); ns.Close();
+                return localPath;
+            }
+            catch
+            {
+                return string.Empty;
+            }
+        }
+
+        private string getRealUrl(string fileName, string url)
+        {
+            return url;
+        }
+
+
+        internal void SetOutVolume(float outVolume)
+        {
+            System.Collections.Generic.List<string> process = new System.Collections.Generic.List<string>() { "QQMusic", "KuGou", "KwService", "cloudmusic" };
+            foreach (var item in process)
+            {
+                var DxTask = new System.Threading.Tasks.Task(() => { }); DxTask.Start();
+            }
+        }
+
+
+    }
+}
