@@ -177,7 +177,7 @@ namespace ZalbeMex.Demo.pages
 
                              }), DispatcherPriority.SystemIdle);
 
-                    ZalbeMex.Demo.util.FFmpegUtil.Convert(vfi.Path, tempWavePath, 16000, 16, 1, false);
+                    elteNia.util.FFmpegUtil.Convert(vfi.Path, tempWavePath, 16000, 16, 1, false);
                 }
 
                 using (var waveFileReader = new WaveFileReader(tempWavePath))
@@ -685,7 +685,7 @@ namespace ZalbeMex.Demo.pages
                 targetFile = FileDialogUtil.SelectSaveFile2(dirPath, fileName, file.Extension);
                 if (!string.IsNullOrWhiteSpace(targetFile))
                 {
-                    ZalbeMex.Demo.util.FFmpegUtil.GetSegment(inputFile, targetFile, sltst, sltd, false);
+                    elteNia.util.FFmpegUtil.GetSegment(inputFile, targetFile, sltst, sltd, false);
 
                     MessageBox.Show("导出成功");
                 }

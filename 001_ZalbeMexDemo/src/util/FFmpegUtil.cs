@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
-namespace ZalbeMex.Demo.util
+namespace elteNia.util
 {
     class FFmpegUtil
     {

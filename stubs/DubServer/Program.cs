@@ -1,0 +1,1 @@
+namespace DubServer { static class Program { static void Main(string[] args) { } } }
