@@ -1,0 +1,10 @@
+// The vendor speech servers: each vendor's request shape, answered with espeak-ng speech.
+namespace DubServer
+{
+    public partial class Server
+    {
+        private void RegisterVendorRoutes()
+        {
+        }
+    }
+}
