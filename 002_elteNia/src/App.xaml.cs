@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows;
 using elteNia.api;
@@ -16,6 +17,17 @@ namespace elteNia
     /// </summary>
     public partial class App : Application
     {
+        /// <summary>
+        /// A script's voice header names its voice by display name: the parser finds it in the
+        /// bundled list, then the user's voices, then the built-in labels.
+        /// </summary>
+        static App()
+        {
+            KDXFText2SoundParamter.FindVoice = name => (getFyr() ?? new List<AuditionPerson>()).Concat(ReadLocalInit())
+                .Concat(Enumerable.Range(0, fyr.GetLength(0)).Select(i => new AuditionPerson(fyr[i, 1], "", null) { id = fyr[i, 0] }))
+                .FirstOrDefault(p => name.Equals(p.name));
+        }
+
         /// <summary>
         /// type selects the file: 0 is auditionSet.data, 1 is moreAuditionSet.data and 2 is
         /// shoucang.data, and any other value also reads auditionSet.data. Type 1 decrypts with the
