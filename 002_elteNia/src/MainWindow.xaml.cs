@@ -214,7 +214,7 @@ namespace elteNia
             {
                 showMsg("XP系统加载额外组件...");
                 string folder = System.Environment.CurrentDirectory;
-                string url = "https://files.dubstudio.example/%E8%BD%AF%E4%BB%B6/bin.zip";
+                string url = Properties.Settings.Default.FilesUrl + "/%E8%BD%AF%E4%BB%B6/bin.zip";
                 string fileUrl = folder + "/bin/bin.zip";
                 // The zip's presence is the only marker, so if bin\bin.zip exists, neither
                 // download nor unzip runs again. If HttpDownload returns false nothing is

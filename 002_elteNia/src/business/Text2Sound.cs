@@ -1033,7 +1033,7 @@ namespace elteNia.business
             model2.sr = 16000;
             model.parameters = model2;
 
-            JdCloudTTS chrome = new JdCloudTTS(paramter.ServerKeyAndSecret);
+            JdTTS chrome = new JdTTS(paramter.ServerKeyAndSecret);
             chrome.Synthesis(model, path, part.Text);
             part.FileName = path;
         }

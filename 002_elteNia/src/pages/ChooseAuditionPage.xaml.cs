@@ -435,7 +435,7 @@ namespace elteNia.pages
                 string path = "audition//" + fi.id + ".mp3";
                 if (!File.Exists(path))
                 {
-                    string webPath = "https://audition-files.example/试听/" + fi.id + ".mp3";
+                    string webPath = Settings.Default.AuditionFilesUrl + "/试听/" + fi.id + ".mp3";
                     downLoadMediaFile(webPath, path,fi);
                 }
                 else

@@ -618,7 +618,7 @@ namespace elteNia.pages
                 //状态：配音新建或试音新建
                 string status = "配音新建";
                 
-                string url2 = "https://dub-service.example/xfYun/getTime?registerCode=" + Settings.Default.RegisterCode;
+                string url2 = Settings.Default.DubServiceUrl + "/xfYun/getTime?registerCode=" + Settings.Default.RegisterCode;
                 string result2 = OperateHttpWeb.GetUrltoHtml(url2, "utf-8");
                 SysBill showInfo = null;
                 try
@@ -925,7 +925,7 @@ namespace elteNia.pages
                 string teacherName = ap.name;
                 if (!File.Exists(f))
                 {
-                    downLoadMediaFile("https://dub-media.example/RealPerson/" + teacherName + "/" + dw.name, f);
+                    downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
                 mediaPlaer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
@@ -1034,7 +1034,7 @@ namespace elteNia.pages
                 // missing. The URL uses the teacher name resolved above.
                 if (!File.Exists(f))
                 {
-                    downLoadMediaFile("https://dub-media.example/RealPerson/" + teacherName + "/" + dw.name, f);
+                    downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
                 mediaPlaer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
@@ -1102,7 +1102,7 @@ namespace elteNia.pages
 
                 if (!File.Exists(f))
                 {
-                    downLoadMediaFile("https://dub-media.example/RealPerson/" + teacherName + "/" + dw.name, f);
+                    downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
                 string file;
@@ -1382,7 +1382,7 @@ namespace elteNia.pages
 
                 if (!File.Exists(f))
                 {
-                    downLoadMediaFile("https://dub-media.example/RealPerson/" + teacherName + "/" + dw.name, f);
+                    downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
                 // f is relative, so the copied path depends on the current directory; the dialogs

@@ -16,6 +16,7 @@ using sing_broadcast;
 using elteNia.api;
 using elteNia.model;
 using elteNia.util;
+using elteNia.Properties;
 
 namespace elteNia.windows {
     /// <summary>
@@ -454,7 +455,7 @@ namespace elteNia.windows {
                 // Samples are cached in the audition folder and downloaded only on first play. A
                 // failed download reaches the catch below and shows as a message box.
                 if (!File.Exists(path)) {
-                    downLoadMediaFile(String.Format("https://audio-samples.example/%E8%AF%95%E5%90%AC/{0}.mp3", ap.id), path);
+                    downLoadMediaFile(String.Format(Settings.Default.AudioSamplesUrl + "/%E8%AF%95%E5%90%AC/{0}.mp3", ap.id), path);
                 }
                 mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
                 mediaPlaer.Play();

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using elteNia.Properties;
 
 namespace elteNia.windows
 {
@@ -69,7 +70,7 @@ namespace elteNia.windows
                 {
                     // The download blocks the window until the file is written. Any failure lands
                     // in the catch below.
-                    downLoadMediaFile("https://audio-samples.example/%E8%AF%95%E5%90%AC/" + id + ".mp3", audioPath);
+                    downLoadMediaFile(Settings.Default.AudioSamplesUrl + "/%E8%AF%95%E5%90%AC/" + id + ".mp3", audioPath);
                 }
                 mediaPlaer.Open(new Uri(audioPath, UriKind.RelativeOrAbsolute));
                 mediaPlaer.Play();

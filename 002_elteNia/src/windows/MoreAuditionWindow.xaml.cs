@@ -147,7 +147,7 @@ namespace elteNia.windows
                 {
                     // The download is synchronous, so the window waits for it before playback
                     // starts.
-                    downLoadMediaFile("https://media.example/%E8%AF%95%E5%90%AC/" + audition.id + ".mp3", path);
+                    downLoadMediaFile(Settings.Default.MediaUrl + "/%E8%AF%95%E5%90%AC/" + audition.id + ".mp3", path);
                 }
 
                 mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));

@@ -22,7 +22,7 @@ namespace elteNia.control.help {
         /// </summary>
         const String appKey = "APP_KEY";
         const String appSecret = "APP_SECRET";
-        private const String host = "http://vendor.example";
+        private static readonly String host = Settings.Default.VendorUrl;
         public HelpUserControl1() {
             InitializeComponent();
         }
@@ -141,7 +141,7 @@ namespace elteNia.control.help {
                 // with different credentials.
                 String appKey = "GATEWAY_APP_KEY";
                 String appSecret = "GATEWAY_APP_SECRET";
-                String host = "http://gateway.example";
+                String host = Settings.Default.GatewayUrl;
                 String result = string.Empty;
                 using(HttpWebResponse httpwebResponse = HttpUtil.HttpGet(host,path,appKey,appSecret,30000,headers,querys,signHeaderPrefixList)) {
                     Stream respStream = httpwebResponse.GetResponseStream();
@@ -167,7 +167,7 @@ namespace elteNia.control.help {
                 string a = "dsagasggdf";
                 string b = Settings.Default.RegisterCode;
                 // Runs the same check against a fixed site instead of App.getMyWebsite().
-                MessageBox.Show(OperateHttpWeb.GetUrltoHtml("http://www.vendor-site.example/Register.aspx?RegisterCode=" + b + "&MachineCode=" + a + "&time=" + System.DateTime.Now.ToString(), "utf-8"));
+                MessageBox.Show(OperateHttpWeb.GetUrltoHtml(Settings.Default.VendorSiteUrl + "/Register.aspx?RegisterCode=" + b + "&MachineCode=" + a + "&time=" + System.DateTime.Now.ToString(), "utf-8"));
             }catch(Exception ex) {
                 MessageBox.Show(ex.Message);
             }
