@@ -69,13 +69,13 @@ namespace elteNia
                 SysVersion version = Newtonsoft.Json.JsonConvert.DeserializeObject<SysVersion>(api.ApiUtil.get(url, keyValuePairs));
                 if (version==null)
                 {
-                    return Properties.Settings.Default.SiteUrl;
+                    return elteNia.Properties.Settings.Default.SiteUrl;
                 }
                 return version.url;
             }
             catch
             {
-                return Properties.Settings.Default.SiteUrl;
+                return elteNia.Properties.Settings.Default.SiteUrl;
             }
         }
         /// <summary>
