@@ -45,7 +45,7 @@ namespace elteNia.business
                 // message, close or error handler releases it.
                 semaphore = new Semaphore(0, 1);
 
-                string url = "wss://tts-api.xfyun.cn/v2/tts";
+                string url = Properties.Settings.Default.IFlyTtsUrl;
                 // A part's own settings take priority over the caller's. The chosen object also
                 // carries the part text to Websocket_Opened.
                 if (part.param != null) {
@@ -67,7 +67,7 @@ namespace elteNia.business
                 }
 
 
-                string host = "tts-api.xfyun.cn";
+                string host = new Uri(url).Authority;
                 String authUrl = IFlyAuth.getAuthUrl(url, iFly_tts_APISecret, iFly_tts_APIKey, host);             
 
                 websocket = new WebSocket(authUrl);

@@ -54,7 +54,7 @@ namespace elteNia.huawei {
                 SynthesisUseKey(requestBody,audioSaveFile);
                 return;
             }
-            string url = "https://sis-ext.cn-north-4.myhuaweicloud.com/v1/PROJECT_ID/tts";
+            string url = Properties.Settings.Default.HuaweiTtsUrl + "/v1/PROJECT_ID/tts";
             StringContent content = new StringContent(JsonConvert.SerializeObject(requestBody),Encoding.UTF8);
                 HttpClient httpClient = new HttpClient();
             // SecurityProtocol is process-wide, so the previous value is saved and put back
@@ -80,7 +80,7 @@ namespace elteNia.huawei {
             Signer signer = new Signer(); // API网关控制台上获取到的AppKey和AppSecret 
                 signer.Key = appid;
             signer.Secret = appkey;
-            string str = "https://sis-ext.cn-north-4.myhuaweicloud.com/v1/" + projectId + "/tts";
+            string str = Properties.Settings.Default.HuaweiTtsUrl + "/v1/" + projectId + "/tts";
             string str1 = JsonConvert.SerializeObject(requestBody);
             HttpRequest req = new HttpRequest("POST",new Uri(str),null,null);
             req.body = str1;

@@ -27,7 +27,7 @@ namespace elteNia.huoshan {
                 skas.token = token;
             }
             //合成
-            var client = new RestClient("https://sami.bytedance.com/api/v1/invoke?namespace=TTS&token=" + skas.token + "&appkey=" + skas.appKey);
+            var client = new RestClient(Properties.Settings.Default.ByteDanceTtsUrl + "/api/v1/invoke?namespace=TTS&token=" + skas.token + "&appkey=" + skas.appKey);
             var synthesisRequest = new RestRequest(Method.POST);
             synthesisRequest.AddHeader("content-type", "application/json");
             // The payload is itself a JSON string inside the outer object, which is why its quotes

@@ -56,7 +56,7 @@ namespace elteNia.jd {
             querys.Add("timestamp",timeStamp);
             querys.Add("sign", sign);           
             // The timeout is 30000 milliseconds.
-            HttpWebRequest httpRequest = InitHttpRequest("https://aiapi.jd.com", "/jdai/tts_vip", "POST", 30000, headers, querys);
+            HttpWebRequest httpRequest = InitHttpRequest(Properties.Settings.Default.JdTtsUrl, "/jdai/tts_vip", "POST", 30000, headers, querys);
             byte[] requestBody = Encoding.UTF8.GetBytes(text);
             using(Stream reqStream = httpRequest.GetRequestStream()) {
                 reqStream.Write(requestBody, 0, requestBody.Length);

@@ -44,7 +44,7 @@ namespace elteNia.tencent
 
             httpProfile.ReqMethod = "GET";
 
-            httpProfile.Endpoint = "tts.tencentcloudapi.com";
+            httpProfile.Endpoint = Properties.Settings.Default.TencentTtsHost;
 
 
             clientProfile.HttpProfile = httpProfile;
