@@ -1,6 +1,7 @@
 // Stands in for Microsoft.International.Converters.PinYinConverter (ChineseChar). A plain stand-in
-// WITHOUT the pinyin table: it refuses characters that are not CJK ideographs (ArgumentException,
-// as the library does) and gives an ideograph no readings (an empty Pinyins collection).
+// WITHOUT the pinyin table (no served package holds it): it knows no character, so it refuses each
+// one (ArgumentException, as the library does for a character it does not know) and the caller
+// copies the character unchanged.
 using System;
 using System.Collections.ObjectModel;
 
@@ -10,11 +11,7 @@ namespace Microsoft.International.Converters.PinYinConverter
     {
         public ChineseChar(char ch)
         {
-            if (ch < '\u4e00' || ch > '\u9fff')
-            {
-                throw new ArgumentException("Not a Chinese character.", "ch");
-            }
-            Pinyins = new ReadOnlyCollection<string>(new string[0]);
+            throw new ArgumentException("No pinyin table in this stand-in.", "ch");
         }
 
         public ReadOnlyCollection<string> Pinyins { get; private set; }
