@@ -105,6 +105,8 @@ namespace Gma.QrCodeNet.Encoding.Windows.Render
                 }
                 bitmap.Save(stream, imageFormat);
             }
+            // The window reads the picture from this stream at once, so it starts at the picture.
+            stream.Position = 0;
         }
     }
 }
