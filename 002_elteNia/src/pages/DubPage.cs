@@ -1456,7 +1456,7 @@ namespace elteNia.pages {
         }
 
         /// <summary>
-        /// Builds a voice header such as "{语速-2，音量50，语调21，name}：" from the sliders. The full-width
+        /// Builds a voice header such as "{语速50，音量50，语调21，name}：" from the sliders. The full-width
         /// commas and colon must match what the parser at the "{.*?}：" regex expects. With an
         /// emotion the name becomes name_emotion_intensity.
         /// </summary>
@@ -1671,7 +1671,7 @@ namespace elteNia.pages {
         /// [1]
         /// 00:00:01,404  ---> 00:00:04,313
         /// 显卡: 对不起，这台的存量OEM产品不做保修
-        /// {语速-2，音量50，语调21，echo}：这里我'还{he2}要再加一[yi1稍微长一些的文字][x=]这里我还要再加一。这里我{还要}再加一。
+        /// {语速50，音量50，语调21，echo}：这里我'还{he2}要再加一[yi1稍微长一些的文字][x=]这里我还要再加一。这里我{还要}再加一。
         /// we[直译]已经清除干净，并添加了新元素
         /// </summary>
         /// <param name="srtContent"></param>

@@ -835,7 +835,7 @@ namespace elteNia.pages
             PageLoadParameter.WorksPageParameter = "真人配音";
             // The parameter is set before switching, so it is in place when the works tab is
             // shown.
-            window.TabControl(5);
+            window.TabControl(6);
         }
 
        
