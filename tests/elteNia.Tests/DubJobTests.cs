@@ -22,11 +22,6 @@ namespace elteNia.Tests
     {
         public DubJobTests(ServerFixture fixture)
         {
-            // As MainWindow.InitDb: the live database starts as a copy of the shipped template.
-            if (!File.Exists(Path.Combine("db", "mydb.db")))
-            {
-                File.Copy(Path.Combine("db", "base.db"), Path.Combine("db", "mydb.db"));
-            }
             Settings.Default.RegisterCode = "";
         }
 
@@ -101,7 +96,7 @@ namespace elteNia.Tests
             Assert.Contains(parts, p => p.FileName == null && p.Time == TimeSpan.FromSeconds(1));
             Assert.Contains(parts, p => p.FileName != null && p.param != null && p.param.Voice_name == "base_xiaoyan");
             List<Part> spoken = parts.Where(p => !string.IsNullOrWhiteSpace(p.Text)).ToList();
-            Assert.All(spoken, p => Assert.True(File.Exists(p.FileName)));
+            Assert.All(spoken, p => Assert.True(File.Exists(p.FileName.Replace('\\', Path.DirectorySeparatorChar))));
             double speech = spoken.Sum(p => Seconds(p.FileName));
             Assert.True(Samples("out.wav").Length / 16000.0 >= speech + 1 - 0.01);
 

@@ -4,6 +4,9 @@ using System.IO;
 using elteNia.Properties;
 using Xunit;
 
+// The tests share the working folder, the settings and the store, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace elteNia.Tests
 {
     /// <summary>
@@ -21,6 +24,8 @@ namespace elteNia.Tests
             foreach (string d in new[] { "temp", "other", "txt", "bin", "audition", "db" }) Directory.CreateDirectory(Path.Combine(dir, d));
             string ffmpeg = Path.Combine(dir, "bin", "ffmpeg.exe");
             if (!File.Exists(ffmpeg)) Process.Start("ln", "-s /usr/bin/ffmpeg \"" + ffmpeg + "\"").WaitForExit();
+            // As MainWindow.InitDb: the live database starts as a copy of the shipped template.
+            File.Copy(Path.Combine(dir, "db", "base.db"), Path.Combine(dir, "db", "mydb.db"), true);
             Server = new DubServer.Server(0);
             Server.Start();
             Settings s = Settings.Default;

@@ -422,7 +422,7 @@ namespace elteNia.business
                 {
                     bool isOk = false;
                     string path = reader.GetString(reader.GetOrdinal("id"));
-                    if (File.Exists(path))
+                    if (File.Exists(path.Replace('\\', Path.DirectorySeparatorChar)))
                     {
                         part.FileName = path;
                         isOk = true;
@@ -431,7 +431,7 @@ namespace elteNia.business
                     // The stored path may name an .mp3 while a .wav with the same stem exists.
                     // When both exist, the .wav wins because it is checked second.
                     string path2 = path.Replace(".mp3", ".wav");
-                    if (File.Exists(path2))
+                    if (File.Exists(path2.Replace('\\', Path.DirectorySeparatorChar)))
                     {
                         part.FileName = path2;
                         isOk = true;
