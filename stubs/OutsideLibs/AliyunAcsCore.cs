@@ -1,5 +1,5 @@
 // Stands in for the Aliyun core SDK's Aliyun.Acs.Core.Utils.DictionaryUtil (Pop: take a key's
-// value out of a dictionary).
+// value out of a dictionary); the gateway demo's stand-in does the work.
 using System.Collections.Generic;
 
 namespace Aliyun.Acs.Core.Utils
@@ -8,12 +8,7 @@ namespace Aliyun.Acs.Core.Utils
     {
         public static string Pop(Dictionary<string, string> dic, string key)
         {
-            string value = null;
-            if (dic.TryGetValue(key, out value))
-            {
-                dic.Remove(key);
-            }
-            return value;
+            return aliyun_api_gateway_sdk.Util.DictionaryUtil.Pop(dic, key);
         }
     }
 }
