@@ -1,5 +1,6 @@
 // Stands in for NAudio.Lame: LameMP3FileWriter is a stream that takes PCM in the given WaveFormat,
-// keeps it in a temporary WAV file and on Dispose encodes that to MP3 with ffmpeg.
+// keeps it in a temporary WAV file and on Dispose encodes that to MP3 with ffmpeg, then copies the
+// MP3 to the file name as .NET resolves it (ffmpeg would take a backslash path literally).
 using System;
 using System.IO;
 using NAudio.Wave;
@@ -47,11 +48,13 @@ namespace NAudio.Lame
                 wav = null;
                 try
                 {
-                    Shared.Ffmpeg("-i \"" + wavFileName + "\" -f mp3 -b:a " + bitRate + "k \"" + outFileName + "\"");
+                    Shared.Ffmpeg("-i \"" + wavFileName + "\" -f mp3 -b:a " + bitRate + "k \"" + wavFileName + ".mp3\"");
+                    File.Copy(wavFileName + ".mp3", outFileName, true);
                 }
                 finally
                 {
                     File.Delete(wavFileName);
+                    File.Delete(wavFileName + ".mp3");
                 }
             }
             base.Dispose(disposing);

@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Aliyun.OSS.Samples;
+using DubSoft.model.pay;
+using elteNia.api;
+using elteNia.business;
+using elteNia.model;
+using elteNia.Properties;
+using elteNia.sqlLite;
+using elteNia.util;
+using NAudio.Lame;
+using NAudio.Wave;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace elteNia.Tests
+{
+    /// <summary>
+    /// The jobs behind the batch, works, real-person and membership screens, joined as their
+    /// handlers join them, as the unregistered user, against the stand-in server.
+    /// </summary>
+    [Collection("server")]
+    public class JobTests
+    {
+        public JobTests(ServerFixture fixture)
+        {
+            Settings.Default.RegisterCode = "";
+        }
+
+        /// <summary>Length of any audio file in seconds, decoded by the program's ffmpeg.</summary>
+        private static double Seconds(string file)
+        {
+            string wav = Path.Combine("temp", Guid.NewGuid().ToString("N") + ".wav");
+            FFmpegUtil.Convert(file.Replace('\\', Path.DirectorySeparatorChar), wav);
+            using (WaveFileReader reader = new WaveFileReader(wav))
+            {
+                return reader.TotalTime.TotalSeconds;
+            }
+        }
+
+        /// <summary>DubPage.doDub without background music: dub, mix, copy out.wav and store the works row.</summary>
+        private static string MachineWork(string text)
+        {
+            KDXFText2SoundParamter p = new KDXFText2SoundParamter { Pitch = 50, Rdn = 2, Speed = 50, Sample_rate = 16000, Text_encoding = "gb2312", Voice_name = "my_xiaoyan", realName = "my_xiaoyan", Volume = 50, Ptext = text };
+            p.setAllPart(p.getAllPart());
+            new Text2Sound().DoText2Sound(p);
+            MixProperties music = new MixProperties { Volume = 100, Volume2 = 40 };
+            new MixSoundAndBackground(new MixProperties { FileName = "tts_sample.wav", Volume = p.Volume }, music).doMix4XP(p.getAllPart(), true);
+            string id = "temp\\out" + Guid.NewGuid().ToString("N") + ".wav";
+            File.Copy("out.wav", id);
+            SqLiteFactory.GetInstance().InsertValues("works", new string[] { id, p.realName, "50", "50", "50", "2", text, null, "机器合成",
+                DateTime.Now.ToString("yyyy-MM-dd HH:mm"), "完成", text, JsonConvert.SerializeObject(p.getAllPart()), "", "100", "40" });
+            return id;
+        }
+
+        /// <summary>WorksPage.Search with the 机器合成 filter, as it fills each Works.</summary>
+        private static Works Search(string id)
+        {
+            string[] fileds = { "id", "title", "type", "create_time", "status", "oss_key", "voice_name", "speed", "volume", "pitch", "rdn", "ptext", "bg_music", "detail", "bg_volume1", "bg_volume2" };
+            List<Works> li = new List<Works>();
+            using (var reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, new[] { "type" }, new[] { "=" }, new[] { "'机器合成'" }, "order by create_time desc limit 0,100"))
+            {
+                while (reader.Read())
+                {
+                    li.Add(new Works
+                    {
+                        FileName = reader.GetString(reader.GetOrdinal("id")),
+                        Title = reader.GetString(reader.GetOrdinal("title")),
+                        Type = reader.GetString(reader.GetOrdinal("type")),
+                        Create_time = reader.GetString(reader.GetOrdinal("create_time")),
+                        Status = reader.GetString(reader.GetOrdinal("status")),
+                        OssKey = reader.GetString(reader.GetOrdinal("oss_key")),
+                        Voice_name = reader.GetString(reader.GetOrdinal("voice_name")),
+                        Volume = reader.GetInt32(reader.GetOrdinal("volume")),
+                        Speed = reader.GetInt32(reader.GetOrdinal("speed")),
+                        Pitch = reader.GetInt32(reader.GetOrdinal("pitch")),
+                        Bg_music = reader.GetString(reader.GetOrdinal("bg_music")),
+                        Ptext = reader.GetString(reader.GetOrdinal("ptext")),
+                        BgVolume1 = reader.GetInt32(reader.GetOrdinal("bg_volume1")),
+                        BgVolume2 = reader.GetInt32(reader.GetOrdinal("bg_volume2")),
+                        Detail = reader.GetString(reader.GetOrdinal("detail")),
+                    });
+                }
+            }
+            return li.Single(w => w.FileName == id);
+        }
+
+        /// <summary>BatchPage.doDubOne for each text file, without background music (wbjyy).</summary>
+        [Fact]
+        public void BatchOfTwoTextFilesGivesOneResultEach()
+        {
+            List<Works> li = new List<Works>();
+            foreach (string text in new[] { "第一个文件。", "第二个文件的内容长一些，有两句话。这是第二句话。" })
+            {
+                string file = Path.Combine(Environment.CurrentDirectory, "txt", Guid.NewGuid().ToString("N") + ".txt");
+                File.WriteAllText(file, text, Encoding.UTF8);
+                li.Add(new Works { FileName = file, Type = Path.GetExtension(file), Status = "新添加" });
+            }
+
+            foreach (Works w in li)
+            {
+                KDXFText2SoundParamter kp = new KDXFText2SoundParamter { Pitch = 50, Rdn = 2, Speed = 50, Sample_rate = 16000, Text_encoding = "gb2312", Voice_name = "my_xiaoyan", ServerKeyAndSecret = null, Volume = 100 };
+                kp.Ptext = TxtUtil.TxtRead(w.FileName);
+                kp.setAllPart(kp.getAllPart());
+                new Text2Sound().DoText2Sound(kp);
+                MixProperties mix = new MixProperties { FileName = "tts_sample.wav", Volume = 100 };
+                MixProperties mix2 = new MixProperties { FileName = null, Volume = 40, Volume2 = 40 };
+                new MixSoundAndBackground(mix, mix2).doMix4XP(kp.getAllPart(), true);
+                string targetFile = w.FileName + "-合成结果.wav";
+                if (File.Exists(targetFile))
+                {
+                    File.Delete(targetFile);
+                }
+                File.Copy(Environment.CurrentDirectory + "\\out.wav", targetFile);
+            }
+
+            double[] seconds = li.Select(w => Seconds(w.FileName + "-合成结果.wav")).ToArray();
+            Assert.True(seconds[0] > 0.3);
+            // Each document has its own result: the longer text gives the longer file.
+            Assert.True(seconds[1] > seconds[0] + 1);
+        }
+
+        /// <summary>WorksPage.ExportBtn_Click for a machine work, to WAV and to MP3.</summary>
+        [Fact]
+        public void MachineWorkExportsAsWavAndMp3OfTheSameLength()
+        {
+            Works select = Search(MachineWork("导出的作品，有一句话。"));
+            double length = Seconds(select.FileName);
+            Assert.True(length > 0.5);
+
+            string wavPath = Path.Combine(Environment.CurrentDirectory, "other", Guid.NewGuid().ToString("N") + ".wav");
+            File.Copy(select.FileName, wavPath);
+            string mp3Path = Path.Combine(Environment.CurrentDirectory, "other", Guid.NewGuid().ToString("N") + ".mp3");
+            using (WaveFileReader reader = new WaveFileReader(select.FileName))
+            {
+                using (LameMP3FileWriter writer = new LameMP3FileWriter(mp3Path, reader.WaveFormat, 32, null))
+                {
+                    reader.CopyTo(writer);
+                }
+            }
+
+            Assert.Equal(length, Seconds(wavPath));
+            Assert.InRange(Seconds(mp3Path), length - 0.1, length + 0.1);
+        }
+
+        /// <summary>WorksPage.ToPhoneBtn_Click for a machine work not shared before.</summary>
+        [Fact]
+        public void SharedMachineWorkIsUploadedAndItsKeyStored()
+        {
+            Works select = Search(MachineWork("分享的作品。"));
+            Assert.True(string.IsNullOrWhiteSpace(select.OssKey));
+
+            string path = select.FileName.Replace(".wav", ".mp3");
+            using (AudioFileReader reader = new AudioFileReader(select.FileName))
+            {
+                using (LameMP3FileWriter writer = new LameMP3FileWriter(path, reader.WaveFormat, LAMEPreset.ABR_128, null))
+                {
+                    reader.CopyTo(writer);
+                }
+            }
+            string ossKey = PutObjectSample.PutObjectWithHeader(Config.dubBucketName, path);
+            SqLiteFactory.GetInstance().UpdateValues("works", new string[] { "oss_key" }, new string[] { ossKey ?? "" }, "id", select.FileName, "=");
+
+            // The MP3 lies beside the WAV in temp.
+            Assert.True(File.Exists(path.Replace('\\', Path.DirectorySeparatorChar)));
+            Assert.False(string.IsNullOrWhiteSpace(ossKey));
+            Assert.Equal(ossKey, Search(select.FileName).OssKey);
+            using (WebClient client = new WebClient())
+            {
+                Assert.Equal(File.ReadAllBytes(path), client.DownloadData(Settings.Default.OssEndpoint + "/" + Config.dubBucketName + "/" + ossKey));
+            }
+        }
+
+        /// <summary>
+        /// RegisterWindow.Register with a code, then RealPersonPage.makeOrTry for an order: each
+        /// licence branch and the balance stop it.
+        /// </summary>
+        [Fact]
+        public void RefusedRegistrationStopsTheRealPersonOrder()
+        {
+            bool wasRegistered = Settings.Default.isRegistered;
+            string version = Settings.Default.Version;
+            try
+            {
+                Settings.Default.RegisterCode = "ORDER-0000-0000";
+                string machineCode = OperateHttpWeb.Register();
+                Settings.Default.isRegistered = !string.IsNullOrEmpty(machineCode) && machineCode.IndexOf("fail") < 0;
+
+                string content = string.Concat(Enumerable.Repeat("这是一段需要真人老师配音的广告文案。", 5));
+                // The licence part of makeOrTry: unregistered, more than 60 characters stop the
+                // order; registered, a verification reply without "success" stops it.
+                bool stopped = !Settings.Default.isRegistered ? content.Length > 60 : OperateHttpWeb.Verification().IndexOf("success") == -1;
+                Assert.True(stopped);
+                Assert.False(Settings.Default.isRegistered);
+                Assert.Equal(-1, OperateHttpWeb.Verification().IndexOf("success"));
+
+                // The balance check: the first dubber's price against the balance.
+                List<AuditionPerson> dubbers = JsonConvert.DeserializeObject<List<AuditionPerson>>(ApiUtil.post("/dubDubber/selectByMachine", new Dictionary<string, string> { { "machine", "0" } }));
+                SysBill showInfo = JsonConvert.DeserializeObject<SysBill>(OperateHttpWeb.GetUrltoHtml(Settings.Default.DubServiceUrl + "/xfYun/getTime?registerCode=" + Settings.Default.RegisterCode, "utf-8"));
+                AuditionPerson ap = dubbers[0];
+                float cost = Math.Max(WordsUtil.GetLength(content.Trim()) * ap.price, ap.minPrice);
+                Assert.True(cost > 0 && cost > showInfo.words);
+            }
+            finally
+            {
+                Settings.Default.RegisterCode = "";
+                Settings.Default.isRegistered = wasRegistered;
+                Settings.Default.Version = version;
+            }
+        }
+
+        /// <summary>OpenVipWindow.PayBtn_Click (WeChat): the order has a code to scan and nothing is paid.</summary>
+        [Fact]
+        public void PaymentRequestStaysUnpaid()
+        {
+            Dictionary<string, string> param2 = new Dictionary<string, string>();
+            param2.Add("MachineCode", OperateHttpWeb.getRegisterMachineCode());
+            param2.Add("softType", "elteNia");
+            param2.Add("subject", "高级版1天");
+            param2.Add("payType", "vxPay");
+            param2.Add("remark", "remark");
+            param2.Add("vipCode", Settings.Default.RegisterCode);
+            param2.Add("dt", DateTime.Now.ToLongTimeString());
+            PCSoftPayModel pP = JsonConvert.DeserializeObject<PCSoftPayModel>(ApiUtil.post("/pcSoftPay/prePay", param2));
+
+            VXPayModel vXPay = JsonConvert.DeserializeObject<VXPayModel>(pP.vxPay);
+            Assert.False(string.IsNullOrWhiteSpace(vXPay.code_url));
+            string status = OperateHttpWeb.Verification();
+            Assert.DoesNotContain("高级版", status);
+            Assert.DoesNotContain("标准版", status);
+        }
+    }
+}
