@@ -60,26 +60,6 @@ namespace elteNia.Tests
             return p;
         }
 
-        private static short[] Samples(string wav)
-        {
-            using (WaveFileReader reader = new WaveFileReader(wav))
-            {
-                byte[] bytes = new byte[reader.Length];
-                reader.Read(bytes, 0, bytes.Length);
-                short[] samples = new short[bytes.Length / 2];
-                Buffer.BlockCopy(bytes, 0, samples, 0, samples.Length * 2);
-                return samples;
-            }
-        }
-
-        /// <summary>Length of any audio file in seconds, decoded by the program's ffmpeg.</summary>
-        private static double Seconds(string file)
-        {
-            string wav = Path.Combine("temp", Guid.NewGuid().ToString("N") + ".wav");
-            FFmpegUtil.Convert(file.Replace('\\', Path.DirectorySeparatorChar), wav);
-            return Samples(wav).Length / 16000.0;
-        }
-
         private static double Rms(short[] a, short[] b, int from, int to)
         {
             double sum = 0;
@@ -97,8 +77,8 @@ namespace elteNia.Tests
             Assert.Contains(parts, p => p.FileName != null && p.param != null && p.param.Voice_name == "base_xiaoyan");
             List<Part> spoken = parts.Where(p => !string.IsNullOrWhiteSpace(p.Text)).ToList();
             Assert.All(spoken, p => Assert.True(File.Exists(p.FileName.Replace('\\', Path.DirectorySeparatorChar))));
-            double speech = spoken.Sum(p => Seconds(p.FileName));
-            Assert.True(Samples("out.wav").Length / 16000.0 >= speech + 1 - 0.01);
+            double speech = spoken.Sum(p => Audio.Seconds(p.FileName));
+            Assert.True(Audio.Samples("out.wav").Length / 16000.0 >= speech + 1 - 0.01);
 
             // The works row as doDub writes it.
             string id = "temp\\out" + Guid.NewGuid().ToString("N") + ".wav";
@@ -126,7 +106,7 @@ namespace elteNia.Tests
                 // The Microsoft voice has no keys (the key route refuses), so its synthesis fails.
                 List<Part> parts = Dub(Page("mc_zh-CN-XiaoxiaoNeural", "第一句话。"), new MixProperties()).getAllPart();
                 Assert.All(parts.Where(p => !string.IsNullOrWhiteSpace(p.Text)), p => Assert.Equal("bg/try.wav", p.FileName));
-                Assert.True(Samples("out.wav").Length / 16000.0 >= Seconds("bg/try.wav") - 0.01);
+                Assert.True(Audio.Samples("out.wav").Length / 16000.0 >= Audio.Seconds("bg/try.wav") - 0.01);
             }
             finally
             {
@@ -147,8 +127,8 @@ namespace elteNia.Tests
             music.Volume2 = 40;
             Dub(Page("my_xiaoyan", "[1秒]第一句话。第二句话。"), music, true);
 
-            short[] voice = Samples("tts_sample.wav");
-            short[] mixed = Samples("out.wav");
+            short[] voice = Audio.Samples("tts_sample.wav");
+            short[] mixed = Audio.Samples("out.wav");
             Assert.True(mixed.Length >= voice.Length && voice.Length > 2 * 16000);
             double intro = Rms(mixed, voice, 0, 16000);
             double under = Rms(mixed, voice, 16000, 2 * 16000);
@@ -170,8 +150,8 @@ namespace elteNia.Tests
             List<Part> parts = Dub(page, new MixProperties()).getAllPart();
 
             Assert.Null(parts[1].FileName);
-            double expected = Seconds(parts[0].FileName) + Seconds(parts[2].FileName);
-            Assert.InRange(Samples("out.wav").Length / 16000.0, expected - 0.01, expected + 0.01);
+            double expected = Audio.Seconds(parts[0].FileName) + Audio.Seconds(parts[2].FileName);
+            Assert.InRange(Audio.Samples("out.wav").Length / 16000.0, expected - 0.01, expected + 0.01);
         }
     }
 }

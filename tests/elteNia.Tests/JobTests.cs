@@ -31,17 +31,6 @@ namespace elteNia.Tests
             Settings.Default.RegisterCode = "";
         }
 
-        /// <summary>Length of any audio file in seconds, decoded by the program's ffmpeg.</summary>
-        private static double Seconds(string file)
-        {
-            string wav = Path.Combine("temp", Guid.NewGuid().ToString("N") + ".wav");
-            FFmpegUtil.Convert(file.Replace('\\', Path.DirectorySeparatorChar), wav);
-            using (WaveFileReader reader = new WaveFileReader(wav))
-            {
-                return reader.TotalTime.TotalSeconds;
-            }
-        }
-
         /// <summary>DubPage.doDub without background music: dub, mix, copy out.wav and store the works row.</summary>
         private static string MachineWork(string text)
         {
@@ -118,7 +107,7 @@ namespace elteNia.Tests
                 File.Copy(Environment.CurrentDirectory + "\\out.wav", targetFile);
             }
 
-            double[] seconds = li.Select(w => Seconds(w.FileName + "-合成结果.wav")).ToArray();
+            double[] seconds = li.Select(w => Audio.Seconds(w.FileName + "-合成结果.wav")).ToArray();
             Assert.True(seconds[0] > 0.3);
             // Each document has its own result: the longer text gives the longer file.
             Assert.True(seconds[1] > seconds[0] + 1);
@@ -129,7 +118,7 @@ namespace elteNia.Tests
         public void MachineWorkExportsAsWavAndMp3OfTheSameLength()
         {
             Works select = Search(MachineWork("导出的作品，有一句话。"));
-            double length = Seconds(select.FileName);
+            double length = Audio.Seconds(select.FileName);
             Assert.True(length > 0.5);
 
             string wavPath = Path.Combine(Environment.CurrentDirectory, "other", Guid.NewGuid().ToString("N") + ".wav");
@@ -143,8 +132,8 @@ namespace elteNia.Tests
                 }
             }
 
-            Assert.Equal(length, Seconds(wavPath));
-            Assert.InRange(Seconds(mp3Path), length - 0.1, length + 0.1);
+            Assert.Equal(length, Audio.Seconds(wavPath));
+            Assert.InRange(Audio.Seconds(mp3Path), length - 0.1, length + 0.1);
         }
 
         /// <summary>WorksPage.ToPhoneBtn_Click for a machine work not shared before.</summary>

@@ -48,20 +48,7 @@ namespace elteNia.Tests
 
             KDXFT2S_Web.T2S(paramter, part, path);
 
-            // Mono has no ACM decoder; the MP3 reader's length comes from its frame table.
-            using (Mp3FileReader reader = new Mp3FileReader(path, format => new FrameTableOnly(format)))
-            {
-                Assert.True(reader.TotalTime > TimeSpan.Zero);
-            }
-        }
-
-        private class FrameTableOnly : IMp3FrameDecompressor
-        {
-            public FrameTableOnly(WaveFormat mp3Format) { OutputFormat = new WaveFormat(mp3Format.SampleRate, mp3Format.Channels); }
-            public WaveFormat OutputFormat { get; private set; }
-            public int DecompressFrame(Mp3Frame frame, byte[] dest, int destOffset) { return 0; }
-            public void Reset() { }
-            public void Dispose() { }
+            Assert.True(Audio.Seconds(path) > 0);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace elteNia.Tests
             Assert.Equal(2, spoken.Length);
             foreach (Part part in spoken)
             {
-                Assert.True(Duration(part.FileName, format) > TimeSpan.Zero, voice + ": " + part.FileName);
+                Assert.True(Duration(part.FileName, format) > 0, voice + ": " + part.FileName);
             }
         }
 
@@ -87,25 +87,10 @@ namespace elteNia.Tests
             };
         }
 
-        /// <summary>Playing time of the file as the engine wrote it: WAV, raw 16 kHz 16-bit mono PCM, or MP3.</summary>
-        private static TimeSpan Duration(string file, string format)
+        /// <summary>Playing time of the file as the engine wrote it: raw 16 kHz 16-bit mono PCM, or a file ffmpeg reads.</summary>
+        private static double Duration(string file, string format)
         {
-            if (format == "wav")
-            {
-                using (WaveFileReader reader = new WaveFileReader(file)) return reader.TotalTime;
-            }
-            if (format == "pcm")
-            {
-                using (RawSourceWaveStream reader = new RawSourceWaveStream(File.OpenRead(file), new WaveFormat(16000, 16, 1))) return reader.TotalTime;
-            }
-            // Mp3FileReader needs Windows' ACM decoder, so the MP3 frames are read and timed directly.
-            double seconds = 0;
-            using (FileStream stream = File.OpenRead(file))
-            {
-                Mp3Frame frame;
-                while ((frame = Mp3Frame.LoadFromStream(stream)) != null) seconds += (double)frame.SampleCount / frame.SampleRate;
-            }
-            return TimeSpan.FromSeconds(seconds);
+            return format == "pcm" ? new FileInfo(file.Replace('\\', Path.DirectorySeparatorChar)).Length / 32000.0 : Audio.Seconds(file);
         }
     }
 }
