@@ -19,11 +19,12 @@ namespace elteNia
     {
         /// <summary>
         /// A script's voice header names its voice by display name: the parser finds it in the
-        /// bundled list, then the user's voices, then the built-in labels.
+        /// bundled list, then the user's voices, then the server's voices the chooser listed, then
+        /// the built-in labels.
         /// </summary>
         static App()
         {
-            KDXFText2SoundParamter.FindVoice = name => (getFyr() ?? new List<AuditionPerson>()).Concat(ReadLocalInit())
+            KDXFText2SoundParamter.FindVoice = name => (getFyr() ?? new List<AuditionPerson>()).Concat(ReadLocalInit()).Concat(fyrWeb)
                 .Concat(Enumerable.Range(0, fyr.GetLength(0)).Select(i => new AuditionPerson(fyr[i, 1], "", null) { id = fyr[i, 0] }))
                 .FirstOrDefault(p => name.Equals(p.name));
         }
@@ -195,6 +196,11 @@ namespace elteNia
         /// getFyr.
         /// </summary>
         public static List<AuditionPerson> fyr2 = null;
+
+        /// <summary>
+        /// The server's voices, with their emotions, as ChooseAuditionPage listed them.
+        /// </summary>
+        public static List<AuditionPerson> fyrWeb = new List<AuditionPerson>();
         public static List<AuditionPerson> getFyr()
         {
             try

@@ -66,6 +66,13 @@ namespace elteNia.business
             // Keys must be fetched before the loop, because every engine branch reads
             // ServerKeyAndSecret from the root or from the part's own parameters.
             List<Part> li = paramter.getAllPart();
+            // A voice header sets speed, volume, pitch and voice; the rest is what this call runs with.
+            foreach (Part part in li.Where(p => p.param != null))
+            {
+                part.param.Rdn = paramter.Rdn;
+                part.param.Sample_rate = paramter.Sample_rate;
+                part.param.Text_encoding = paramter.Text_encoding;
+            }
             PrepareKeyAndSecret(paramter, li);
             for (int n = 0; n < li.Count; n++)
             {

@@ -124,9 +124,6 @@ namespace elteNia.model
             p.Speed = int.Parse(m.Groups[1].Value);
             p.Volume = int.Parse(m.Groups[2].Value);
             p.Pitch = int.Parse(m.Groups[3].Value);
-            p.Rdn = Rdn;
-            p.Sample_rate = Sample_rate;
-            p.Text_encoding = Text_encoding;
 
             string name = m.Groups[4].Value;
             Match emo = EmotionName.Match(name);

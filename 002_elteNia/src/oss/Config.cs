@@ -3,8 +3,9 @@ using elteNia.Properties;
 namespace Aliyun.OSS.Samples
 {
     /// <summary>
-    /// Keys and names for the OSS uploads and the iFlytek defaults. The keys are empty: the
-    /// server hands out the real ones (ServerKeyAndSecret) and those replace these defaults.
+    /// Keys and names for the OSS uploads and the iFlytek defaults. The keys are empty: KDXFT2S_Web
+    /// uses the iFlytek ones only for a request without ServerKeyAndSecret (the server's or the
+    /// user's keys), and the OSS client signs with the empty access key.
     /// </summary>
     public static class Config
     {

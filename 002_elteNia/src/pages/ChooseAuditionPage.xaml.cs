@@ -220,6 +220,7 @@ namespace elteNia.pages
                         
                         tmp.name = tmp.name == null ? "" : tmp.name;
                         list.Add(tmp);
+                        App.fyrWeb.Add(tmp);
                     }
                 }
             }

@@ -207,9 +207,9 @@ namespace elteNia.pages {
                     paramter.emotion = emotion;
                 }
 
-                // An empty voice id means the voice is defined only by its own credentials.
+                // A voice with its own credentials (typed in 音库设置) carries them, as in BatchPage.
                 // personIsNotExist then exempts this conversion from the membership prompt below.
-                if(string.IsNullOrWhiteSpace(commonId)) {
+                if(!string.IsNullOrWhiteSpace(currentAuditionPerson.appId)) {
                     elteNia.model.ServerKeyAndSecret serverKeyAndSecret = new elteNia.model.ServerKeyAndSecret();
                     serverKeyAndSecret.voiceName = currentAuditionPerson.id;
                     serverKeyAndSecret.appId = currentAuditionPerson.appId;

@@ -124,14 +124,15 @@ namespace elteNia.pages
         }
 
         /// <summary>
-        /// The work is one part: a 机器合成 work is the file its id names (temp\out&lt;guid&gt;.wav),
-        /// a 真人配音 work is temp\&lt;id&gt;.mp3, which WorksPage downloaded before switching here.
-        /// Mixing runs off the UI thread, like DubPage's.
+        /// A 机器合成 work is re-mixed from its voice parts (works.detail, as DubPage.doDub stored
+        /// them), not from its mixed file; a 真人配音 work is one part, temp\&lt;id&gt;.mp3, which
+        /// WorksPage downloaded before switching here. Mixing runs off the UI thread, like DubPage's.
         /// </summary>
         private void mixBtn_Click(object sender, RoutedEventArgs e)
         {
             Part part = new Part();
-            part.FileName = "真人配音".Equals(works.Type) ? "temp\\" + works.FileName + ".mp3" : works.FileName;
+            part.FileName = "temp\\" + works.FileName + ".mp3";
+            List<Part> parts = "真人配音".Equals(works.Type) ? new List<Part>() { part } : JsonConvert.DeserializeObject<List<Part>>(works.Detail);
             MixProperties voice = new MixProperties();
             voice.FileName = "tts_sample.wav";
             voice.Volume = 100;
@@ -159,7 +160,6 @@ namespace elteNia.pages
                 try
                 {
                     MixSoundAndBackground mixer = new MixSoundAndBackground(voice, background);
-                    List<Part> parts = new List<Part>() { part };
                     if (Environment.OSVersion.Version.Major >= 6)
                     {
                         mixer.doMix(parts, noBackground);
