@@ -75,6 +75,8 @@ namespace elteNia.Tests
 
             Assert.Contains(parts, p => p.FileName == null && p.Time == TimeSpan.FromSeconds(1));
             Assert.Contains(parts, p => p.FileName != null && p.param != null && p.param.Voice_name == "base_xiaoyan");
+            // The header part runs with the synthesis' rdn, sample rate and encoding, not the page's.
+            Assert.Contains("text_encoding = gb2312, sample_rate = 16000", parts.First(p => p.param != null).param.paramterStr());
             List<Part> spoken = parts.Where(p => !string.IsNullOrWhiteSpace(p.Text)).ToList();
             Assert.All(spoken, p => Assert.True(File.Exists(p.FileName.Replace('\\', Path.DirectorySeparatorChar))));
             double speech = spoken.Sum(p => Audio.Seconds(p.FileName));

@@ -53,9 +53,6 @@ namespace elteNia.Tests
             Assert.Equal("晓燕女1", p1.realName);
             Assert.Equal("晓燕女1", p1.Voice_name);  // no voice list in tests: the name is the id
             Assert.Null(p1.emotion);
-            Assert.Equal(2, p1.Rdn);
-            Assert.Equal(16000, p1.Sample_rate);
-            Assert.Equal("gb2312", p1.Text_encoding);
             Assert.Same(p1, parts[3].param);
             Assert.Equal(3, parts[4].param.Speed);
             Assert.Equal(80, parts[4].param.Volume);
