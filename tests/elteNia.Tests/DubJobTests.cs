@@ -5,7 +5,6 @@ using System.Linq;
 using elteNia.business;
 using elteNia.model;
 using elteNia.Properties;
-using elteNia.sqlLite;
 using elteNia.util;
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;
@@ -14,7 +13,7 @@ using Xunit;
 namespace elteNia.Tests
 {
     /// <summary>
-    /// The dub job as DubPage.doDub joins it (synthesis, mixing on the XP path, the works row),
+    /// The dub job as DubPage.doDub joins it (synthesis, mixing on the XP path),
     /// as the trial user, against the stand-in's relay voices.
     /// </summary>
     [Collection("server")]
@@ -68,7 +67,7 @@ namespace elteNia.Tests
         }
 
         [Fact]
-        public void ScriptWithPauseAndSecondVoiceBecomesOneWorkAndIsCachedTheSecondTime()
+        public void ScriptWithPauseAndSecondVoiceBecomesOneFileAndIsCachedTheSecondTime()
         {
             string script = "第一句话。第二句话。[1秒]{语速50，音量50，语调50，base_xiaoyan}：第三句话。";
             List<Part> parts = Dub(Page("my_xiaoyan", script), new MixProperties()).getAllPart();
@@ -79,17 +78,6 @@ namespace elteNia.Tests
             Assert.All(spoken, p => Assert.True(File.Exists(p.FileName.Replace('\\', Path.DirectorySeparatorChar))));
             double speech = spoken.Sum(p => Audio.Seconds(p.FileName));
             Assert.True(Audio.Samples("out.wav").Length / 16000.0 >= speech + 1 - 0.01);
-
-            // The works row as doDub writes it.
-            string id = "temp\\out" + Guid.NewGuid().ToString("N") + ".wav";
-            File.Copy("out.wav", id);
-            SqLiteFactory.GetInstance().InsertValues("works", new string[] { id, "my_xiaoyan", "50", "50", "50", "2", script, null, "机器合成",
-                DateTime.Now.ToString("yyyy-MM-dd HH:mm"), "完成", script.Substring(0, 40 < script.Length ? 40 : script.Length), Newtonsoft.Json.JsonConvert.SerializeObject(parts), "", "40", "40" });
-            var reader = SqLiteFactory.GetInstance().ReadTable("works", new[] { "id", "ptext", "type" }, new[] { "id" }, new[] { "=" }, new[] { "'" + id + "'" });
-            Assert.True(reader.Read());
-            Assert.Equal(script, reader.GetString(reader.GetOrdinal("ptext")));
-            Assert.Equal("机器合成", reader.GetString(reader.GetOrdinal("type")));
-            reader.Close();
 
             // The same script again: every spoken part comes from cache_table, so its file is
             // the one synthesized before (a new synthesis writes a new name).

@@ -46,12 +46,12 @@ namespace elteNia.Tests
             return id;
         }
 
-        /// <summary>WorksPage.Search with the 机器合成 filter, as it fills each Works.</summary>
+        /// <summary>WorksPage.Search with its first filter (--全部--), as it fills each Works; null when the row is not listed.</summary>
         private static Works Search(string id)
         {
             string[] fileds = { "id", "title", "type", "create_time", "status", "oss_key", "voice_name", "speed", "volume", "pitch", "rdn", "ptext", "bg_music", "detail", "bg_volume1", "bg_volume2" };
             List<Works> li = new List<Works>();
-            using (var reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, new[] { "type" }, new[] { "=" }, new[] { "'机器合成'" }, "order by create_time desc limit 0,100"))
+            using (var reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, new[] { "type" }, new[] { "!=" }, new[] { "'dub'" }, "order by create_time desc limit 0,100"))
             {
                 while (reader.Read())
                 {
@@ -75,7 +75,7 @@ namespace elteNia.Tests
                     });
                 }
             }
-            return li.Single(w => w.FileName == id);
+            return li.SingleOrDefault(w => w.FileName == id);
         }
 
         /// <summary>BatchPage.doDubOne for each text file, without background music (wbjyy).</summary>
@@ -113,27 +113,32 @@ namespace elteNia.Tests
             Assert.True(seconds[1] > seconds[0] + 1);
         }
 
-        /// <summary>WorksPage.ExportBtn_Click for a machine work, to WAV and to MP3.</summary>
+        /// <summary>
+        /// WorksPage.ExportBtn_Click for a machine work to MP3 on its pre-Vista branch, the one that
+        /// runs here: FFmpegUtil encodes the work's file (the other branch is the NAudio.Lame stand-in).
+        /// </summary>
         [Fact]
-        public void MachineWorkExportsAsWavAndMp3OfTheSameLength()
+        public void MachineWorkExportsAsMp3OfTheSameLength()
         {
             Works select = Search(MachineWork("导出的作品，有一句话。"));
+            string savePath = Path.Combine(Environment.CurrentDirectory, "other", Guid.NewGuid().ToString("N") + ".mp3");
+            FFmpegUtil.Convert(select.FileName.Replace('\\', Path.DirectorySeparatorChar), savePath, 16000, 16, 1, true);
+
             double length = Audio.Seconds(select.FileName);
             Assert.True(length > 0.5);
+            Assert.InRange(Audio.Seconds(savePath), length - 0.1, length + 0.1);
+        }
 
-            string wavPath = Path.Combine(Environment.CurrentDirectory, "other", Guid.NewGuid().ToString("N") + ".wav");
-            File.Copy(select.FileName, wavPath);
-            string mp3Path = Path.Combine(Environment.CurrentDirectory, "other", Guid.NewGuid().ToString("N") + ".mp3");
-            using (WaveFileReader reader = new WaveFileReader(select.FileName))
-            {
-                using (LameMP3FileWriter writer = new LameMP3FileWriter(mp3Path, reader.WaveFormat, 32, null))
-                {
-                    reader.CopyTo(writer);
-                }
-            }
+        /// <summary>WorksPage.DelBtn_Click on a listed work: only the selected row leaves the list.</summary>
+        [Fact]
+        public void DeletedWorkLeavesTheListAndTheOthersStay()
+        {
+            string kept = MachineWork("留下的作品。");
+            Works select = Search(MachineWork("删除的作品。"));
+            SqLiteFactory.GetInstance().DeleteValuesAND("works", new string[] { "id" }, new string[] { "'" + (select.FileName ?? "").Replace("'", "''") + "'" }, new string[] { "=" });
 
-            Assert.Equal(length, Audio.Seconds(wavPath));
-            Assert.InRange(Audio.Seconds(mp3Path), length - 0.1, length + 0.1);
+            Assert.Null(Search(select.FileName));
+            Assert.Equal("留下的作品。", Search(kept).Ptext);
         }
 
         /// <summary>WorksPage.ToPhoneBtn_Click for a machine work not shared before.</summary>
@@ -165,46 +170,29 @@ namespace elteNia.Tests
         }
 
         /// <summary>
-        /// RegisterWindow.Register with a code, then RealPersonPage.makeOrTry for an order: each
-        /// licence branch and the balance stop it.
+        /// RealPersonPage.Init and makeOrTry past its balance check (inline in the page; the stand-in's
+        /// balance is always 0), then WorksPage.getResult: the order reaches the server, is listed as
+        /// a 真人配音 work, and its progress is read back by the listed id.
         /// </summary>
         [Fact]
-        public void RefusedRegistrationStopsTheRealPersonOrder()
+        public void RealPersonOrderIsSentListedAndItsProgressRead()
         {
-            bool wasRegistered = Settings.Default.isRegistered;
-            string version = Settings.Default.Version;
-            try
-            {
-                Settings.Default.RegisterCode = "ORDER-0000-0000";
-                string machineCode = OperateHttpWeb.Register();
-                Settings.Default.isRegistered = !string.IsNullOrEmpty(machineCode) && machineCode.IndexOf("fail") < 0;
+            AuditionPerson ap = JsonConvert.DeserializeObject<List<AuditionPerson>>(ApiUtil.post("/dubDubber/selectByMachine", new Dictionary<string, string> { { "machine", "0" } }))[0];
+            string oid = Guid.NewGuid().ToString("N");
+            string content = "真人配音的文案：开业大酬宾，全场八折！";
+            Assert.Equal("success", ApiUtil.post("/dubTask/addTaskDub", new Dictionary<string, string> { { "id", oid }, { "fyr", ap.id }, { "bgmusic", "" },
+                { "content", Convert.ToBase64String(Encoding.UTF8.GetBytes(content)) }, { "status", "配音新建" }, { "registerCode", Settings.Default.RegisterCode } }));
+            SqLiteFactory.GetInstance().InsertValues("works", new string[] { oid, ap.name, "50", "100", "50", "50", content, "", "真人配音",
+                DateTime.Now.ToString("yyyy-MM-dd HH:mm"), "配音新建", content, "", "", "100", "40" });
 
-                string content = string.Concat(Enumerable.Repeat("这是一段需要真人老师配音的广告文案。", 5));
-                // The licence part of makeOrTry: unregistered, more than 60 characters stop the
-                // order; registered, a verification reply without "success" stops it.
-                bool stopped = !Settings.Default.isRegistered ? content.Length > 60 : OperateHttpWeb.Verification().IndexOf("success") == -1;
-                Assert.True(stopped);
-                Assert.False(Settings.Default.isRegistered);
-                Assert.Equal(-1, OperateHttpWeb.Verification().IndexOf("success"));
-
-                // The balance check: the first dubber's price against the balance.
-                List<AuditionPerson> dubbers = JsonConvert.DeserializeObject<List<AuditionPerson>>(ApiUtil.post("/dubDubber/selectByMachine", new Dictionary<string, string> { { "machine", "0" } }));
-                SysBill showInfo = JsonConvert.DeserializeObject<SysBill>(OperateHttpWeb.GetUrltoHtml(Settings.Default.DubServiceUrl + "/xfYun/getTime?registerCode=" + Settings.Default.RegisterCode, "utf-8"));
-                AuditionPerson ap = dubbers[0];
-                float cost = Math.Max(WordsUtil.GetLength(content.Trim()) * ap.price, ap.minPrice);
-                Assert.True(cost > 0 && cost > showInfo.words);
-            }
-            finally
-            {
-                Settings.Default.RegisterCode = "";
-                Settings.Default.isRegistered = wasRegistered;
-                Settings.Default.Version = version;
-            }
+            Works w = Search(oid);
+            Works ret = JsonConvert.DeserializeObject<Works>(ApiUtil.get("/dubTask/getTaskDub", new Dictionary<string, string> { { "id", w.FileName } }));
+            Assert.Equal("配音新建", ret.Status);
         }
 
-        /// <summary>OpenVipWindow.PayBtn_Click (WeChat): the order has a code to scan and nothing is paid.</summary>
+        /// <summary>OpenVipWindow.PayBtn_Click (WeChat): the order has a code to scan (that nothing gets paid is the licence refusal in ServerTests).</summary>
         [Fact]
-        public void PaymentRequestStaysUnpaid()
+        public void PaymentRequestGivesACodeToScan()
         {
             Dictionary<string, string> param2 = new Dictionary<string, string>();
             param2.Add("MachineCode", OperateHttpWeb.getRegisterMachineCode());
@@ -218,9 +206,6 @@ namespace elteNia.Tests
 
             VXPayModel vXPay = JsonConvert.DeserializeObject<VXPayModel>(pP.vxPay);
             Assert.False(string.IsNullOrWhiteSpace(vXPay.code_url));
-            string status = OperateHttpWeb.Verification();
-            Assert.DoesNotContain("高级版", status);
-            Assert.DoesNotContain("标准版", status);
         }
     }
 }

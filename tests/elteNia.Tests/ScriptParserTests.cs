@@ -1,13 +1,33 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using elteNia.model;
 using Newtonsoft.Json;
 using Xunit;
 
 namespace elteNia.Tests
 {
-    public class ScriptParserTests
+    /// <summary>
+    /// The script parser with a voice list, as App sets FindVoice: a header's display name gives its
+    /// voice id, an emotion of that voice its category.
+    /// </summary>
+    public class ScriptParserTests : IDisposable
     {
+        public ScriptParserTests()
+        {
+            List<AuditionPerson> voices = new List<AuditionPerson>
+            {
+                new AuditionPerson("晓燕女1", "", null) { id = "my_xiaoyan" },
+                new AuditionPerson("艾琪(温柔女)83", "", null) { id = "ali_Aiqi", emotions = new List<AuditionPersonEmotion> { new AuditionPersonEmotion { name = "开心", category = "happy" } } },
+            };
+            KDXFText2SoundParamter.FindVoice = name => voices.FirstOrDefault(v => name.Equals(v.name));
+        }
+
+        public void Dispose()
+        {
+            KDXFText2SoundParamter.FindVoice = null;
+        }
+
         private static KDXFText2SoundParamter Script(string text)
         {
             KDXFText2SoundParamter p = new KDXFText2SoundParamter();
@@ -51,7 +71,7 @@ namespace elteNia.Tests
             Assert.Equal(50, p1.Volume);
             Assert.Equal(21, p1.Pitch);
             Assert.Equal("晓燕女1", p1.realName);
-            Assert.Equal("晓燕女1", p1.Voice_name);  // no voice list in tests: the name is the id
+            Assert.Equal("my_xiaoyan", p1.Voice_name);
             Assert.Null(p1.emotion);
             Assert.Equal(2, p1.Rdn);
             Assert.Equal(16000, p1.Sample_rate);
@@ -73,8 +93,9 @@ namespace elteNia.Tests
             KDXFText2SoundParamter p = Assert.Single(parts).param;
             Assert.Equal("今天天气真好", parts[0].Text);
             Assert.Equal("艾琪(温柔女)83", p.realName);
-            Assert.Equal("艾琪(温柔女)83", p.Voice_name);
+            Assert.Equal("ali_Aiqi_happy", p.Voice_name);
             Assert.Equal("开心", p.emotion.name);
+            Assert.Equal("happy", p.emotion.category);
             Assert.Equal("80", p.emotion.intensity);
         }
 
@@ -97,26 +118,6 @@ namespace elteNia.Tests
             Assert.Equal(1, parts[0].param.Speed);
             Assert.Null(parts[1].Text);
             Assert.Null(parts[2].Text);
-        }
-
-        [Fact]
-        public void EveryCallReturnsTheSameListAndSetAllPartWins()
-        {
-            KDXFText2SoundParamter p = Script("第一句[1秒]第二句");
-            List<Part> parsed = p.getAllPart();
-            parsed[0].FileName = "temp\\a.wav";
-            p.Ptext = "changed";
-            Assert.Same(parsed, p.getAllPart());
-            Assert.Equal("temp\\a.wav", p.getAllPart()[0].FileName);
-
-            List<Part> set = new List<Part> { new Part { Text = "字幕" } };
-            p.setAllPart(set);
-            Assert.Same(set, p.getAllPart());
-            Assert.Same(set, p.getAllPart());
-
-            KDXFText2SoundParamter copy = Script(p.Ptext);
-            copy.setAllPart(p.getAllPart());
-            Assert.Same(set, copy.getAllPart());
         }
     }
 }

@@ -16,21 +16,23 @@ namespace elteNia.Tests
         {
         }
 
+        /// <summary>
+        /// RegisterWindow.Register and the check MainWindow, DubPage and the pages make: the code
+        /// reaches the site and the reply is a refusal ("fail"), not the empty no-reply.
+        /// </summary>
         [Fact]
         public void LicenceChecksRefuse()
         {
             Settings.Default.RegisterCode = "TEST-0000-0000";
-            Settings.Default.isRegistered = false;
-
-            // Read as MainWindow.Verification and DubPage read it.
-            string verification = OperateHttpWeb.Verification();
-            Assert.True(verification.IndexOf("success") < 0);
-
-            // Read as RegisterWindow reads it: empty or "fail" is a refusal.
-            string register = OperateHttpWeb.Register();
-            bool registered = !string.IsNullOrEmpty(register) && register.IndexOf("fail") < 0;
-            Assert.False(registered);
-            Assert.False(Settings.Default.isRegistered);
+            try
+            {
+                Assert.Contains("fail", OperateHttpWeb.Register());
+                Assert.Contains("fail", OperateHttpWeb.Verification());
+            }
+            finally
+            {
+                Settings.Default.RegisterCode = "";
+            }
         }
 
         /// <summary>
