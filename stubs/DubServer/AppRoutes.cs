@@ -1,12 +1,15 @@
 // The program's own server: the routes ApiUtil, OperateHttpWeb, AlibabaLog and the rest call.
 // Lists come from data.json; tasks, feedback, logs, relay requests, pay orders and OSS objects are
-// kept in memory while it runs. Licence checks always refuse, payment stays unpaid.
+// kept in memory while it runs. Licence checks always refuse, payment stays unpaid. A real-person
+// task is dubbed (spoken by espeak-ng) by its second poll; /share.html plays an uploaded object.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Web;
 using Newtonsoft.Json.Linq;
 
 namespace DubServer
@@ -38,9 +41,9 @@ namespace DubServer
             Map("/log/put", ex => KeepRecord(appLogs, ex, "topic", "content", "source"));
 
             // Relay synthesis.
-            Map("/xfDub/ttsBase", ex => ex.Reply(Speech.Synthesize(SpokenText(ex.Form["text"]), "mp3"), "audio/mpeg"));
-            Map("/xfDub/ttsMy", ex => ex.Reply(Speech.Synthesize(SpokenText(ex.Form["text"]), "mp3"), "audio/mpeg"));
-            Map("/speechDub/tts", ex => ex.Reply(Speech.Synthesize(SpokenText(ex.Form["text"]), "mp3"), "audio/mpeg"));
+            Map("/xfDub/ttsBase", ex => ex.Reply(RelaySpeech(ex.Form), "audio/mpeg"));
+            Map("/xfDub/ttsMy", ex => ex.Reply(RelaySpeech(ex.Form), "audio/mpeg"));
+            Map("/speechDub/tts", SpeechDub);
             Map("/xfDub/tts2.0", TtsRequest);
             Map("/xfDub/tts_download", TtsDownload);
             MapPrefix("/xfDub/audio/", TtsAudio);
@@ -65,10 +68,11 @@ namespace DubServer
             MapPrefix("/music/file/", ex => ex.Reply(Speech.Synthesize(DataText("music", "Id", "Name", PathFileId(ex)), "mp3"), "audio/mpeg"));
 
             // Sample files: voice samples and real-person sample works.
-            MapPrefix(SamplesDir, ex => ex.Reply(Speech.Synthesize(DataText("voices", "id", "remark", PathFileId(ex)), "mp3"), "audio/mpeg"));
+            MapPrefix(SamplesDir, ex => ex.Reply(Speech.Synthesize(DataText("voices", "id", "remark", PathFileId(ex)), "mp3", EspeakVoice(PathFileId(ex), null, null, null)), "audio/mpeg"));
             MapPrefix("/RealPerson/", ex => ex.Reply(Speech.Synthesize(Uri.UnescapeDataString(ex.Path.Substring("/RealPerson/".Length)).Replace("/", "，"), "mp3"), "audio/mpeg"));
 
-            // OSS objects, path style: /<bucket>/<key>.
+            // OSS objects, path style: /<bucket>/<key>, and the page that plays a shared one.
+            Map("/share.html", SharePage);
             foreach (JToken bucket in Data["ossBuckets"] ?? new JArray())
             {
                 MapPrefix("/" + bucket + "/", OssObject);
@@ -103,6 +107,39 @@ namespace DubServer
             return Regex.Replace(Regex.Replace((text ?? "").Replace("\\\"", "\""), "<[^>]*>", ""), @"\[[^\]]*\]", "");
         }
 
+        /// <summary>espeak-ng's arguments for a voice of data.json (voices or dubbers: remark2 "male" or "woman" picks a
+        /// male or female variant) and the page's sliders, 0..100 with 50 normal: speed becomes 87..350 words a minute
+        /// (175 at 50), pitch 0..99, volume an amplitude of 0..200.</summary>
+        private string EspeakVoice(string id, string speed, string pitch, string volume)
+        {
+            JObject row = DataRows("voices").Concat(DataRows("dubbers")).FirstOrDefault(r => (string)r["id"] == id);
+            string[] codes = ((string)row?["remark2"] ?? "").Split(';');
+            string variant = codes.Contains("male") ? "+m3" : codes.Contains("woman") ? "+f3" : "";
+            return "-v cmn" + variant + " -s " + (int)(175 * Math.Pow(2, (Slider(speed) - 50) / 50)) + " -p " + (int)Math.Min(99, Slider(pitch)) + " -a " + (int)(Slider(volume) * 2);
+        }
+
+        private static double Slider(string value)
+        {
+            double v;
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? Math.Max(0, Math.Min(100, v)) : 50;
+        }
+
+        /// <summary>The iFlytek relay's form: text, speed, pitch, volume and voiceName.</summary>
+        private byte[] RelaySpeech(NameValueCollection form)
+        {
+            return Speech.Synthesize(SpokenText(form["text"]), "mp3", EspeakVoice(form["voiceName"], form["speed"], form["pitch"], form["volume"]));
+        }
+
+        /// <summary>The 思必驰 relay: the text comes percent-encoded (RFC 3986) inside the form and is decoded once more;
+        /// speed is 思必驰's 1.5 (slow) .. 0.5 (fast), volume 0..100; the voice is named without "speech_".</summary>
+        private void SpeechDub(Exchange ex)
+        {
+            double speed;
+            string slider = double.TryParse(ex.Form["speed"], NumberStyles.Float, CultureInfo.InvariantCulture, out speed) ? ((1.5 - speed) * 100).ToString(CultureInfo.InvariantCulture) : null;
+            string text = Uri.UnescapeDataString(ex.Form["text"] ?? "");
+            ex.Reply(Speech.Synthesize(SpokenText(text), "mp3", EspeakVoice("speech_" + ex.Form["voiceName"], slider, null, ex.Form["volume"])), "audio/mpeg");
+        }
+
         private void TtsRequest(Exchange ex)
         {
             string reqId = Guid.NewGuid().ToString("N");
@@ -118,7 +155,7 @@ namespace DubServer
                 if (reqId == null || !appTtsRequests.TryGetValue(reqId, out request)) return null;
                 if (appTtsAudio.ContainsKey(reqId)) return appTtsAudio[reqId];
             }
-            byte[] audio = Speech.Synthesize(SpokenText(request["text"]), "mp3");
+            byte[] audio = RelaySpeech(request);
             lock (appLock) appTtsAudio[reqId] = audio;
             return audio;
         }
@@ -201,7 +238,7 @@ namespace DubServer
             ex.ReplyJson(works.Skip((pageNum - 1) * pageSize).Take(pageSize));
         }
 
-        /// <summary>Keeps the task with its fields (content decoded from Base64). Nobody ever dubs it.</summary>
+        /// <summary>Keeps the task with its fields (content decoded from Base64).</summary>
         private void AddTask(Exchange ex)
         {
             string id = ex.Form["id"];
@@ -225,12 +262,40 @@ namespace DubServer
             ex.Reply("success");
         }
 
+        /// <summary>The first poll answers the status the task was sent with. By the second the dubber has done it:
+        /// 完成, and Result is the address of its audio, the content spoken in the dubber's voice at the order's speed
+        /// and pitch, kept as an object of the task bucket.</summary>
         private void GetTask(Exchange ex)
         {
             JObject task;
-            lock (appLock) appTasks.TryGetValue(ex.Form["id"] ?? "", out task);
-            if (task == null) ex.Reply("not found", "text/plain", 404);
-            else ex.ReplyJson(new { Status = (string)task["status"], Result = "" });
+            int polls = 0;
+            lock (appLock)
+            {
+                if (appTasks.TryGetValue(ex.Form["id"] ?? "", out task))
+                {
+                    polls = ((int?)task["polls"] ?? 0) + 1;
+                    task["polls"] = polls;
+                }
+            }
+            if (task == null)
+            {
+                ex.Reply("not found", "text/plain", 404);
+                return;
+            }
+            if (polls < 2)
+            {
+                ex.ReplyJson(new { Status = (string)task["status"], Result = "" });
+                return;
+            }
+            string key = "/" + Data["taskBucket"] + "/" + task["id"] + ".mp3";
+            bool dubbed;
+            lock (appLock) dubbed = appObjects.ContainsKey(key);
+            if (!dubbed)
+            {
+                byte[] audio = Speech.Synthesize(SpokenText((string)task["content"]), "mp3", EspeakVoice((string)task["fyr"], (string)task["fyrYusu"], (string)task["fyrYudiao"], null));
+                lock (appLock) appObjects[key] = audio;
+            }
+            ex.ReplyJson(new { Status = "完成", Result = BaseUrl + ObjectPath(key) });
         }
 
         /// <summary>An unpaid order: a payment address for the Alipay QR and the WeChat code_url, neither ever paid.</summary>
@@ -269,6 +334,22 @@ namespace DubServer
             lock (appLock) appObjects.TryGetValue(key, out data);
             if (data == null) ex.Reply("<Error><Code>NoSuchKey</Code></Error>", "application/xml", 404);
             else ex.Reply(data, "application/octet-stream");
+        }
+
+        /// <summary>An object's /bucket/key with each segment escaped.</summary>
+        private static string ObjectPath(string key)
+        {
+            return string.Join("/", key.Split('/').Select(Uri.EscapeDataString));
+        }
+
+        /// <summary>WorksPage's share link, share.html?&lt;key&gt;: a page whose audio element plays the uploaded object of that key.</summary>
+        private void SharePage(Exchange ex)
+        {
+            string key = Uri.UnescapeDataString(ex.Context.Request.Url.Query.TrimStart('?'));
+            string path;
+            lock (appLock) path = appObjects.Keys.FirstOrDefault(k => key != "" && k.Substring(k.IndexOf('/', 1) + 1) == key);
+            string body = path == null ? "<p>分享的音频不存在</p>" : "<audio controls autoplay src=\"" + HttpUtility.HtmlAttributeEncode(BaseUrl + ObjectPath(path)) + "\"></audio>";
+            ex.Reply("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>配音分享</title></head><body>" + body + "</body></html>", "text/html; charset=utf-8", path == null ? 404 : 200);
         }
     }
 }

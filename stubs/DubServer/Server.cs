@@ -156,12 +156,18 @@ namespace DubServer
         /// <summary>format: "wav" (16 kHz mono), "mp3", or "pcm" (raw 16 kHz 16-bit mono).</summary>
         public static byte[] Synthesize(string text, string format)
         {
+            return Synthesize(text, format, "-v cmn");
+        }
+
+        /// <summary>voice: espeak-ng's voice, speed, pitch and amplitude arguments, e.g. "-v cmn+f3 -s 175 -p 50 -a 100".</summary>
+        public static byte[] Synthesize(string text, string format, string voice)
+        {
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dubserver");
             Directory.CreateDirectory(dir);
             string name = System.IO.Path.Combine(dir, Guid.NewGuid().ToString("N"));
             string textFile = name + ".txt";
             File.WriteAllText(textFile, string.IsNullOrWhiteSpace(text) ? "," : text, new UTF8Encoding(false));
-            Run("espeak-ng", "-v cmn -f \"" + textFile + "\" -w \"" + name + ".raw.wav\"");
+            Run("espeak-ng", voice + " -f \"" + textFile + "\" -w \"" + name + ".raw.wav\"");
             string output = name + "." + format;
             string codec = format == "pcm" ? "-f s16le -acodec pcm_s16le" : format == "mp3" ? "-f mp3" : "-f wav";
             Run("ffmpeg", "-y -loglevel error -i \"" + name + ".raw.wav\" -ar 16000 -ac 1 " + codec + " \"" + output + "\"");
