@@ -27,7 +27,7 @@ namespace elteNia.Tests
         /// <summary>
         /// DubPage.doDub below the screen: copy the page's parameters, synthesize, mix.
         /// </summary>
-        private static KDXFText2SoundParamter Dub(KDXFText2SoundParamter fyrParam, MixProperties music, bool isNTimes = false)
+        internal static KDXFText2SoundParamter Dub(KDXFText2SoundParamter fyrParam, MixProperties music, bool isNTimes = false)
         {
             KDXFText2SoundParamter text2SoundParamter = new KDXFText2SoundParamter();
             text2SoundParamter.Pitch = fyrParam.Pitch;
@@ -48,7 +48,7 @@ namespace elteNia.Tests
             return text2SoundParamter;
         }
 
-        private static KDXFText2SoundParamter Page(string voice, string script)
+        internal static KDXFText2SoundParamter Page(string voice, string script)
         {
             KDXFText2SoundParamter p = new KDXFText2SoundParamter();
             p.Voice_name = voice;

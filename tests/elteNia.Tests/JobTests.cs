@@ -34,11 +34,7 @@ namespace elteNia.Tests
         /// <summary>DubPage.doDub without background music: dub, mix, copy out.wav and store the works row.</summary>
         private static string MachineWork(string text)
         {
-            KDXFText2SoundParamter p = new KDXFText2SoundParamter { Pitch = 50, Rdn = 2, Speed = 50, Sample_rate = 16000, Text_encoding = "gb2312", Voice_name = "my_xiaoyan", realName = "my_xiaoyan", Volume = 50, Ptext = text };
-            p.setAllPart(p.getAllPart());
-            new Text2Sound().DoText2Sound(p);
-            MixProperties music = new MixProperties { Volume = 100, Volume2 = 40 };
-            new MixSoundAndBackground(new MixProperties { FileName = "tts_sample.wav", Volume = p.Volume }, music).doMix4XP(p.getAllPart(), true);
+            KDXFText2SoundParamter p = DubJobTests.Dub(DubJobTests.Page("my_xiaoyan", text), new MixProperties { Volume = 100, Volume2 = 40 });
             string id = "temp\\out" + Guid.NewGuid().ToString("N") + ".wav";
             File.Copy("out.wav", id);
             SqLiteFactory.GetInstance().InsertValues("works", new string[] { id, p.realName, "50", "50", "50", "2", text, null, "机器合成",

@@ -130,9 +130,9 @@ namespace elteNia.pages
         /// </summary>
         private void mixBtn_Click(object sender, RoutedEventArgs e)
         {
-            Part part = new Part();
-            part.FileName = "temp\\" + works.FileName + ".mp3";
-            List<Part> parts = "真人配音".Equals(works.Type) ? new List<Part>() { part } : JsonConvert.DeserializeObject<List<Part>>(works.Detail);
+            List<Part> parts = "真人配音".Equals(works.Type)
+                ? new List<Part>() { new Part() { FileName = "temp\\" + works.FileName + ".mp3" } }
+                : JsonConvert.DeserializeObject<List<Part>>(works.Detail);
             MixProperties voice = new MixProperties();
             voice.FileName = "tts_sample.wav";
             voice.Volume = 100;
