@@ -73,7 +73,7 @@ namespace DubServer
             }
             JObject body = ex.Json();
             string format = (string)body.SelectToken("config.audio_config.audio_encoding") == "MP3" ? "mp3" : "wav";
-            ex.Reply(Speech.Synthesize(Plain((string)body.SelectToken("input.text")), format), format == "mp3" ? "audio/mpeg" : "audio/wav");
+            ReplySpeech(ex, (string)body.SelectToken("input.text"), format);
         }
 
         /// <summary>Aliyun POP RPC token: Signature = Base64(HMAC-SHA1(secret + "&", "GET&%2F&" + encode(sorted query))).</summary>
@@ -110,7 +110,7 @@ namespace DubServer
                 return;
             }
             string format = (string)body["format"] ?? "pcm";
-            ex.Reply(Speech.Synthesize(Plain((string)body["text"]), format), format == "mp3" ? "audio/mpeg" : "audio/wav");
+            ReplySpeech(ex, (string)body["text"], format);
         }
 
         private void Dui(Exchange ex)
@@ -122,7 +122,7 @@ namespace DubServer
             }
             JObject body = ex.Json();
             string format = (string)body.SelectToken("request.audio.audioType") == "wav" ? "wav" : "mp3";
-            ex.Reply(Speech.Synthesize(Plain((string)body.SelectToken("request.tts.text")), format), format == "mp3" ? "audio/mpeg" : "audio/wav");
+            ReplySpeech(ex, (string)body.SelectToken("request.tts.text"), format);
         }
 
         private void Microsoft(Exchange ex)
@@ -134,7 +134,7 @@ namespace DubServer
             }
             string output = ex.Header("X-Microsoft-OutputFormat") ?? "";
             string format = output.StartsWith("riff") ? "wav" : output.StartsWith("raw") ? "pcm" : "mp3";
-            ex.Reply(Speech.Synthesize(Plain(ex.BodyText), format), format == "mp3" ? "audio/mpeg" : "audio/wav");
+            ReplySpeech(ex, ex.BodyText, format);
         }
 
         /// <summary>Tencent Cloud API 3.0, TC3-HMAC-SHA256.</summary>
@@ -403,6 +403,12 @@ namespace DubServer
         private static string Plain(string text)
         {
             return HttpUtility.HtmlDecode(Regex.Replace(text ?? "", "<[^>]*>", ""));
+        }
+
+        /// <summary>Speaks the text without its markup; mp3 goes out as audio/mpeg, any other format as audio/wav.</summary>
+        private static void ReplySpeech(Exchange ex, string text, string format)
+        {
+            ex.Reply(Speech.Synthesize(Plain(text), format), format == "mp3" ? "audio/mpeg" : "audio/wav");
         }
 
         /// <summary>RFC 3986 percent-encoding of UTF-8 bytes, upper-case hex.</summary>
