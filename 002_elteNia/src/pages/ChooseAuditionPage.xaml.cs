@@ -49,9 +49,11 @@ namespace elteNia.pages
             InitializeComponent();
             try
             {
-                StreamReader reader = new StreamReader(Application.GetResourceStream(new Uri("pack://application:,,,/dubber.js")).Stream);
-                string json = reader.ReadToEnd();
-                list = JsonConvert.DeserializeObject<List<AuditionPerson>>(json);
+                using (StreamReader reader = new StreamReader(Application.GetResourceStream(new Uri("pack://application:,,,/dubber.js")).Stream))
+                {
+                    string json = reader.ReadToEnd();
+                    list = JsonConvert.DeserializeObject<List<AuditionPerson>>(json);
+                }
             }
             catch
             {
@@ -87,13 +89,13 @@ namespace elteNia.pages
         {
             try
             {
-                // Favourites are stored as one ';'-joined id string. Membership is a substring
-                // test on that string, not a split into ids.
+                // Favourites are stored as one ';'-joined id string, split into ids for the
+                // membership test.
                 foreach (var tmp in _li)
                 {
                     // remark2 holds ';'-separated tags such as "my" and "shoucang", which the
                     // category filter matches against.
-                    if (shoucangs.Contains(tmp.id))
+                    if (shoucangs.Split(';').Contains(tmp.id))
                     {
                         if (tmp.remark2 == null)
                         {
@@ -429,6 +431,7 @@ namespace elteNia.pages
                 if (mediaPlaer != null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
                 mediaPlaer = new MediaPlayer();
@@ -452,21 +455,23 @@ namespace elteNia.pages
         }
         /// <summary>
         /// Downloads and plays synchronously on the UI thread. On failure, synthesis runs only when
-        /// the exception message equals that exact localized 404 text. The synthesized sample is
+        /// the server answers 404; any other failure is shown. The synthesized sample is
         /// played, saved as MP3 at filePath and uploaded, so later previews can download it.
         /// </summary>
         private void downLoadMediaFile(string url, string filePath, AuditionPerson vfi)
         {
             try
             {
-                WebClient client = new WebClient();
-                client.DownloadFile(new Uri(url), filePath);
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFile(new Uri(url), filePath);
+                }
                 mediaPlaer.Open(new Uri(filePath, UriKind.RelativeOrAbsolute));
                 mediaPlaer.Play();
             }
             catch (Exception ee)
             {
-                if ("远程服务器返回错误: (404) 未找到。".Equals(ee.Message))
+                if ((ee as WebException)?.Response is HttpWebResponse response && response.StatusCode == HttpStatusCode.NotFound)
                 {
                     string text = "欢迎使用示例配音专家，我们专注语音识别、语音合成软件，淘宝搜示例科技2017。";
                     KDXFText2SoundParamter paramter = new KDXFText2SoundParamter();
@@ -496,6 +501,8 @@ namespace elteNia.pages
                         // holding path while it is converted or copied.
                         Dispatcher.BeginInvoke(new Action(() => {
                             msg.Content = "...";
+                            // Synthesis failed (path is null) or playback was stopped meanwhile.
+                            if (path == null || mediaPlaer == null) return;
                             mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
                             mediaPlaer.Play();
                         }), DispatcherPriority.SystemIdle);
@@ -520,6 +527,10 @@ namespace elteNia.pages
                         PutObjectSample.PutObjectFromFile("drarovio", "试听/" + vfi.id + ".mp3", filePath);
                     }).BeginInvoke(null, null);
                     
+                }
+                else
+                {
+                    MessageBox.Show(ee.Message);
                 }
             }
         }
@@ -566,6 +577,7 @@ namespace elteNia.pages
                 if(mediaPlaer!=null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }          
             }
@@ -640,8 +652,8 @@ namespace elteNia.pages
                     // and "shoucang" becomes "". The empty string is not null, so the next toggle
                     // takes the append branch and gives ";shoucang".
                     fi.remark2 = fi.remark2.Replace(";shoucang", "").Replace("shoucang", "");
-                    // Deletes every occurrence of ';' followed by the id in the string.
-                    shoucangs = shoucangs.Replace(";" + fi.id, "");
+                    // Deletes every entry equal to the id, leaving the other ids whole.
+                    shoucangs = string.Join(";", shoucangs.Split(';').Where(s => s != fi.id));
                     TxtUtil.Write(Environment.CurrentDirectory + "//shoucang.data", shoucangs);
                 }
                 else

@@ -489,6 +489,10 @@ namespace elteNia.pages
                     {
                         str += t;
                     }
+                    else
+                    {
+                        str = t;
+                    }
                     sr.Close();
                 }
 
@@ -871,6 +875,7 @@ namespace elteNia.pages
                 if (mediaPlaer != null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
             }
@@ -897,6 +902,7 @@ namespace elteNia.pages
                 if (mediaPlaer != null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
                 mediaPlaer = new MediaPlayer();
@@ -952,11 +958,12 @@ namespace elteNia.pages
 
             //创建WebClient实例 
 
-            WebClient client = new WebClient();
+            using (WebClient client = new WebClient())
+            {
+                //下载远程媒体文件到本地
 
-            //下载远程媒体文件到本地
-
-            client.DownloadFile(new Uri(url), name);
+                client.DownloadFile(new Uri(url), name);
+            }
         }
 
         private static string CheckAuditionPath(string path)
@@ -1003,6 +1010,7 @@ namespace elteNia.pages
                 if (mediaPlaer != null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
                 mediaPlaer = new MediaPlayer();
@@ -1054,6 +1062,7 @@ namespace elteNia.pages
                 if (mediaPlaer != null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     // Setting the player to null means the next 试听 creates a new one.
                     mediaPlaer = null;
                 }
@@ -1300,6 +1309,9 @@ namespace elteNia.pages
            
             try
             {
+                // A filtered or re-sorted list need not end with the placeholder, so the full list
+                // is shown again first.
+                showFyr(this.auditionPeoples);
                 int n = this.comboBoxFayinren.Items.Count;
                 // In the unfiltered list the last item is the "----" placeholder, so pricing and
                 // playback then follow the dubber of the sample row picked from the results.

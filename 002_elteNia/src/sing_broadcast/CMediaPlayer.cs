@@ -70,7 +70,7 @@ namespace sing_broadcast
         #endregion
         /// <summary>
         /// A single shared callback per instance. Assigning it replaces whatever the previous user
-        /// set. It fires on natural end and also when a play call fails.
+        /// set. It fires on natural end, when a play call fails and when the media fails to open.
         /// </summary>
         public Action Next;
 
@@ -78,6 +78,7 @@ namespace sing_broadcast
         {
             Players = new System.Windows.Media.MediaPlayer();
             Players.MediaEnded += OnNext;
+            Players.MediaFailed += OnNext;
         }
 
         void OnNext(object sender, EventArgs e)
@@ -222,20 +223,23 @@ namespace sing_broadcast
                     return localPath;
 
                 url = getRealUrl(fileName, url);
-                // FileMode.Create truncates any existing file, so an interrupted download leaves a
-                // partial file behind.
-                var fs = new System.IO.FileStream(localPath, FileMode.Create, FileAccess.ReadWrite);
-                var ns = ((HttpWebResponse)WebRequest.Create(url).GetResponse()).GetResponseStream();
-                var bytes = new byte[1024];
-                var osize = 0;
-                var size = ns.Read(bytes, 0, bytes.Length);
-                while (size > 0)
+                // The download goes to a ".part" file that takes the final name only once it is
+                // complete, so an interrupted download is never taken for a cached one.
+                using (var fs = new System.IO.FileStream(localPath + ".part", FileMode.Create, FileAccess.ReadWrite))
+                using (var ns = ((HttpWebResponse)WebRequest.Create(url).GetResponse()).GetResponseStream())
                 {
-                    osize += size;
-                    fs.Write(bytes, 0, size);
-                    size = ns.Read(bytes, 0, bytes.Length);
+                    var bytes = new byte[1024];
+                    var osize = 0;
+                    var size = ns.Read(bytes, 0, bytes.Length);
+                    while (size > 0)
+                    {
+                        osize += size;
+                        fs.Write(bytes, 0, size);
+                        size = ns.Read(bytes, 0, bytes.Length);
+                    }
                 }
-                fs.Close(); ns.Close();
+                File.Delete(localPath);
+                File.Move(localPath + ".part", localPath);
                 return localPath;
             }
             catch

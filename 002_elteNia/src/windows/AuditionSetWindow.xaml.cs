@@ -54,9 +54,11 @@ namespace elteNia.windows {
                 sw.Close();
                 msgTB.Text = "保存成功";
                 // Records that settings were saved so closing reports DialogResult true. Any
-                // failure is swallowed and leaves the message unchanged.
+                // failure is shown in the message instead.
                 isChange = true;
-            } catch (Exception ex) { }
+            } catch (Exception ex) {
+                msgTB.Text = ex.Message;
+            }
         }
 
         private void CancelBtn_Click(object sender, RoutedEventArgs e) {
@@ -328,7 +330,10 @@ namespace elteNia.windows {
                 this.dataGrid.SelectAll();
                 CheckBox checkSelectedAll = (CheckBox)sender;
                 for (int i = 0; i < this.dataGrid.Items.Count; i++) {
+                    // Off-screen rows have no container; the save reads the item's flag.
+                    ((AuditionPerson)this.dataGrid.Items[i]).ischecked = checkSelectedAll.IsChecked == true;
                     DataGridRow row = (DataGridRow)this.dataGrid.ItemContainerGenerator.ContainerFromIndex(i);
+                    if (row == null) continue;
                     CheckBox cb = (CheckBox)this.dataGrid.Columns[0].GetCellContent(row);
                     cb.IsChecked = checkSelectedAll.IsChecked;
                 }
@@ -340,7 +345,10 @@ namespace elteNia.windows {
                 this.dataGrid.UnselectAll();
                 CheckBox checkSelectedAll = (CheckBox)sender;
                 for (int i = 0; i < this.dataGrid.Items.Count; i++) {
+                    // Off-screen rows have no container; the save reads the item's flag.
+                    ((AuditionPerson)this.dataGrid.Items[i]).ischecked = checkSelectedAll.IsChecked == true;
                     DataGridRow row = (DataGridRow)this.dataGrid.ItemContainerGenerator.ContainerFromIndex(i);
+                    if (row == null) continue;
                     CheckBox cb = (CheckBox)this.dataGrid.Columns[0].GetCellContent(row);
                     cb.IsChecked = checkSelectedAll.IsChecked;
                 }
@@ -441,6 +449,7 @@ namespace elteNia.windows {
                 // one is made.
                 if (mediaPlaer != null) {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
                 mediaPlaer = new MediaPlayer();
@@ -464,13 +473,15 @@ namespace elteNia.windows {
             }
         }
         private static void downLoadMediaFile(string url, string name) {
-            System.Net.WebClient client = new System.Net.WebClient();
-            client.DownloadFile(new Uri(url), name);
+            using (System.Net.WebClient client = new System.Net.WebClient()) {
+                client.DownloadFile(new Uri(url), name);
+            }
         }
         private void openHLink_Click(object sender, RoutedEventArgs e) {
             try {
                 if (mediaPlaer != null) {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
             } catch { }
@@ -521,8 +532,8 @@ namespace elteNia.windows {
         }
 
         private void Window_Closed(object sender, EventArgs e) {
-            // The player is closed here to release the media. The stop link only stops it and
-            // drops the reference.
+            // The player is closed here to release the media. The stop link also closes it
+            // before dropping the reference.
             if (mediaPlaer != null) {
                 mediaPlaer.Stop();
                 mediaPlaer.Close();

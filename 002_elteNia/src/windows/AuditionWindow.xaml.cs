@@ -112,8 +112,10 @@ namespace elteNia.windows
         /// <param name="name"></param>
         private static void downLoadMediaFile(string url, string name)
         {
-            System.Net.WebClient webClient = new System.Net.WebClient();
-            webClient.DownloadFile(new Uri(url), name);
+            using (System.Net.WebClient webClient = new System.Net.WebClient())
+            {
+                webClient.DownloadFile(new Uri(url), name);
+            }
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -122,6 +124,7 @@ namespace elteNia.windows
             if (mediaPlaer != null)
             {
                 mediaPlaer.Stop();
+                mediaPlaer.Close();
                 mediaPlaer = null;
             }
         }

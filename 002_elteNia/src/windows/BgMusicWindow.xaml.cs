@@ -79,6 +79,7 @@ namespace elteNia.windows
             if (mediaPlaer != null)
             {
                 mediaPlaer.Stop();
+                mediaPlaer.Close();
                 mediaPlaer = null;
             }
         }

@@ -33,8 +33,9 @@ namespace elteNia.windows
             
         }
         /// <summary>
-        /// Header checkbox: copies its state to the first-column checkbox of every row; any
-        /// exception ends the loop silently.
+        /// Header checkbox: copies its state to the ischecked flag of every row, and to the
+        /// first-column checkbox of each row that has a container; any exception ends the loop
+        /// silently.
         /// </summary>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
@@ -44,7 +45,9 @@ namespace elteNia.windows
                 System.Windows.Controls.CheckBox checkbox = (System.Windows.Controls.CheckBox)sender;
                 for (int i = 0; i < dataGrid.Items.Count; i++)
                 {
+                    ((AuditionPerson)dataGrid.Items[i]).ischecked = checkbox.IsChecked == true;
                     DataGridRow row = (DataGridRow)dataGrid.ItemContainerGenerator.ContainerFromIndex(i);
+                    if (row == null) continue;
                     ((CheckBox)dataGrid.Columns[0].GetCellContent(row)).IsChecked = checkbox.IsChecked;
                 }
             }
@@ -63,7 +66,9 @@ namespace elteNia.windows
 
                 for (int i = 0; i < dataGrid.Items.Count; i++)
                 {
+                    ((AuditionPerson)dataGrid.Items[i]).ischecked = checkbox.IsChecked == true;
                     DataGridRow row = (DataGridRow)dataGrid.ItemContainerGenerator.ContainerFromIndex(i);
+                    if (row == null) continue;
                     ((CheckBox)dataGrid.Columns[0].GetCellContent(row)).IsChecked = checkbox.IsChecked;
                 }
             }
@@ -111,8 +116,9 @@ namespace elteNia.windows
             }
             catch (Exception ex)
             {
-                // Failures go only to the console; msgTB keeps its previous text.
+                // Failures go to the console and replace msgTB's previous text.
                 Console.WriteLine(ex.Message);
+                msgTB.Text = ex.Message;
             }
         }
 
@@ -137,6 +143,7 @@ namespace elteNia.windows
                 if (mediaPlaer != null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
                 mediaPlaer = new MediaPlayer();
@@ -160,8 +167,10 @@ namespace elteNia.windows
         }
         private static void downLoadMediaFile(String url, String name)
         {
-            System.Net.WebClient webClient = new System.Net.WebClient();
-            webClient.DownloadFile(new Uri(url), name);
+            using (System.Net.WebClient webClient = new System.Net.WebClient())
+            {
+                webClient.DownloadFile(new Uri(url), name);
+            }
         }
         private void openHLink_Click(object sender, RoutedEventArgs e)
         {
@@ -170,6 +179,7 @@ namespace elteNia.windows
                 if (mediaPlaer != null)
                 {
                     mediaPlaer.Stop();
+                    mediaPlaer.Close();
                     mediaPlaer = null;
                 }
             }
