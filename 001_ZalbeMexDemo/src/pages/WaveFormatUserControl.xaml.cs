@@ -82,6 +82,7 @@ namespace ZalbeMex.Demo.pages
                     {
                         if (this.mediaElement.Position.TotalMilliseconds >= this.EndTimePicker.Value.Value.TotalMilliseconds)
                         {
+                            isPlayClip = false;
                             play2Btn_Click(null, null);
                         }
 
@@ -163,11 +164,12 @@ namespace ZalbeMex.Demo.pages
 
         private void DoInitWaveFormat()
         {
+            var vfi = this.vfi;
             try
             {
                 string tempWavePath = string.Empty;
                 var fileName = vfi.Path.Substring(vfi.Path.LastIndexOf("\\") + 1);
-                tempWavePath = string.Format("temp\\{0}temp.wav", fileName.Substring(0, fileName.LastIndexOf('.')));
+                tempWavePath = string.Format("temp\\{0}{1:x}temp.wav", fileName.Substring(0, fileName.LastIndexOf('.')), vfi.Path.GetHashCode());
 
                 if (!System.IO.File.Exists(tempWavePath))
                 {
@@ -194,22 +196,32 @@ namespace ZalbeMex.Demo.pages
                     int i = 0;
                     while (frame != null && frame.Length > 0)
                     {
-                        max = Math.Max(0, frame[0]);
-                        min = Math.Min(0, frame[0]);
+                        max = Math.Max(max, frame[0]);
+                        min = Math.Min(min, frame[0]);
                         TimeWave tw = new TimeWave();
                         tw.MaxValue = max;
                         tw.MinValue = min;
                         tw.TimeSpan = waveFileReader.CurrentTime;
-
-                        _frames.Add(tw);
+                        max = 0;
+                        min = 0;
 
                         this.Dispatcher.BeginInvoke(new Action(() =>
                             {
+                                if (vfi != this.vfi)
+                                    return;
+                                _frames.Add(tw);
                                 showValue(tw);
 
                             }), DispatcherPriority.SystemIdle);
                         for (int j = 0; j < n && i < totalSamples; i++, j++)
+                        {
                             frame = waveFileReader.ReadNextSampleFrame();
+                            if (frame != null)
+                            {
+                                max = Math.Max(max, frame[0]);
+                                min = Math.Min(min, frame[0]);
+                            }
+                        }
                     }
 
                 }
@@ -220,10 +232,13 @@ namespace ZalbeMex.Demo.pages
 
                        }), DispatcherPriority.SystemIdle);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                       {
+                           msgTb.Text = ex.Message;
 
-               
+                       }), DispatcherPriority.SystemIdle);
             }
         }
 
@@ -256,8 +271,8 @@ namespace ZalbeMex.Demo.pages
                 var st = this.StartTimePicker.Value.Value;
                 var et = this.EndTimePicker.Value.Value;
 
-                double x = (cWidth - 10) * st.TotalMilliseconds / totalMilliSceond;
-                double x2 = (cWidth - 10) * et.TotalMilliseconds / totalMilliSceond;
+                double x = (cWidth - 10) * st.TotalMilliseconds / totalMilliSceond + 5;
+                double x2 = (cWidth - 10) * et.TotalMilliseconds / totalMilliSceond + 5;
 
                 Canvas.SetLeft(this.thumb1, x);
                 Canvas.SetLeft(this.thumb2, x2);
@@ -488,6 +503,7 @@ namespace ZalbeMex.Demo.pages
                 isPlayClip = false;
                 this.mediaElement.Play();
 
+                this.mediaElement.MediaOpened -= MediaElement_MediaOpened;
                 this.mediaElement.MediaOpened += MediaElement_MediaOpened;
 
 
@@ -588,7 +604,7 @@ namespace ZalbeMex.Demo.pages
 
                 TimeSpan ts = (TimeSpan)e.NewValue;
 
-                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliSceond;
+                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliSceond + 5;
 
                 Canvas.SetLeft(this.thumb1, x);
 
@@ -610,7 +626,7 @@ namespace ZalbeMex.Demo.pages
 
                 TimeSpan ts = (TimeSpan)e.NewValue;
 
-                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliSceond;
+                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliSceond + 5;
 
                 Canvas.SetLeft(this.thumb2, x);
 

@@ -35,8 +35,8 @@ namespace elteNia.util
                 ffmpegProcess.StartInfo.Arguments = "-i " + sourceFile;
                 ffmpegProcess.Start();
                 StreamReader errorreader = ffmpegProcess.StandardError;
-                ffmpegProcess.WaitForExit();
                 string outPut = errorreader.ReadToEnd();
+                ffmpegProcess.WaitForExit();
 
                 TimeSpan.TryParse(outPut.Substring(outPut.IndexOf("Duration: ") + "Duration: ".Length, "00:00:00".Length), out ret);
             }
@@ -76,6 +76,7 @@ namespace elteNia.util
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                return false;
             }
             return true;
         }
@@ -97,7 +98,7 @@ namespace elteNia.util
                 ch = "stereo";
             }
             string r = string.Format("{0} Hz", rate);
-            string b = string.Format("s{0}p", bits);
+            string b = string.Format("s{0}", bits);
             bool ret = false;
             using (Process ffmpegProcess = new Process())
             {
@@ -111,8 +112,10 @@ namespace elteNia.util
                 ffmpegProcess.StartInfo.Arguments = "-i " + sourceFile;
                 ffmpegProcess.Start();
                 StreamReader errorreader = ffmpegProcess.StandardError;
-                ffmpegProcess.WaitForExit();
                 string outPut = errorreader.ReadToEnd();
+                ffmpegProcess.WaitForExit();
+                if (outPut.IndexOf("Audio:") < 0)
+                    return false;
                 resultInfo = outPut.Substring(outPut.IndexOf("Audio:"));
                 if (resultInfo.Contains(r) && resultInfo.Contains(b) && resultInfo.Contains(ch))
                 {
