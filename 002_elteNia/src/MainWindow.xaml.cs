@@ -332,12 +332,12 @@ namespace elteNia
                     System.IO.File.Copy("db\\base.db", str);
                 }
 
-                SqLiteHelper sqLiteHelper = new SqLiteHelper("db\\mydb.db");
-                string[] col = new string[] { "id" };
+                SqLiteHelper sqLiteHelper = SqLiteFactory.GetInstance();
+                string[] col = new string[] { "id", "voice_name", "speed", "volume", "pitch", "rdn", "ptext" };
                 string[] where1 = new string[] { "voice_name" };
                 string[] ope1 = new string[] { "=" };
                 string[] val1 = new string[] { "'base_xiaoyan'" };
-                var table = sqLiteHelper.ReadTable("cache_table", col, where1, ope1, val1);
+                using (var table = sqLiteHelper.ReadTable("cache_table", col, where1, ope1, val1))
                 while (table.Read())
                 {
                     Console.WriteLine(table.GetString(table.GetOrdinal("id"))??"");

@@ -250,7 +250,8 @@ namespace elteNia.pages
                 showMsg("开始...");
                 // _li is null until files have been added. The resulting exception is caught below
                 // and shown as the message.
-                foreach (Works w in _li)
+                // The batch walks a copy of the list, so deleting a row meanwhile does not end it.
+                foreach (Works w in new List<Works>(_li))
                 {
 
                     doDubOne(w);
@@ -633,8 +634,22 @@ namespace elteNia.pages
                 Environment.CurrentDirectory = basePath;
                 return;
             }
-            // The copy overwrites any earlier file of the same name in the "other" folder.
-            File.Copy(openFileDialog.FileName, basePath + "\\other\\" + openFileDialog.SafeFileName, true);
+            // The copy overwrites any earlier file of the same name in the "other" folder; a file
+            // picked from that folder itself is used as it is. A failed copy is shown and changes
+            // nothing.
+            try
+            {
+                if (!string.Equals(Path.GetFullPath(openFileDialog.FileName), Path.GetFullPath(basePath + "\\other\\" + openFileDialog.SafeFileName), StringComparison.OrdinalIgnoreCase))
+                {
+                    File.Copy(openFileDialog.FileName, basePath + "\\other\\" + openFileDialog.SafeFileName, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                Environment.CurrentDirectory = basePath;
+                MessageBox.Show(ex.Message);
+                return;
+            }
 
 
 

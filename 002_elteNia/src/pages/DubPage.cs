@@ -562,6 +562,9 @@ namespace elteNia.pages {
                 // The seek slider runs in seconds, and the timer moves it once a second.
                 this.soundSlider.Maximum = mediaPlaer.NaturalDuration.TimeSpan.TotalSeconds;
                 this.totalTime.Text = this.mediaPlaer.NaturalDuration.TimeSpan.ToString(@"hh\:mm\:ss");
+                if(this.timer != null) {
+                    this.timer.Stop();
+                }
                 this.timer = new System.Windows.Threading.DispatcherTimer();
                 this.timer.Interval = System.TimeSpan.FromSeconds(1);
                 this.timer.Tick += new System.EventHandler(timer_tick);
@@ -720,10 +723,17 @@ namespace elteNia.pages {
                     if(isOk == true) {
                         if(TryOpenInputFile(fileDialog.FileName)) {
                             // The chosen file is copied into other\, overwriting a file of the
-                            // same name. zdyInputFile keeps the relative path so setBg can
-                            // preselect it. A cancelled dialog keeps the previous value.
-                            System.IO.File.Copy(fileDialog.FileName, curDir + "\\other\\" + fileDialog.SafeFileName, true);
-                            zdyInputFile = "other\\" + fileDialog.SafeFileName;
+                            // same name; a file picked from other\ itself is used as it is.
+                            // zdyInputFile keeps the relative path so setBg can preselect it. A
+                            // cancelled dialog or a failed copy keeps the previous value.
+                            try {
+                                if(!string.Equals(System.IO.Path.GetFullPath(fileDialog.FileName), System.IO.Path.GetFullPath(curDir + "\\other\\" + fileDialog.SafeFileName), System.StringComparison.OrdinalIgnoreCase)) {
+                                    System.IO.File.Copy(fileDialog.FileName, curDir + "\\other\\" + fileDialog.SafeFileName, true);
+                                }
+                                zdyInputFile = "other\\" + fileDialog.SafeFileName;
+                            } catch(System.Exception ex) {
+                                System.Windows.MessageBox.Show(ex.Message);
+                            }
                         }
                     }
                     System.Environment.CurrentDirectory = curDir;
@@ -1123,8 +1133,9 @@ namespace elteNia.pages {
                     showMsg("内容为空");
                     return;
                 }
-                // The new text is prepended to txt\我的.txt unless the file already contains it. The
-                // file is written in the system ANSI code page.
+                // The new text is prepended to txt\我的.txt unless the file already contains it, in
+                // which case the file is written back unchanged. The file is written in the system
+                // ANSI code page.
                 content += "\r\n\r\n";
                 string path = System.Environment.CurrentDirectory + "//txt//" + @"我的.txt";
                 if(System.IO.File.Exists(path)) {
@@ -1133,6 +1144,8 @@ namespace elteNia.pages {
 
                     if(!line.Contains(content)) {
                         content = content + line;
+                    } else {
+                        content = line;
                     }
                     sr.Close();
                 }
@@ -1218,8 +1231,9 @@ namespace elteNia.pages {
                 // The page keeps its state in one fixed works row with id "dub001". The value is
                 // passed already quoted for the query. The row is updated if present and inserted
                 // otherwise.
-                var record = elteNia.sqlLite.SqLiteFactory.GetInstance().ReadTable("works", new string[] { "id" }, new string[] { "id" }, new string[] { "=" }, new string[] { "'dub001'" }, null);
-                if(record.Read()) {
+                bool hasRecord;
+                using(var record = elteNia.sqlLite.SqLiteFactory.GetInstance().ReadTable("works", new string[] { "id" }, new string[] { "id" }, new string[] { "=" }, new string[] { "'dub001'" }, null)) { hasRecord = record.Read(); }
+                if(hasRecord) {
                     // Several works columns are reused here. voice_name holds the whole voice
                     // serialized as JSON, title holds the loop flag as "True"/"False", detail
                     // holds the background type key and oss_key holds the emotion intensity.
@@ -1905,9 +1919,11 @@ namespace elteNia.pages {
         /// </summary>
         /// <param name="keywords"></param>
         private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<string> keywords, System.Windows.Media.SolidColorBrush black) {
-            // Walks the text runs in order and colours the first occurrence of each keyword within
-            // a run. A keyword split across runs is not found. Select moves the pointer past each
-            // match, and the editor's selection is left on the last coloured match.
+            // Walks the text runs in order and, in each run, colours the first occurrence of the
+            // first listed keyword that the run holds. Select moves the pointer past that match, and
+            // the rest of the run is searched again from there for every keyword. A keyword split
+            // across runs, or found only before an earlier listed keyword's match in the same run,
+            // is not found. The editor's selection is left on the last coloured match.
             System.Collections.Generic.List<System.Windows.Documents.TextRange> list = new System.Collections.Generic.List<System.Windows.Documents.TextRange>();
             for(System.Windows.Documents.TextPointer pointer = richTextBox.Document.ContentStart; pointer != null; pointer = pointer.GetNextContextPosition(System.Windows.Documents.LogicalDirection.Forward)) {
                 if(pointer.GetPointerContext(System.Windows.Documents.LogicalDirection.Forward) == System.Windows.Documents.TextPointerContext.Text) {
@@ -1920,6 +1936,7 @@ namespace elteNia.pages {
                             System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(item.Length);
                             list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
                             pointer = Select(item.Length, startpointer, endpointer, black);
+                            break;
                         }
                     }
                 }
@@ -1947,6 +1964,7 @@ namespace elteNia.pages {
                             System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(item.Length);
                             list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
                             pointer = Select(item.Length, startpointer, endpointer, black);
+                            break;
                         }
                     }
                 }

@@ -127,7 +127,7 @@ namespace elteNia.pages
             }
             catch (Exception ex)
             {
-
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
@@ -261,7 +261,7 @@ namespace elteNia.pages
             }
             catch (Exception ex)
             {
-
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
@@ -489,9 +489,10 @@ namespace elteNia.pages
                     String[] _wheres_value = new string[] { "'" + type + "'" };
                     reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
                 }
-                _li = new ObservableCollection<Works>();
+                ObservableCollection<Works> li = new ObservableCollection<Works>();
                 // A NULL in any column read below makes GetString or GetInt32 throw. The catch
-                // then skips binding, and the grid keeps its earlier items.
+                // then skips binding, and the grid and _li keep their earlier items.
+                using (reader)
                 while (reader.Read())
                 {
                     //列出每个条目的相关信息
@@ -530,9 +531,10 @@ namespace elteNia.pages
 
                     works.Detail = reader.GetString(reader.GetOrdinal("detail"));
 
-                    _li.Add(works);
+                    li.Add(works);
                 }
 
+                _li = li;
                 dataGrid.ItemsSource = _li;
             }
             catch
@@ -660,9 +662,9 @@ namespace elteNia.pages
                     }
                     if (savePath.EndsWith(".wav"))
                     {
-                        // File.Copy does not overwrite, so an existing target throws, and the
-                        // catch below suppresses the completion message.
-                        File.Copy(srcFile, savePath);
+                        // The save dialog has already asked before an existing target is
+                        // overwritten.
+                        File.Copy(srcFile, savePath, true);
                     }
                     else
                     {
@@ -709,7 +711,7 @@ namespace elteNia.pages
                         {
                             OperateHttpWeb.HttpDownload(select.OssKey, path);
                         }
-                        File.Copy(path, savePath);
+                        File.Copy(path, savePath, true);
                         System.Windows.MessageBox.Show("导出完成");
                     }
                     else

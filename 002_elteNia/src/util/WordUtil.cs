@@ -35,7 +35,7 @@ namespace elteNia.util
                 XWPFParagraph p2 = docx.CreateParagraph();
                 p2.IndentationFirstLine = 500;
                 XWPFRun r2 = p2.CreateRun();
-                r2.SetFontFamily("宋体", FontCharRange.CS); //宋体
+                r2.SetFontFamily("宋体", FontCharRange.EastAsia); //宋体
                 r2.FontSize = 12; //大小为12号
                 r2.SetTextPosition(7);
                 r2.SetText(scontent);

@@ -47,7 +47,7 @@ namespace elteNia.control.help {
 
         private void Hyperlink_Click_4(object sender,RoutedEventArgs e) {
             try {
-                System.Diagnostics.Process.Start("//shang.qq.com/wpa/qunwpa?idkey=GROUP_IDKEY");
+                System.Diagnostics.Process.Start("https://shang.qq.com/wpa/qunwpa?idkey=GROUP_IDKEY");
             }catch(Exception) {
             }
         }

@@ -48,9 +48,9 @@ namespace elteNia.control.help
                 // Shown whenever post returns without throwing. Its reply is not inspected.
                 MessageBox.Show("提交成功，感谢您的支持");
             }
-            catch 
+            catch (System.Exception ex)
             {
-            
+                MessageBox.Show("提交失败，" + ex.Message);
             }
         }
     }
