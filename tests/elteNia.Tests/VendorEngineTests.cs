@@ -58,6 +58,45 @@ namespace elteNia.Tests
             Assert.Null(paramter.getAllPart().Single(p => !string.IsNullOrWhiteSpace(p.Text)).FileName);
         }
 
+        [Theory]
+        [InlineData("test-app-id")]
+        [InlineData("")]
+        public void DoText2Sound_HuaWeiWithWrongKeys_LeavesPartWithoutFile(string appId)
+        {
+            // A blank appId and appKey take the token path; otherwise the request is signed.
+            ServerKeyAndSecret keys = UserKeys("HW_chinese_xiaoyan_common");
+            keys.appId = appId;
+            keys.appKey = appId;
+            keys.secretKey = "wrong-secret-key";
+            keys.token = "wrong-token";
+            KDXFText2SoundParamter paramter = NewParamter("HW_chinese_xiaoyan_common", "密钥错误的请求。", keys);
+
+            new Text2Sound().DoText2Sound(paramter);
+
+            Assert.Null(paramter.getAllPart().Single(p => !string.IsNullOrWhiteSpace(p.Text)).FileName);
+        }
+
+        [Fact]
+        public void DoText2Sound_ByteDanceTextWithQuoteBackslashAndLineBreak_WritesPlayableFile()
+        {
+            KDXFText2SoundParamter paramter = NewParamter("huoshan_zh_female_qingxin", "他说\"你好\\\n今天\"。", UserKeys("huoshan_zh_female_qingxin"));
+
+            new Text2Sound().DoText2Sound(paramter);
+
+            Part part = paramter.getAllPart().Single(p => !string.IsNullOrWhiteSpace(p.Text));
+            Assert.True(part.FileName != null && Duration(part.FileName, "wav") > 0, part.FileName);
+        }
+
+        [Fact]
+        public void JdTTSWeb_ReplyNotJson_Throws()
+        {
+            // The relay answers audio bytes, which JdTTSWeb cannot parse as its JSON reply.
+            KDXFText2SoundParamter paramter = NewParamter("jd_0", "京东中转合成。", null);
+            string file = Path.Combine("temp", Guid.NewGuid().ToString("N") + ".mp3");
+
+            Assert.ThrowsAny<Exception>(() => new elteNia.jd.JdTTSWeb(null).Synthesis(paramter, new Part { Text = "京东中转合成。" }, file));
+        }
+
         private static KDXFText2SoundParamter NewParamter(string voice, string text, ServerKeyAndSecret keys)
         {
             return new KDXFText2SoundParamter

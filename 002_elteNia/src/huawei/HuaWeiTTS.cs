@@ -55,19 +55,23 @@ namespace elteNia.huawei {
                 return;
             }
             string url = Properties.Settings.Default.HuaweiTtsUrl + "/v1/PROJECT_ID/tts";
-            StringContent content = new StringContent(JsonConvert.SerializeObject(requestBody),Encoding.UTF8);
-                HttpClient httpClient = new HttpClient();
-            // SecurityProtocol is process-wide, so the previous value is saved and put back
-            // afterwards. Other requests made in the meantime also see TLS 1.2 only.
-            SecurityProtocolType secPType = ServicePointManager.SecurityProtocol;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-
-            httpClient.DefaultRequestHeaders.Add("X-Auth-Token",token);
-            content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                // Each .Result blocks the calling thread until the response body has been read.
-                string result = httpClient.PostAsync(url,content).Result.Content.ReadAsStringAsync().Result;
-            SaveToFile(result,audioSaveFile);
-            ServicePointManager.SecurityProtocol = secPType;
+            using(StringContent content = new StringContent(JsonConvert.SerializeObject(requestBody),Encoding.UTF8))
+            using(HttpClient httpClient = new HttpClient()) {
+                // SecurityProtocol is process-wide, so the previous value is saved and put back
+                // afterwards, in finally so that a failed request puts it back too. Other requests
+                // made in the meantime also see TLS 1.2 only.
+                SecurityProtocolType secPType = ServicePointManager.SecurityProtocol;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                try {
+                    httpClient.DefaultRequestHeaders.Add("X-Auth-Token",token);
+                    content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                    // Each .Result blocks the calling thread until the response body has been read.
+                    string result = httpClient.PostAsync(url,content).Result.Content.ReadAsStringAsync().Result;
+                    SaveToFile(result,audioSaveFile);
+                } finally {
+                    ServicePointManager.SecurityProtocol = secPType;
+                }
+            }
         }
 
         /// <summary>
@@ -89,20 +93,28 @@ namespace elteNia.huawei {
             HttpWebRequest httpWebR = signer.Sign(req);
             try {
                 //writebody 
-                StreamWriter streamWriter = new StreamWriter(httpWebR.GetRequestStream());
-                streamWriter.Write(req.body);
-                streamWriter.Flush();
+                using(StreamWriter streamWriter = new StreamWriter(httpWebR.GetRequestStream())) {
+                    streamWriter.Write(req.body);
+                    streamWriter.Flush();
+                }
                 //readbody 
-                HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebR.GetResponse();
-
-                StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream());
-                string result = streamReader.ReadToEnd();
-                SaveToFile(result,audioSaveFile);
+                using(HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebR.GetResponse())
+                using(StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream())) {
+                    string result = streamReader.ReadToEnd();
+                    SaveToFile(result,audioSaveFile);
+                }
             }catch(WebException wExc) {
                 HttpWebResponse httpWReponse = (HttpWebResponse)wExc.Response;
 
+                // An error status's body is read like any other, so SaveToFile throws its error_code
+                // and error_msg; with no response at all the error itself is thrown.
                 if(httpWReponse != null) {
-                    StreamReader streamReader = new StreamReader(httpWReponse.GetResponseStream());
+                    using(httpWReponse)
+                    using(StreamReader streamReader = new StreamReader(httpWReponse.GetResponseStream())) {
+                        SaveToFile(streamReader.ReadToEnd(),audioSaveFile);
+                    }
+                } else {
+                    throw;
                 }
             }
             finally {
@@ -115,18 +127,21 @@ namespace elteNia.huawei {
             try {
                 ResponseBody b = JsonConvert.DeserializeObject<ResponseBody>(str);
                 // A missing error_code counts as success, and result.data must then hold Base64
-                // audio. A failure to parse or decode is caught and leaves no file.
+                // audio. An error_code, or a failure to parse or decode, leaves no file and is thrown.
                 if(b.error_code == null) {
                     byte[] bytes;
                     //写入文件
                     bytes = Convert.FromBase64String(b.result.data);
                     // FileMode.Create overwrites an existing file of the same name.
-                    FileStream fs = new FileStream(audioSaveFile,FileMode.Create);
-                    fs.Write(bytes,0,bytes.Length);
-                    fs.Flush();
-                    fs.Close();
+                    using(FileStream fs = new FileStream(audioSaveFile,FileMode.Create)) {
+                        fs.Write(bytes,0,bytes.Length);
+                        fs.Flush();
+                    }
+                } else {
+                    throw new Exception(b.error_code + " " + b.error_msg);
                 }
             }catch(Exception) {
+                throw;
             }
         }
 
@@ -232,13 +247,14 @@ namespace elteNia.huawei {
         }
 
         /// <summary>
-        /// Each UTF-8 byte is written as "%" plus lowercase hex, so "中" gives "%e4%b8%ad".
+        /// Each UTF-8 byte is written as "%" plus two lowercase hex digits, so a tab gives "%09" and
+        /// "中" gives "%e4%b8%ad".
         /// </summary>
         private string UrlEncode(string str) {
             StringBuilder builder = new StringBuilder();
             byte[] bytes = Encoding.UTF8.GetBytes(str);
             for(int i = 0; i < bytes.Length; i++) {
-                builder.Append("%" + Convert.ToString(bytes[i],16));
+                builder.Append("%" + bytes[i].ToString("x2"));
             }
             return builder.ToString();
         }

@@ -30,23 +30,25 @@ namespace elteNia.huoshan {
             var client = new RestClient(Properties.Settings.Default.ByteDanceTtsUrl + "/api/v1/invoke?namespace=TTS&token=" + skas.token + "&appkey=" + skas.appKey);
             var synthesisRequest = new RestRequest(Method.POST);
             synthesisRequest.AddHeader("content-type", "application/json");
-            // The payload is itself a JSON string inside the outer object, which is why its quotes
-            // are escaped twice. wav, 16000 Hz and timestamps off are fixed here regardless of
-            // audio_config.
-            string synthesisBodyStr = "{\n    \"payload\":\"{\\\"text\\\":\\\""+payload.text+ "\\\",\\\"ssml\\\":null,\\\"speaker\\\":\\\"" + payload.speaker + "\\\",\\\"audio_config\\\":{\\\"format\\\":\\\"wav\\\",\\\"sample_rate\\\":16000,\\\"speech_rate\\\":"+payload.audio_config.speech_rate+ ",\\\"pitch_rate\\\":"+payload.audio_config.pitch_rate+ ",\\\"enable_timestamp\\\":false}}\"\n}";
+            // The payload is itself a JSON string inside the outer object, so it is serialised twice.
+            // wav, 16000 Hz and timestamps off are fixed here regardless of audio_config.
+            string synthesisBodyStr = JsonConvert.SerializeObject(new { payload = JsonConvert.SerializeObject(new { text = payload.text, ssml = (string)null, speaker = payload.speaker, audio_config = new { format = "wav", sample_rate = 16000, speech_rate = payload.audio_config.speech_rate, pitch_rate = payload.audio_config.pitch_rate, enable_timestamp = false } }) });
             synthesisRequest.AddParameter("application/json", synthesisBodyStr, ParameterType.RequestBody);
             IRestResponse response = client.Execute(synthesisRequest);
             ResposeBody resposeBody = JsonConvert.DeserializeObject<ResposeBody>(response.Content);
-            // Only status 20000000 writes the file, with data decoded from Base64.
-            if(resposeBody.status_code == 20000000) {
+            // Only status 20000000 writes the file, with data decoded from Base64. Any other status,
+            // or no reply at all, is thrown to the caller.
+            if(resposeBody?.status_code == 20000000) {
                 byte[] bytes;
                 //写入文件
                 bytes = Convert.FromBase64String(resposeBody.data);
 
-                FileStream fs = new FileStream(newName,FileMode.Create);
-                fs.Write(bytes,0,bytes.Length);
-                fs.Flush();
-                fs.Close();
+                using(FileStream fs = new FileStream(newName,FileMode.Create)) {
+                    fs.Write(bytes,0,bytes.Length);
+                    fs.Flush();
+                }
+            } else {
+                throw new Exception(resposeBody?.status_text ?? response.ErrorMessage);
             }
         }
     }

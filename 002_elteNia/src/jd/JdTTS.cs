@@ -77,19 +77,22 @@ namespace elteNia.jd {
         private void SaveToFile(string str,string audioSaveFile) {
             try {
                 // Only code "10000" writes the file. Any other code, or a parse or Base64 failure,
-                // leaves no file and throws nothing to the caller.
+                // leaves no file and is thrown to the caller.
                 ResponseBody b = JsonConvert.DeserializeObject<ResponseBody>(str);
                 if("10000".Equals(b.code)) {
                     byte[] bytes;
                     //写入文件
                     bytes = Convert.FromBase64String(b.result.audio);
                     // FileMode.Create overwrites an existing file of the same name.
-                    FileStream fs = new FileStream(audioSaveFile,FileMode.Create);
-                    fs.Write(bytes,0 ,bytes.Length);
-                    fs.Flush();
-                    fs.Close();
+                    using(FileStream fs = new FileStream(audioSaveFile,FileMode.Create)) {
+                        fs.Write(bytes,0 ,bytes.Length);
+                        fs.Flush();
+                    }
+                } else {
+                    throw new Exception(b.msg);
                 }
             }catch(Exception) {
+                throw;
             }
         }
 
@@ -104,6 +107,10 @@ namespace elteNia.jd {
                 response = (HttpWebResponse)httpRequest.GetResponse();
             }
             catch(WebException autoEx) {
+                // With no response at all (a timeout or a failed connection) the error itself is thrown.
+                if(autoEx.Response == null) {
+                    throw;
+                }
                 response = (HttpWebResponse)autoEx.Response;
             }
             return response;
@@ -190,14 +197,14 @@ namespace elteNia.jd {
         }
 
         /// <summary>
-        /// Every UTF-8 byte is written as "%" plus lowercase hex, unreserved characters included.
-        /// For example, "A" gives "%41" and "中" gives "%e4%b8%ad".
+        /// Every UTF-8 byte is written as "%" plus two lowercase hex digits, unreserved characters
+        /// included. For example, "A" gives "%41", a tab "%09" and "中" gives "%e4%b8%ad".
         /// </summary>
         private string UrlEncode(string str) {
             StringBuilder builder = new StringBuilder();
             byte[] bytes = Encoding.UTF8.GetBytes(str);
             for(int i = 0; i < bytes.Length; i++) {
-                builder.Append("%" + Convert.ToString(bytes[i],16));
+                builder.Append("%" + bytes[i].ToString("x2"));
             }
             return builder.ToString();
         }

@@ -32,19 +32,22 @@ namespace elteNia.jd {
             string strBack = ApiUtil.post(url,postBodyDic);
             try {
                 // The reply is parsed like a direct response. Only code "10000" writes the decoded
-                // audio; any other code or failure leaves no file.
+                // audio; any other code or failure leaves no file and is thrown to the caller.
                 ResponseBody b = JsonConvert.DeserializeObject<ResponseBody>(strBack);
                 if("10000".Equals(b.code)) {
                     byte[] bytes;
                     //写入文件
                     bytes = Convert.FromBase64String(b.result.audio);
                     // FileMode.Create overwrites an existing file of the same name.
-                    System.IO.FileStream fs = new System.IO.FileStream(fileName,System.IO.FileMode.Create);
-                    fs.Write(bytes,0,bytes.Length);
-                    fs.Flush();
-                    fs.Close();
+                    using(System.IO.FileStream fs = new System.IO.FileStream(fileName,System.IO.FileMode.Create)) {
+                        fs.Write(bytes,0,bytes.Length);
+                        fs.Flush();
+                    }
+                } else {
+                    throw new Exception(b.msg);
                 }
             }catch(Exception) {
+                throw;
             }
         }
     }

@@ -100,6 +100,7 @@ namespace elteNia.tencent
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
