@@ -1,6 +1,6 @@
 namespace elteNia.huoshan {
     /// <summary>
-    /// Field names match the wire payload. ByteDanceTextTooVoice builds the body by hand and always
+    /// Field names match the wire payload. ByteDanceTextTooVoice serialises its own copy of these fields and always
     /// sends ssml as null.
     /// </summary>
     class Payload {
