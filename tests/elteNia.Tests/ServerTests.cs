@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using elteNia.business;
 using elteNia.model;
 using elteNia.Properties;
@@ -51,6 +53,43 @@ namespace elteNia.Tests
             KDXFT2S_Web.T2S(paramter, part, path);
 
             Assert.True(Audio.Seconds(path) > 0);
+        }
+
+        /// <summary>A WebTTSWS_ voice with the user's iFlytek keys; the stand-in takes data.json "vendorKeys".</summary>
+        private static KDXFText2SoundParamter IFly(string appId, string secretKey)
+        {
+            return new KDXFText2SoundParamter { Voice_name = "WebTTSWS_xiaoyan", Speed = 50, Volume = 50, Pitch = 50, Rdn = 1, Sample_rate = 16000, Text_encoding = "gb2312", Ptext = "你好。",
+                ServerKeyAndSecret = new ServerKeyAndSecret { appId = appId, appKey = "test-app-key", secretKey = secretKey } };
+        }
+
+        [Fact]
+        public void IFlyPartWithItsOwnKeysSignsWithThem()
+        {
+            Part part = new Part { Text = "你好。", param = IFly("test-app-id", "test-secret-key") };
+            string path = Path.Combine("temp", "tts_sample" + Guid.NewGuid().ToString("N") + ".wav");
+
+            KDXFT2S_Web.WebTTSWS(IFly("other-app-id", "other-secret-key"), part, path);
+
+            Assert.True(Audio.Seconds(path) > 0);
+        }
+
+        [Fact]
+        public void IFlyCallsInARowEachWaitForTheirWholeFile()
+        {
+            // Back to back, as Text2Sound runs the parts of a script.
+            List<string> paths = new List<string>();
+            Task calls = Task.Run(() =>
+            {
+                for (int i = 0; i < 30; i++)
+                {
+                    string path = Path.Combine("temp", "tts_sample" + Guid.NewGuid().ToString("N") + ".wav");
+                    KDXFT2S_Web.WebTTSWS(IFly("test-app-id", "test-secret-key"), new Part { Text = "你好。" }, path);
+                    paths.Add(path);
+                }
+            });
+
+            Assert.True(calls.Wait(TimeSpan.FromSeconds(30)));
+            Assert.All(paths, p => Assert.Equal(new FileInfo(paths[0]).Length, new FileInfo(p).Length));
         }
     }
 }

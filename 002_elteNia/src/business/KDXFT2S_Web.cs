@@ -58,12 +58,12 @@ namespace elteNia.business
                 string iFly_tts_APISecret = Config.iFly_tts_APISecret;
                 string iFly_tts_APIKey = Config.iFly_tts_APIKey;
 
-                // Key and secret come from the caller's paramter. The app id is chosen separately,
-                // in Websocket_Opened, from the object picked above.
-                if (paramter.ServerKeyAndSecret != null)
+                // Key and secret come from the object picked above, as the app id does in
+                // Websocket_Opened.
+                if (kDXFText2SoundParamter.ServerKeyAndSecret != null)
                 {
-                    iFly_tts_APISecret = paramter.ServerKeyAndSecret.secretKey;
-                    iFly_tts_APIKey = paramter.ServerKeyAndSecret.appKey;
+                    iFly_tts_APISecret = kDXFText2SoundParamter.ServerKeyAndSecret.secretKey;
+                    iFly_tts_APIKey = kDXFText2SoundParamter.ServerKeyAndSecret.appKey;
                 }
 
 
@@ -81,9 +81,14 @@ namespace elteNia.business
 
                 // Blocks the calling thread with no timeout until a handler releases.
                 semaphore.WaitOne();
+                // A call that ends without audio (an error reply, a socket error) fails here.
+                if (!IsRightFile(fileName))
+                {
+                    throw new Exception("WebTTSWS: no audio for " + fileName);
+                }
             }
             catch {
-            
+                throw;
             
             
             }
@@ -92,7 +97,8 @@ namespace elteNia.business
 
         /// <summary>
         /// Each frame carries a base64 chunk of raw audio, and a data status of "2" marks the last
-        /// one. A non-zero code releases the caller without writing anything.
+        /// one. A non-zero code closes the socket without writing anything, and Websocket_Closed
+        /// releases the caller.
         /// </summary>
         private static void Websocket_MessageReceived(object sender, MessageReceivedEventArgs e)
         {try
@@ -102,7 +108,7 @@ namespace elteNia.business
             string sid = wsResp.GetValue("sid").ToString();
             string message = wsResp.GetValue("message").ToString();
             if (!"0".Equals(code)) {
-                semaphore.Release();
+                websocket.Close();
                 return;
             }
             JObject data = JObject.Parse(wsResp.GetValue("data").ToString());
@@ -133,7 +139,7 @@ namespace elteNia.business
 
         /// <summary>
         /// Disposes the writer and nulls it, so the next call starts a new file. Nulling the
-        /// semaphore after one Release keeps a second handler, such as Error followed by Closed,
+        /// semaphore with its one Release keeps a second handler, such as Error followed by Closed,
         /// from releasing a semaphore that is already full.
         /// </summary>
         private static void Websocket_Closed(object sender, EventArgs e)
@@ -147,8 +153,11 @@ namespace elteNia.business
                 }
                 if (semaphore != null)
                 {
-                    semaphore.Release();
+                    // Cleared before the release: the released caller may already have set the
+                    // next call's semaphore, which must not be nulled.
+                    Semaphore released = semaphore;
                     semaphore = null;
+                    released.Release();
                 }
                
             }
@@ -167,8 +176,11 @@ namespace elteNia.business
                 }
                 if (semaphore != null)
                 {
-                    semaphore.Release();
+                    // Cleared before the release: the released caller may already have set the
+                    // next call's semaphore, which must not be nulled.
+                    Semaphore released = semaphore;
                     semaphore = null;
+                    released.Release();
                 }
                
             }
@@ -299,7 +311,8 @@ namespace elteNia.business
 
         /// <summary>
         /// Polls every 10 s until message is "OK" and tts_status is "2". After 11 retries (110 s of
-        /// sleeping) it stops and returns the URL from the last reply, whatever its state.
+        /// sleeping) it stops and returns the URL from the last reply, whatever its state; a last
+        /// reply without a body throws with its message.
         /// </summary>
         private static string GetDownLoadUrl(string reqId) {
             string downLoadUrl = "/xfDub/tts_download";
@@ -319,12 +332,16 @@ namespace elteNia.business
                     break;
                 }
             }
+            if (downLoadResponse.body == null)
+            {
+                throw new Exception(downLoadResponse.message);
+            }
             return downLoadResponse.body.url;
         }
 
         /// <summary>
-        /// Downloads again every 10 s until IsRightFile accepts the result. There is no retry
-        /// limit.
+        /// Downloads again every 10 s until IsRightFile accepts the result. After 11 retries, as
+        /// GetDownLoadUrl, it throws.
         /// </summary>
         private static void DownLoadFile_T2S_X(string reqId, string fileName)
         {
@@ -334,24 +351,30 @@ namespace elteNia.business
             dic.Add("reqId", reqId);
 
             ApiUtil.postAndDownload(downLoadUrl, dic, fileName);
-
+            int downCount = 0;
             while (!IsRightFile(fileName))
             {
+                if (downCount > 10)
+                {
+                    throw new Exception("tts_download: no audio for " + reqId);
+                }
                 Thread.Sleep(10000);
                 ApiUtil.postAndDownload(downLoadUrl, dic, fileName);
+                downCount++;
             }
 
         }
 
         /// <summary>
         /// The file must exist and be larger than 100 bytes. A path that FileInfo rejects returns
-        /// false instead of throwing.
+        /// false instead of throwing. The callers' backslash paths are read with this system's
+        /// separator.
         /// </summary>
         public static bool IsRightFile(string fileName) {
             FileInfo fileInfo = null;
             try
             {
-                fileInfo = new FileInfo(fileName);
+                fileInfo = new FileInfo(fileName.Replace('\\', Path.DirectorySeparatorChar));
             }
             catch (Exception ex)
             {
@@ -401,8 +424,10 @@ namespace elteNia.business
 
         static void downLoadMediaFile(string downUrl, string fileName)
         {
-            WebClient myWebClient = new WebClient();
-            myWebClient.DownloadFile(downUrl, fileName);
+            using (WebClient myWebClient = new WebClient())
+            {
+                myWebClient.DownloadFile(downUrl, fileName);
+            }
         }
 
         /// <summary>
@@ -419,7 +444,7 @@ namespace elteNia.business
             byte[] endBoundary = Encoding.ASCII.GetBytes("--" + boundary + "--\r\n");
             request.Method = "POST";
             request.Timeout = timeOut;
-            request.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
             request.KeepAlive = true;
             request.AllowAutoRedirect = true;
             request.UserAgent = "Mozilla/5.0 (Windows NT 10.0; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/52.0.2743.116 Safari/537.36";

@@ -424,7 +424,7 @@ namespace elteNia.business
                 // literals.
                 string[] values = { "'" + voice_name.Replace("'", "''") + "'", paramter.Speed.ToString(), paramter.Volume.ToString(), paramter.Pitch.ToString(), paramter.Rdn.ToString(), "'" + part.Text.Replace("'", "''") + "'" };
 
-                System.Data.SQLite.SQLiteDataReader reader = elteNia.sqlLite.SqLiteFactory.GetInstance().ReadTable("cache_table", returnvalue, fields, operators, values, null);
+                using (System.Data.SQLite.SQLiteDataReader reader = elteNia.sqlLite.SqLiteFactory.GetInstance().ReadTable("cache_table", returnvalue, fields, operators, values, null))
                 while (reader.Read())
                 {
                     bool isOk = false;
@@ -668,13 +668,20 @@ namespace elteNia.business
         private void KDXF_T2S(string paramterStr, Part part, int n, string loginParams)
         {
             // An IntPtr size of 8 means a 64-bit process.
+            int ret;
             if (IntPtr.Size == 8)
             {
-                text_to_speech_me_x64(paramterStr, part.Text, loginParams);
+                ret = text_to_speech_me_x64(paramterStr, part.Text, loginParams);
             }
             else
             {
-                text_to_speech_me_x86(paramterStr, part.Text, loginParams);
+                ret = text_to_speech_me_x86(paramterStr, part.Text, loginParams);
+            }
+            // A non-zero code is a failed synthesis: tts_sample.wav then still holds an earlier
+            // part's audio, so it is not copied as this part's.
+            if (ret != 0)
+            {
+                throw new Exception("text_to_speech_me: " + ret);
             }
 
             // The native call always writes to the fixed file tts_sample.wav in the working
