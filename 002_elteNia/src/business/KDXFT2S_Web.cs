@@ -134,6 +134,12 @@ namespace elteNia.business
             }
             }catch (Exception ex)
             {
+                // A frame that can't be read or written fails the whole call: no partial file is
+                // left, and closing the socket releases the caller, which then reports the failure.
+                writer?.Dispose();
+                writer = null;
+                if (File.Exists(fileName_)) File.Delete(fileName_);
+                websocket.Close();
             }
         }
 
