@@ -55,11 +55,13 @@ namespace elteNia.Tests
             Assert.True(Audio.Seconds(path) > 0);
         }
 
-        /// <summary>A WebTTSWS_ voice with the user's iFlytek keys; the stand-in takes data.json "vendorKeys".</summary>
+        /// <summary>A WebTTSWS_ voice as VendorEngineTests makes it, with the given app id and secret.</summary>
         private static KDXFText2SoundParamter IFly(string appId, string secretKey)
         {
-            return new KDXFText2SoundParamter { Voice_name = "WebTTSWS_xiaoyan", Speed = 50, Volume = 50, Pitch = 50, Rdn = 1, Sample_rate = 16000, Text_encoding = "gb2312", Ptext = "你好。",
-                ServerKeyAndSecret = new ServerKeyAndSecret { appId = appId, appKey = "test-app-key", secretKey = secretKey } };
+            ServerKeyAndSecret keys = VendorEngineTests.UserKeys("WebTTSWS_xiaoyan");
+            keys.appId = appId;
+            keys.secretKey = secretKey;
+            return VendorEngineTests.NewParamter("WebTTSWS_xiaoyan", "你好。", keys);
         }
 
         [Fact]

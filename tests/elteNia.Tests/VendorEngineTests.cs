@@ -97,7 +97,7 @@ namespace elteNia.Tests
             Assert.ThrowsAny<Exception>(() => new elteNia.jd.JdTTSWeb(null).Synthesis(paramter, new Part { Text = "京东中转合成。" }, file));
         }
 
-        private static KDXFText2SoundParamter NewParamter(string voice, string text, ServerKeyAndSecret keys)
+        internal static KDXFText2SoundParamter NewParamter(string voice, string text, ServerKeyAndSecret keys)
         {
             return new KDXFText2SoundParamter
             {
@@ -114,7 +114,7 @@ namespace elteNia.Tests
         }
 
         /// <summary>The credentials the stand-in accepts (data.json "vendorKeys").</summary>
-        private static ServerKeyAndSecret UserKeys(string voice)
+        internal static ServerKeyAndSecret UserKeys(string voice)
         {
             return new ServerKeyAndSecret
             {
