@@ -108,7 +108,7 @@ namespace ZalbeMex.Demo.pages
 
         }
 
-        private void palyBtn_Click(object sender, RoutedEventArgs e)
+        private void playBtn_Click(object sender, RoutedEventArgs e)
         {
             if (playTextBlock.Text.Trim() == "播 放")
             {
@@ -266,13 +266,13 @@ namespace ZalbeMex.Demo.pages
                 this.thumb2.Height = this.canvasMain.ActualHeight;
 
                 double cWidth = this.canvasMain.ActualWidth;
-                double totalMilliSceond = vfi.Len.TotalMilliseconds;
+                double totalMilliseconds = vfi.Len.TotalMilliseconds;
 
                 var st = this.StartTimePicker.Value.Value;
                 var et = this.EndTimePicker.Value.Value;
 
-                double x = (cWidth - 10) * st.TotalMilliseconds / totalMilliSceond + 5;
-                double x2 = (cWidth - 10) * et.TotalMilliseconds / totalMilliSceond + 5;
+                double x = (cWidth - 10) * st.TotalMilliseconds / totalMilliseconds + 5;
+                double x2 = (cWidth - 10) * et.TotalMilliseconds / totalMilliseconds + 5;
 
                 Canvas.SetLeft(this.thumb1, x);
                 Canvas.SetLeft(this.thumb2, x2);
@@ -345,7 +345,7 @@ namespace ZalbeMex.Demo.pages
 
         internal void playOrPause()
         {
-            palyBtn_Click(null, null);
+            playBtn_Click(null, null);
         }
 
         private void mediaElement_MediaEnded(object sender, RoutedEventArgs e)
@@ -466,7 +466,7 @@ namespace ZalbeMex.Demo.pages
         private void ShowCanvas()
         {
             double cWidth = this.canvasMain.ActualWidth;
-            double totalMilliSceond = vfi.Len.TotalMilliseconds;
+            double totalMilliseconds = vfi.Len.TotalMilliseconds;
 
             double x = 5;
 
@@ -476,8 +476,8 @@ namespace ZalbeMex.Demo.pages
             Canvas.SetLeft(this.thumb1, x);
             Canvas.SetLeft(this.thumb2, unit);
 
-            double st = (x - 5) / x2 * totalMilliSceond;
-            double et = (unit - 5) / x2 * totalMilliSceond;
+            double st = (x - 5) / x2 * totalMilliseconds;
+            double et = (unit - 5) / x2 * totalMilliseconds;
             TimeSpan tst = TimeSpan.FromMilliseconds(st);
             TimeSpan tet = TimeSpan.FromMilliseconds(et);
 
@@ -600,11 +600,11 @@ namespace ZalbeMex.Demo.pages
             try
             {
                 double cWidth = this.canvasMain.ActualWidth;
-                double totalMilliSceond = vfi.Len.TotalMilliseconds;
+                double totalMilliseconds = vfi.Len.TotalMilliseconds;
 
                 TimeSpan ts = (TimeSpan)e.NewValue;
 
-                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliSceond + 5;
+                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliseconds + 5;
 
                 Canvas.SetLeft(this.thumb1, x);
 
@@ -622,11 +622,11 @@ namespace ZalbeMex.Demo.pages
             try
             {
                 double cWidth = this.canvasMain.ActualWidth;
-                double totalMilliSceond = vfi.Len.TotalMilliseconds;
+                double totalMilliseconds = vfi.Len.TotalMilliseconds;
 
                 TimeSpan ts = (TimeSpan)e.NewValue;
 
-                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliSceond + 5;
+                double x = (cWidth - 10) * ts.TotalMilliseconds / totalMilliseconds + 5;
 
                 Canvas.SetLeft(this.thumb2, x);
 
