@@ -25,8 +25,6 @@ namespace elteNia.util
             TimeSpan ret = new TimeSpan(0, 0, 0);
             using (Process ffmpegProcess = new Process())
             {
-                string resultInfo = string.Empty;
-                string errorInfo = string.Empty;
                 ffmpegProcess.StartInfo.UseShellExecute = false;
                 ffmpegProcess.StartInfo.CreateNoWindow = true;
                 ffmpegProcess.StartInfo.RedirectStandardError = true;
@@ -103,7 +101,6 @@ namespace elteNia.util
             using (Process ffmpegProcess = new Process())
             {
                 string resultInfo = string.Empty;
-                string errorInfo = string.Empty;
                 ffmpegProcess.StartInfo.UseShellExecute = false;
                 ffmpegProcess.StartInfo.CreateNoWindow = true;
                 ffmpegProcess.StartInfo.RedirectStandardError = true;
