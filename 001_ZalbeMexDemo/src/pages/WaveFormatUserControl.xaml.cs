@@ -167,9 +167,8 @@ namespace ZalbeMex.Demo.pages
             var vfi = this.vfi;
             try
             {
-                string tempWavePath = string.Empty;
                 var fileName = vfi.Path.Substring(vfi.Path.LastIndexOf("\\") + 1);
-                tempWavePath = string.Format("temp\\{0}{1:x}temp.wav", fileName.Substring(0, fileName.LastIndexOf('.')), vfi.Path.GetHashCode());
+                string tempWavePath = string.Format("temp\\{0}{1:x}temp.wav", fileName.Substring(0, fileName.LastIndexOf('.')), vfi.Path.GetHashCode());
 
                 if (!System.IO.File.Exists(tempWavePath))
                 {
@@ -576,18 +575,18 @@ namespace ZalbeMex.Demo.pages
         {
             try
             {
-                double chg1 = Canvas.GetLeft(this.thumb1);
-                double chg2 = Canvas.GetLeft(this.thumb2);
-                if (chg1 >= chg2)
+                double left1 = Canvas.GetLeft(this.thumb1);
+                double left2 = Canvas.GetLeft(this.thumb2);
+                if (left1 >= left2)
                 {
                     msgTb.Text = "出错了,开始时间不能大于结束时间";
                     return;
                 }
                 msgTb.Text = "...";
 
-                this.rectangle.Width = chg2 - chg1;
+                this.rectangle.Width = left2 - left1;
                 this.rectangle.Height = this.canvasMain.ActualHeight;
-                this.rectangle.Margin = new Thickness(chg1, 0, 0, 0);
+                this.rectangle.Margin = new Thickness(left1, 0, 0, 0);
             }
             catch (Exception ex)
             {
@@ -693,15 +692,15 @@ namespace ZalbeMex.Demo.pages
                     dirPath = this.outPathTb.Text.Trim();
                 }
 
-                TimeSpan sltst = this.StartTimePicker.Value.Value;
+                TimeSpan startTime = this.StartTimePicker.Value.Value;
 
-                TimeSpan slted = this.EndTimePicker.Value.Value;
-                TimeSpan sltd = slted.Subtract(this.StartTimePicker.Value.Value);
-                var fileName = file.Name.Replace(file.Extension, sltst.ToString("hhmmss\\.fff") + "-" + sltd.ToString("hhmmss\\.fff")) + file.Extension;
+                TimeSpan endTime = this.EndTimePicker.Value.Value;
+                TimeSpan duration = endTime.Subtract(this.StartTimePicker.Value.Value);
+                var fileName = file.Name.Replace(file.Extension, startTime.ToString("hhmmss\\.fff") + "-" + duration.ToString("hhmmss\\.fff")) + file.Extension;
                 targetFile = FileDialogUtil.SelectSaveFile2(dirPath, fileName, file.Extension);
                 if (!string.IsNullOrWhiteSpace(targetFile))
                 {
-                    elteNia.util.FFmpegUtil.GetSegment(inputFile, targetFile, sltst, sltd, false);
+                    elteNia.util.FFmpegUtil.GetSegment(inputFile, targetFile, startTime, duration, false);
 
                     MessageBox.Show("导出成功");
                 }
