@@ -127,9 +127,9 @@ namespace elteNia.util
         /// </summary>
         /// <param name="sourceFile">原始文件</param>
         /// <param name="targetFile">目标文件</param>
-        /// <param name="timeSpan1">开始时间</param>
-        /// <param name="timeSpan2">持续时长</param>
-        internal static void GetSegment(string sourceFile, string targetFile, TimeSpan timeSpan1, TimeSpan timeSpan2, bool isMp2 = false)
+        /// <param name="startTime">开始时间</param>
+        /// <param name="duration">持续时长</param>
+        internal static void GetSegment(string sourceFile, string targetFile, TimeSpan startTime, TimeSpan duration, bool isMp2 = false)
         {
             string getSegment = _getSegment;
             if (isMp2)
@@ -145,7 +145,7 @@ namespace elteNia.util
                 ffmpegProcess.StartInfo.UseShellExecute = false;
                 ffmpegProcess.StartInfo.CreateNoWindow = true;
                 ffmpegProcess.StartInfo.FileName = ffmpegfile;
-                ffmpegProcess.StartInfo.Arguments = String.Format(getSegment, sourceFile, timeSpan1.ToString(@"hh\:mm\:ss\.fff"), timeSpan2.ToString(@"hh\:mm\:ss\.fff"), targetFile);
+                ffmpegProcess.StartInfo.Arguments = String.Format(getSegment, sourceFile, startTime.ToString(@"hh\:mm\:ss\.fff"), duration.ToString(@"hh\:mm\:ss\.fff"), targetFile);
                 ffmpegProcess.Start();
                 ffmpegProcess.WaitForExit();
             }
