@@ -496,7 +496,7 @@ namespace elteNia.pages
             }), System.Windows.Threading.DispatcherPriority.SystemIdle, null);
         }
 
-        private void palyHLink_Click(object sender, RoutedEventArgs e)
+        private void playHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
