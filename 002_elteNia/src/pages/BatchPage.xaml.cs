@@ -83,7 +83,7 @@ namespace elteNia.pages
         {
             try
             {
-                List<ComboBoxItem> bgList = new List<ComboBoxItem>();
+                List<ComboBoxItem> fyrList = new List<ComboBoxItem>();
              
                 bool ischecked = false;
                 List<AuditionPerson> list = App.ReadLocalInit();
@@ -99,7 +99,7 @@ namespace elteNia.pages
                     ComboBoxItem cb = new ComboBoxItem();
                     cb.Content = ap.name;
                     cb.DataContext = ap;
-                    bgList.Add(cb);
+                    fyrList.Add(cb);
                     ischecked = true;
 
                     selfPerson.Add(ap);
@@ -112,7 +112,7 @@ namespace elteNia.pages
                     ComboBoxItem cb = new ComboBoxItem();
                     cb.Content = "------------";
                     cb.DataContext = "test";
-                    bgList.Add(cb);
+                    fyrList.Add(cb);
                 }
 
                 // App.fyrBatch has two columns, id and display name. For example, 20 rows give
@@ -124,11 +124,11 @@ namespace elteNia.pages
                     ComboBoxItem cb = new ComboBoxItem();
                     cb.Content = App.fyrBatch[i, 1];
                     cb.DataContext = App.fyrBatch[i, 0];
-                    bgList.Add(cb);
+                    fyrList.Add(cb);
                 }
 
-                fyrComBox.ItemsSource = bgList;
-                if (bgList.Count > 0)
+                fyrComBox.ItemsSource = fyrList;
+                if (fyrList.Count > 0)
                 {
                     fyrComBox.SelectedIndex = 0;
                 }
