@@ -21,7 +21,7 @@ namespace elteNia.pages
     public partial class MixPage : Page
     {
         private Works works;
-        private MediaPlayer mediaPlaer;
+        private MediaPlayer mediaPlayer;
 
         public MixPage()
         {
@@ -143,10 +143,10 @@ namespace elteNia.pages
             background.Volume = (int)sliderBgYinliang.Value;
             background.Volume2 = (int)sliderBgYinliang2.Value;
             // The player lets go of out.wav before it is written again.
-            if (mediaPlaer != null)
+            if (mediaPlayer != null)
             {
-                mediaPlaer.Close();
-                mediaPlaer = null;
+                mediaPlayer.Close();
+                mediaPlayer = null;
             }
             playBtn.Content = "播放";
             mixBtn.IsEnabled = false;
@@ -186,11 +186,11 @@ namespace elteNia.pages
 
         private void playBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (mediaPlaer == null)
+            if (mediaPlayer == null)
             {
-                mediaPlaer = new MediaPlayer();
-                mediaPlaer.Open(new Uri(Environment.CurrentDirectory + "\\out.wav", UriKind.RelativeOrAbsolute));
-                mediaPlaer.MediaEnded += (s, a) =>
+                mediaPlayer = new MediaPlayer();
+                mediaPlayer.Open(new Uri(Environment.CurrentDirectory + "\\out.wav", UriKind.RelativeOrAbsolute));
+                mediaPlayer.MediaEnded += (s, a) =>
                 {
                     ((MediaPlayer)s).Stop();
                     playBtn.Content = "播放";
@@ -198,11 +198,11 @@ namespace elteNia.pages
             }
             if ("停止".Equals(playBtn.Content))
             {
-                mediaPlaer.Stop();
+                mediaPlayer.Stop();
                 playBtn.Content = "播放";
                 return;
             }
-            mediaPlaer.Play();
+            mediaPlayer.Play();
             playBtn.Content = "停止";
         }
 
