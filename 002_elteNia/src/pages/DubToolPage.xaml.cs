@@ -24,12 +24,12 @@ namespace elteNia.pages
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var dubWindow = System.Diagnostics.Process.Start("AudioClip.exe");
+            System.Diagnostics.Process.Start("AudioClip.exe");
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            var dubWindow = System.Diagnostics.Process.Start("SevenConverter.exe");
+            System.Diagnostics.Process.Start("SevenConverter.exe");
             
         }
         /// <summary>
