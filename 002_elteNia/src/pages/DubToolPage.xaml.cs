@@ -101,8 +101,8 @@ namespace elteNia.pages
         {
             // Button_Click_12 opens this same page type.
             var win = Window.GetWindow(this) as MainWindow;
-            var mp = new HaoYiXunAudioDLL.VoiceChangePage();
-            win.toolFrame.Content = mp;
+            var vcp = new HaoYiXunAudioDLL.VoiceChangePage();
+            win.toolFrame.Content = vcp;
         }
         /// <summary>
         /// 音频降噪
@@ -134,8 +134,8 @@ namespace elteNia.pages
         private void Button_Click_10(object sender, RoutedEventArgs e)
         {
             var win = Window.GetWindow(this) as MainWindow;
-            HaoYiXunAudioDLL.VolumeChangePage nrp = new HaoYiXunAudioDLL.VolumeChangePage();
-            win.toolFrame.Content = nrp;
+            HaoYiXunAudioDLL.VolumeChangePage vcp = new HaoYiXunAudioDLL.VolumeChangePage();
+            win.toolFrame.Content = vcp;
         }
         /// <summary>
         /// 批量转换
@@ -182,8 +182,8 @@ namespace elteNia.pages
         private void Button_Click_12(object sender, RoutedEventArgs e)
         {
             var win = Window.GetWindow(this) as MainWindow;
-            var mp = new HaoYiXunAudioDLL.VoiceChangePage();
-            win.toolFrame.Content = mp;
+            var vcp = new HaoYiXunAudioDLL.VoiceChangePage();
+            win.toolFrame.Content = vcp;
         }
     }
 }
