@@ -15,7 +15,7 @@ namespace elteNia.pages {
         // 存储自己发音人列表
         private System.Collections.Generic.List<elteNia.model.AuditionPerson> selfPerson;
         // 播放器
-        private System.Windows.Media.MediaPlayer mediaPlaer = null;
+        private System.Windows.Media.MediaPlayer mediaPlayer = null;
         private string zdyInputFile;
         private bool isWbjy = false;
         private bool isNTimes = false;
@@ -383,9 +383,9 @@ namespace elteNia.pages {
             exportBtn.IsEnabled = false;
             importBtn.IsEnabled = false;
             // Closes the previous player so it lets go of out.wav before a new one is produced.
-            if(mediaPlaer != null) {
-                mediaPlaer.Stop();
-                mediaPlaer.Close();
+            if(mediaPlayer != null) {
+                mediaPlayer.Stop();
+                mediaPlayer.Close();
             }
             playTB.Text = "播放";
 
@@ -396,14 +396,14 @@ namespace elteNia.pages {
                 doDub(paramter, bgVolume, bgVolume2, bgFileName);
                 this.isTransformed = true;
                 this.Dispatcher.BeginInvoke(new System.Action(() => {
-                    this.mediaPlaer = new System.Windows.Media.MediaPlayer();
-                    this.mediaPlaer.Volume = 1.0;
+                    this.mediaPlayer = new System.Windows.Media.MediaPlayer();
+                    this.mediaPlayer.Volume = 1.0;
                     // Opened from the application base directory, while doDub writes "out.wav"
                     // relative to the current directory. The two must stay equal, which is why
                     // directory changes from file dialogs are undone elsewhere.
-                    this.mediaPlaer.Open(new System.Uri(System.AppDomain.CurrentDomain.BaseDirectory + "\\out.wav", System.UriKind.RelativeOrAbsolute));
-                    this.mediaPlaer.MediaOpened += this.MediaPlaer_MediaOpened;
-                    this.mediaPlaer.MediaEnded += this.MediaPlaer_MediaEnded;
+                    this.mediaPlayer.Open(new System.Uri(System.AppDomain.CurrentDomain.BaseDirectory + "\\out.wav", System.UriKind.RelativeOrAbsolute));
+                    this.mediaPlayer.MediaOpened += this.MediaPlayer_MediaOpened;
+                    this.mediaPlayer.MediaEnded += this.MediaPlayer_MediaEnded;
 
                     transformBtn.IsEnabled = true;
                     playBtn.IsEnabled = true;
@@ -543,13 +543,13 @@ namespace elteNia.pages {
             try {
                 if("播放".Equals(playTB.Text)) {
                     if(isRepeatPlay) {
-                        mediaPlaer.Play();
+                        mediaPlayer.Play();
                     } else {
-                        mediaPlaer.Play();
+                        mediaPlayer.Play();
                     }
                     playTB.Text = "停止";
                 } else if("停止".Equals(playTB.Text)) {
-                    mediaPlaer.Stop();
+                    mediaPlayer.Stop();
                     playTB.Text = "播放";
                 }
             }catch(System.Exception ex) {
@@ -557,11 +557,11 @@ namespace elteNia.pages {
             }
         }
 
-        private void MediaPlaer_MediaOpened(object sender, System.EventArgs e) {
+        private void MediaPlayer_MediaOpened(object sender, System.EventArgs e) {
             try {
                 // The seek slider runs in seconds, and the timer moves it once a second.
-                this.soundSlider.Maximum = mediaPlaer.NaturalDuration.TimeSpan.TotalSeconds;
-                this.totalTime.Text = this.mediaPlaer.NaturalDuration.TimeSpan.ToString(@"hh\:mm\:ss");
+                this.soundSlider.Maximum = mediaPlayer.NaturalDuration.TimeSpan.TotalSeconds;
+                this.totalTime.Text = this.mediaPlayer.NaturalDuration.TimeSpan.ToString(@"hh\:mm\:ss");
                 if(this.timer != null) {
                     this.timer.Stop();
                 }
@@ -576,18 +576,18 @@ namespace elteNia.pages {
 
         private void timer_tick(object sender, System.EventArgs e) {
             try {
-                this.soundSlider.Value = this.mediaPlaer.Position.TotalSeconds;
+                this.soundSlider.Value = this.mediaPlayer.Position.TotalSeconds;
             } catch {
                 
             }
         }
 
-        private void MediaPlaer_MediaEnded(object sender, System.EventArgs e) {
+        private void MediaPlayer_MediaEnded(object sender, System.EventArgs e) {
             // Looping rewinds to the start instead of stopping.
             if(isRepeatPlay) {
-                mediaPlaer.Position = System.TimeSpan.Zero;
+                mediaPlayer.Position = System.TimeSpan.Zero;
             } else {
-                mediaPlaer.Stop();
+                mediaPlayer.Stop();
             }
         }
 
@@ -1590,7 +1590,7 @@ namespace elteNia.pages {
         private void soundSlider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e) {
             try {
                 var ts = System.TimeSpan.FromSeconds(this.soundSlider.Value);
-                this.mediaPlaer.Position = ts;
+                this.mediaPlayer.Position = ts;
                 this.curTime.Text = ts.ToString(@"hh\:mm\:ss");
             } catch {
                 
