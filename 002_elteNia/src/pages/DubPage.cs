@@ -360,7 +360,7 @@ namespace elteNia.pages {
             }
             isNTimes = false;
             // The nullable check box counts only an explicit true; indeterminate is false.
-            bool? isYes_zszsh = zhengshouChockBox.IsChecked;
+            bool? isYes_zszsh = zhengshouCheckBox.IsChecked;
             bool ynzszsh = true;
             if(isYes_zszsh == ynzszsh) {
                 isNTimes = true;
@@ -1211,7 +1211,7 @@ namespace elteNia.pages {
                 text2SoundParamter.Pitch = (int)sliderFyrYinliang_Copy.Value;
                 text2SoundParamter.Ptext = ""; ;
                 isNTimes = false;
-                bool? isYes_zszsh = zhengshouChockBox.IsChecked;
+                bool? isYes_zszsh = zhengshouCheckBox.IsChecked;
                 bool ynzszsh = true;
                 if(isYes_zszsh == ynzszsh) {
                     isNTimes = true;
@@ -1379,9 +1379,9 @@ namespace elteNia.pages {
         private void setNtimes(string title) {
             try {
                 if("True".Equals(title)) {
-                    zhengshouChockBox.IsChecked = true;
+                    zhengshouCheckBox.IsChecked = true;
                 }else {
-                    zhengshouChockBox.IsChecked = false;
+                    zhengshouCheckBox.IsChecked = false;
                 }
             }catch {
                 
