@@ -1353,7 +1353,7 @@ namespace elteNia.pages {
                         // SelectionChanged, which fills the music list with its first entry.
                         // setBg_music then refills it with the saved file selected. isFirst is
                         // still true here, so the custom and online branches open no dialogs.
-                        setPersion(works.Voice_name, works.OssKey);
+                        setPerson(works.Voice_name, works.OssKey);
                         setBg_music(works.Bg_music, detail);
                         setNtimes(title);
                         
@@ -1420,7 +1420,7 @@ namespace elteNia.pages {
             }
         }
 
-        private void setPersion(string voice_name, string ossKey) {
+        private void setPerson(string voice_name, string ossKey) {
             try {
                 // voice_name holds the serialized voice. If it is unreadable, the default voice
                 // used by InitFyr is restored instead.
