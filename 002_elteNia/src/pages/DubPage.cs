@@ -929,8 +929,8 @@ namespace elteNia.pages {
                     mixSoundAndBackground.doMix4XP(text2SoundParamter.getAllPart(), isWbjy, isNTimes);
                 }
 
-                string Ouname = "temp\\out" + System.Guid.NewGuid().ToString("N") + ".wav";
-                System.IO.File.Copy("out.wav", Ouname);
+                string outName = "temp\\out" + System.Guid.NewGuid().ToString("N") + ".wav";
+                System.IO.File.Copy("out.wav", outName);
                 string ptext = Newtonsoft.Json.JsonConvert.SerializeObject(text2SoundParamter.getAllPart());
                 // Titles keep at most the first 40 characters plus "...".
                 string showPtext = text2SoundParamter.Ptext.Length > 40
@@ -942,7 +942,7 @@ namespace elteNia.pages {
                 // JSON of all parts.
                 elteNia.sqlLite.SqLiteFactory.GetInstance().InsertValues("works",
                     new string[] {
-                        Ouname,
+                        outName,
                         text2SoundParamter.realName,
                         text2SoundParamter.Speed.ToString(),
                         text2SoundParamter.Volume.ToString(),
@@ -1644,11 +1644,11 @@ namespace elteNia.pages {
         /// reopens its file or music dialog.
         /// </summary>
         private void Button_Click_1(object sender, System.Windows.RoutedEventArgs e) {
-            int selInex = comboBoxBgType.SelectedIndex;
-            if(selInex == 8) {
+            int selIndex = comboBoxBgType.SelectedIndex;
+            if(selIndex == 8) {
                 comboBoxBgType.SelectedIndex = 6;
                 comboBoxBgType.SelectedIndex = 8;
-            } else if(selInex == 7) {
+            } else if(selIndex == 7) {
                 comboBoxBgType.SelectedIndex = 6;
                 comboBoxBgType.SelectedIndex = 7;
             }
@@ -1723,9 +1723,9 @@ namespace elteNia.pages {
             // then catches and returns null, and that is how plain prose is told apart from a
             // subtitle file.
             int splitIndex = v1.IndexOf("-->");
-            int searlNum = 0;
-            int.TryParse(index, out searlNum);
-            srt.Index = searlNum;
+            int serialNum = 0;
+            int.TryParse(index, out serialNum);
+            srt.Index = serialNum;
             string tempStart = v1.Substring(0, splitIndex).Trim();
             string tempEnd = v1.Substring(splitIndex + 3).Trim();
 
