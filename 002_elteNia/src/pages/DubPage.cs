@@ -26,7 +26,7 @@ namespace elteNia.pages {
         private elteNia.model.AuditionPerson _auditionPerson;
         // 信号量防并发
         private System.Threading.Semaphore _s = new System.Threading.Semaphore(0, 1);
-        private bool now;
+        private bool isPopupOpen;
         private bool isFirst = true;
 
         public DubPage() {
@@ -463,7 +463,7 @@ namespace elteNia.pages {
                 // 选择完要关掉
                 if (isClosePopup) {
                     MyPopup.IsOpen = false;
-                    this.now = false;
+                    this.isPopupOpen = false;
                 }
                 return null;
             } catch {
@@ -2010,16 +2010,16 @@ namespace elteNia.pages {
         }
 
         /// <summary>
-        /// now mirrors whether the popup is open. setFry clears it when it closes the popup after a
+        /// isPopupOpen mirrors whether the popup is open. setFry clears it when it closes the popup after a
         /// choice.
         /// </summary>
         private void FayinrenBtn_Click(object sender, System.Windows.RoutedEventArgs e) {
-            if(this.now) {
+            if(this.isPopupOpen) {
                 this.MyPopup.IsOpen = false;
-                this.now = false;
+                this.isPopupOpen = false;
             } else {
                 this.MyPopup.IsOpen = true;
-                this.now = true;
+                this.isPopupOpen = true;
             }
         }
 
