@@ -1918,7 +1918,7 @@ namespace elteNia.pages {
         /// 批量选中变色
         /// </summary>
         /// <param name="keywords"></param>
-        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<string> keywords, System.Windows.Media.SolidColorBrush black) {
+        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<string> keywords, System.Windows.Media.SolidColorBrush brush) {
             // Walks the text runs in order and, in each run, colours the first occurrence of the
             // first listed keyword that the run holds. Select moves the pointer past that match, and
             // the rest of the run is searched again from there for every keyword. A keyword split
@@ -1935,7 +1935,7 @@ namespace elteNia.pages {
                             System.Windows.Documents.TextPointer startpointer = pointer.GetPositionAtOffset(num);
                             System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(item.Length);
                             list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
-                            pointer = Select(item.Length, startpointer, endpointer, black);
+                            pointer = Select(item.Length, startpointer, endpointer, brush);
                             break;
                         }
                     }
@@ -1950,7 +1950,7 @@ namespace elteNia.pages {
         /// 批量选中变色
         /// </summary>
         /// <param name="keywords"></param>
-        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<elteNia.model.ReplaceTxt> keywords, System.Windows.Media.SolidColorBrush black) {
+        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<elteNia.model.ReplaceTxt> keywords, System.Windows.Media.SolidColorBrush brush) {
             System.Collections.Generic.List<System.Windows.Documents.TextRange> list = new System.Collections.Generic.List<System.Windows.Documents.TextRange>();
             for(System.Windows.Documents.TextPointer pointer = richTextBox.Document.ContentStart; pointer != null; pointer = pointer.GetNextContextPosition(System.Windows.Documents.LogicalDirection.Forward)) {
                 if(pointer.GetPointerContext(System.Windows.Documents.LogicalDirection.Forward) == System.Windows.Documents.TextPointerContext.Text) {
@@ -1963,7 +1963,7 @@ namespace elteNia.pages {
                             System.Windows.Documents.TextPointer startpointer = pointer.GetPositionAtOffset(num);
                             System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(item.Length);
                             list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
-                            pointer = Select(item.Length, startpointer, endpointer, black);
+                            pointer = Select(item.Length, startpointer, endpointer, brush);
                             break;
                         }
                     }
@@ -1979,7 +1979,7 @@ namespace elteNia.pages {
         /// 单个选中
         /// </summary>
         /// <param name="keyword"></param>
-        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(string keyword, System.Windows.Media.SolidColorBrush black) {
+        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(string keyword, System.Windows.Media.SolidColorBrush brush) {
 
             System.Collections.Generic.List<System.Windows.Documents.TextRange> list = new System.Collections.Generic.List<System.Windows.Documents.TextRange>();
             for(System.Windows.Documents.TextPointer pointer = richTextBox.Document.ContentStart; pointer != null; pointer = pointer.GetNextContextPosition(System.Windows.Documents.LogicalDirection.Forward)) {
@@ -1991,7 +1991,7 @@ namespace elteNia.pages {
                         System.Windows.Documents.TextPointer startpointer = pointer.GetPositionAtOffset(num);
                         System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(keyword.Length);
                         list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
-                        pointer = Select(keyword.Length, startpointer, endpointer, black);
+                        pointer = Select(keyword.Length, startpointer, endpointer, brush);
                     }
                 }
             }
@@ -2002,10 +2002,10 @@ namespace elteNia.pages {
         /// The caret selection is used to apply the colour. The pointer after the match is returned
         /// so the scan continues beyond it.
         /// </summary>
-        private System.Windows.Documents.TextPointer Select(int length, System.Windows.Documents.TextPointer start, System.Windows.Documents.TextPointer end, System.Windows.Media.SolidColorBrush black) {
+        private System.Windows.Documents.TextPointer Select(int length, System.Windows.Documents.TextPointer start, System.Windows.Documents.TextPointer end, System.Windows.Media.SolidColorBrush brush) {
             System.Windows.Documents.TextSelection textselection = richTextBox.Selection;
             textselection.Select(start, end);
-            textselection.ApplyPropertyValue(System.Windows.Documents.TextElement.ForegroundProperty, black);
+            textselection.ApplyPropertyValue(System.Windows.Documents.TextElement.ForegroundProperty, brush);
             return end.GetNextContextPosition(System.Windows.Documents.LogicalDirection.Forward);
         }
 
