@@ -750,12 +750,12 @@ namespace elteNia.pages {
                         continue;
                     }
                     // 显示搜索音乐窗口
-                    var okey = new sing_broadcast.Pages.AddOnlineMusicWindow();
-                    bool? okey1 = okey.ShowDialog();
-                    if(okey1 == false) {
+                    var musicWindow = new sing_broadcast.Pages.AddOnlineMusicWindow();
+                    bool? isOk = musicWindow.ShowDialog();
+                    if(isOk == false) {
                         return;
                     }
-                    sing_broadcast.Model.MusicInfoModel musicInfoModel = okey.SelectedMusicInfoModel;
+                    sing_broadcast.Model.MusicInfoModel musicInfoModel = musicWindow.SelectedMusicInfoModel;
                     // The downloaded file name becomes the item's DataContext, which
                     // transformBtn_Click passes on as the background file.
                     string musicName = sing_broadcast.CMediaPlayer.GetInstace(0).MusicDownload(musicInfoModel.Url, musicInfoModel.Id + musicInfoModel.Name);
