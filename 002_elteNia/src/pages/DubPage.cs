@@ -197,8 +197,6 @@ namespace elteNia.pages {
                 elteNia.model.AuditionPerson currentAuditionPerson = _auditionPerson;
                 paramter.realName = currentAuditionPerson.name;
                 paramter.Voice_name = currentAuditionPerson.id;
-                // 存储是否存在
-                var commonId = _auditionPerson.id;
 
                 if(comboBoxQX.Items.Count > 0) {
                     elteNia.model.AuditionPersonEmotion emotion = ((System.Windows.Controls.ComboBoxItem)comboBoxQX.SelectedItem).DataContext as elteNia.model.AuditionPersonEmotion;
