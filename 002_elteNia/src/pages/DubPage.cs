@@ -130,7 +130,7 @@ namespace elteNia.pages {
                 for(int i = 0; i < size; i++) {
                     System.Windows.Controls.ComboBoxItem item = new System.Windows.Controls.ComboBoxItem();
                     item.Content = App.bgType[i, 0];
-                    item.DataContext = App.bgType[i, 1].ToString();
+                    item.DataContext = App.bgType[i, 1];
                     bgTypelist.Add(item);
                 }
                 comboBoxBgType.ItemsSource = bgTypelist;
@@ -1064,7 +1064,7 @@ namespace elteNia.pages {
                     System.Windows.Controls.ComboBoxItem item = new System.Windows.Controls.ComboBoxItem();
                     if(App.bg[i, 1].Contains(bgType)) {
                         item.Content = App.bg[i, 0];
-                        item.DataContext = App.bg[i, 2].ToString();
+                        item.DataContext = App.bg[i, 2];
                         bglist.Add(item);
                     }
                 }
@@ -1571,7 +1571,7 @@ namespace elteNia.pages {
                 try {
                     Microsoft.International.Converters.PinYinConverter.ChineseChar cc = new Microsoft.International.Converters.PinYinConverter.ChineseChar(x);
                     if(cc.Pinyins.Count > 0 && cc.Pinyins[0].Length > 0) {
-                        string temp = cc.Pinyins[0].ToString().ToLower();
+                        string temp = cc.Pinyins[0].ToLower();
                         rtbeva += x.ToString() + "[" + '=' + temp + "]";
                     }
                 }catch(System.Exception) {
