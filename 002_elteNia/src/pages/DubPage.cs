@@ -15,7 +15,7 @@ namespace elteNia.pages {
         // 存储自己发音人列表
         private System.Collections.Generic.List<elteNia.model.AuditionPerson> selfPerson;
         // 播放器
-        private System.Windows.Media.MediaPlayer mediaPlaer = null;
+        private System.Windows.Media.MediaPlayer mediaPlayer = null;
         private string zdyInputFile;
         private bool isWbjy = false;
         private bool isNTimes = false;
@@ -26,7 +26,7 @@ namespace elteNia.pages {
         private elteNia.model.AuditionPerson _auditionPerson;
         // 信号量防并发
         private System.Threading.Semaphore _s = new System.Threading.Semaphore(0, 1);
-        private bool now;
+        private bool isPopupOpen;
         private bool isFirst = true;
 
         public DubPage() {
@@ -130,7 +130,7 @@ namespace elteNia.pages {
                 for(int i = 0; i < size; i++) {
                     System.Windows.Controls.ComboBoxItem item = new System.Windows.Controls.ComboBoxItem();
                     item.Content = App.bgType[i, 0];
-                    item.DataContext = App.bgType[i, 1].ToString();
+                    item.DataContext = App.bgType[i, 1];
                     bgTypelist.Add(item);
                 }
                 comboBoxBgType.ItemsSource = bgTypelist;
@@ -197,8 +197,6 @@ namespace elteNia.pages {
                 elteNia.model.AuditionPerson currentAuditionPerson = _auditionPerson;
                 paramter.realName = currentAuditionPerson.name;
                 paramter.Voice_name = currentAuditionPerson.id;
-                // 存储是否存在
-                var commonId = _auditionPerson.id;
 
                 if(comboBoxQX.Items.Count > 0) {
                     elteNia.model.AuditionPersonEmotion emotion = ((System.Windows.Controls.ComboBoxItem)comboBoxQX.SelectedItem).DataContext as elteNia.model.AuditionPersonEmotion;
@@ -360,7 +358,7 @@ namespace elteNia.pages {
             }
             isNTimes = false;
             // The nullable check box counts only an explicit true; indeterminate is false.
-            bool? isYes_zszsh = zhengshouChockBox.IsChecked;
+            bool? isYes_zszsh = zhengshouCheckBox.IsChecked;
             bool ynzszsh = true;
             if(isYes_zszsh == ynzszsh) {
                 isNTimes = true;
@@ -383,9 +381,9 @@ namespace elteNia.pages {
             exportBtn.IsEnabled = false;
             importBtn.IsEnabled = false;
             // Closes the previous player so it lets go of out.wav before a new one is produced.
-            if(mediaPlaer != null) {
-                mediaPlaer.Stop();
-                mediaPlaer.Close();
+            if(mediaPlayer != null) {
+                mediaPlayer.Stop();
+                mediaPlayer.Close();
             }
             playTB.Text = "播放";
 
@@ -396,14 +394,14 @@ namespace elteNia.pages {
                 doDub(paramter, bgVolume, bgVolume2, bgFileName);
                 this.isTransformed = true;
                 this.Dispatcher.BeginInvoke(new System.Action(() => {
-                    this.mediaPlaer = new System.Windows.Media.MediaPlayer();
-                    this.mediaPlaer.Volume = 1.0;
+                    this.mediaPlayer = new System.Windows.Media.MediaPlayer();
+                    this.mediaPlayer.Volume = 1.0;
                     // Opened from the application base directory, while doDub writes "out.wav"
                     // relative to the current directory. The two must stay equal, which is why
                     // directory changes from file dialogs are undone elsewhere.
-                    this.mediaPlaer.Open(new System.Uri(System.AppDomain.CurrentDomain.BaseDirectory + "\\out.wav", System.UriKind.RelativeOrAbsolute));
-                    this.mediaPlaer.MediaOpened += this.MediaPlaer_MediaOpened;
-                    this.mediaPlaer.MediaEnded += this.MediaPlaer_MediaEnded;
+                    this.mediaPlayer.Open(new System.Uri(System.AppDomain.CurrentDomain.BaseDirectory + "\\out.wav", System.UriKind.RelativeOrAbsolute));
+                    this.mediaPlayer.MediaOpened += this.MediaPlayer_MediaOpened;
+                    this.mediaPlayer.MediaEnded += this.MediaPlayer_MediaEnded;
 
                     transformBtn.IsEnabled = true;
                     playBtn.IsEnabled = true;
@@ -463,7 +461,7 @@ namespace elteNia.pages {
                 // 选择完要关掉
                 if (isClosePopup) {
                     MyPopup.IsOpen = false;
-                    this.now = false;
+                    this.isPopupOpen = false;
                 }
                 return null;
             } catch {
@@ -543,13 +541,13 @@ namespace elteNia.pages {
             try {
                 if("播放".Equals(playTB.Text)) {
                     if(isRepeatPlay) {
-                        mediaPlaer.Play();
+                        mediaPlayer.Play();
                     } else {
-                        mediaPlaer.Play();
+                        mediaPlayer.Play();
                     }
                     playTB.Text = "停止";
                 } else if("停止".Equals(playTB.Text)) {
-                    mediaPlaer.Stop();
+                    mediaPlayer.Stop();
                     playTB.Text = "播放";
                 }
             }catch(System.Exception ex) {
@@ -557,11 +555,11 @@ namespace elteNia.pages {
             }
         }
 
-        private void MediaPlaer_MediaOpened(object sender, System.EventArgs e) {
+        private void MediaPlayer_MediaOpened(object sender, System.EventArgs e) {
             try {
                 // The seek slider runs in seconds, and the timer moves it once a second.
-                this.soundSlider.Maximum = mediaPlaer.NaturalDuration.TimeSpan.TotalSeconds;
-                this.totalTime.Text = this.mediaPlaer.NaturalDuration.TimeSpan.ToString(@"hh\:mm\:ss");
+                this.soundSlider.Maximum = mediaPlayer.NaturalDuration.TimeSpan.TotalSeconds;
+                this.totalTime.Text = this.mediaPlayer.NaturalDuration.TimeSpan.ToString(@"hh\:mm\:ss");
                 if(this.timer != null) {
                     this.timer.Stop();
                 }
@@ -576,18 +574,18 @@ namespace elteNia.pages {
 
         private void timer_tick(object sender, System.EventArgs e) {
             try {
-                this.soundSlider.Value = this.mediaPlaer.Position.TotalSeconds;
+                this.soundSlider.Value = this.mediaPlayer.Position.TotalSeconds;
             } catch {
                 
             }
         }
 
-        private void MediaPlaer_MediaEnded(object sender, System.EventArgs e) {
+        private void MediaPlayer_MediaEnded(object sender, System.EventArgs e) {
             // Looping rewinds to the start instead of stopping.
             if(isRepeatPlay) {
-                mediaPlaer.Position = System.TimeSpan.Zero;
+                mediaPlayer.Position = System.TimeSpan.Zero;
             } else {
-                mediaPlaer.Stop();
+                mediaPlayer.Stop();
             }
         }
 
@@ -750,12 +748,12 @@ namespace elteNia.pages {
                         continue;
                     }
                     // 显示搜索音乐窗口
-                    var okey = new sing_broadcast.Pages.AddOnlineMusicWindow();
-                    bool? okey1 = okey.ShowDialog();
-                    if(okey1 == false) {
+                    var musicWindow = new sing_broadcast.Pages.AddOnlineMusicWindow();
+                    bool? isOk = musicWindow.ShowDialog();
+                    if(isOk == false) {
                         return;
                     }
-                    sing_broadcast.Model.MusicInfoModel musicInfoModel = okey.SelectedMusicInfoModel;
+                    sing_broadcast.Model.MusicInfoModel musicInfoModel = musicWindow.SelectedMusicInfoModel;
                     // The downloaded file name becomes the item's DataContext, which
                     // transformBtn_Click passes on as the background file.
                     string musicName = sing_broadcast.CMediaPlayer.GetInstace(0).MusicDownload(musicInfoModel.Url, musicInfoModel.Id + musicInfoModel.Name);
@@ -929,8 +927,8 @@ namespace elteNia.pages {
                     mixSoundAndBackground.doMix4XP(text2SoundParamter.getAllPart(), isWbjy, isNTimes);
                 }
 
-                string Ouname = "temp\\out" + System.Guid.NewGuid().ToString("N") + ".wav";
-                System.IO.File.Copy("out.wav", Ouname);
+                string outName = "temp\\out" + System.Guid.NewGuid().ToString("N") + ".wav";
+                System.IO.File.Copy("out.wav", outName);
                 string ptext = Newtonsoft.Json.JsonConvert.SerializeObject(text2SoundParamter.getAllPart());
                 // Titles keep at most the first 40 characters plus "...".
                 string showPtext = text2SoundParamter.Ptext.Length > 40
@@ -942,7 +940,7 @@ namespace elteNia.pages {
                 // JSON of all parts.
                 elteNia.sqlLite.SqLiteFactory.GetInstance().InsertValues("works",
                     new string[] {
-                        Ouname,
+                        outName,
                         text2SoundParamter.realName,
                         text2SoundParamter.Speed.ToString(),
                         text2SoundParamter.Volume.ToString(),
@@ -1066,7 +1064,7 @@ namespace elteNia.pages {
                     System.Windows.Controls.ComboBoxItem item = new System.Windows.Controls.ComboBoxItem();
                     if(App.bg[i, 1].Contains(bgType)) {
                         item.Content = App.bg[i, 0];
-                        item.DataContext = App.bg[i, 2].ToString();
+                        item.DataContext = App.bg[i, 2];
                         bglist.Add(item);
                     }
                 }
@@ -1211,7 +1209,7 @@ namespace elteNia.pages {
                 text2SoundParamter.Pitch = (int)sliderFyrYinliang_Copy.Value;
                 text2SoundParamter.Ptext = ""; ;
                 isNTimes = false;
-                bool? isYes_zszsh = zhengshouChockBox.IsChecked;
+                bool? isYes_zszsh = zhengshouCheckBox.IsChecked;
                 bool ynzszsh = true;
                 if(isYes_zszsh == ynzszsh) {
                     isNTimes = true;
@@ -1353,7 +1351,7 @@ namespace elteNia.pages {
                         // SelectionChanged, which fills the music list with its first entry.
                         // setBg_music then refills it with the saved file selected. isFirst is
                         // still true here, so the custom and online branches open no dialogs.
-                        setPersion(works.Voice_name, works.OssKey);
+                        setPerson(works.Voice_name, works.OssKey);
                         setBg_music(works.Bg_music, detail);
                         setNtimes(title);
                         
@@ -1379,9 +1377,9 @@ namespace elteNia.pages {
         private void setNtimes(string title) {
             try {
                 if("True".Equals(title)) {
-                    zhengshouChockBox.IsChecked = true;
+                    zhengshouCheckBox.IsChecked = true;
                 }else {
-                    zhengshouChockBox.IsChecked = false;
+                    zhengshouCheckBox.IsChecked = false;
                 }
             }catch {
                 
@@ -1420,7 +1418,7 @@ namespace elteNia.pages {
             }
         }
 
-        private void setPersion(string voice_name, string ossKey) {
+        private void setPerson(string voice_name, string ossKey) {
             try {
                 // voice_name holds the serialized voice. If it is unreadable, the default voice
                 // used by InitFyr is restored instead.
@@ -1573,7 +1571,7 @@ namespace elteNia.pages {
                 try {
                     Microsoft.International.Converters.PinYinConverter.ChineseChar cc = new Microsoft.International.Converters.PinYinConverter.ChineseChar(x);
                     if(cc.Pinyins.Count > 0 && cc.Pinyins[0].Length > 0) {
-                        string temp = cc.Pinyins[0].ToString().ToLower();
+                        string temp = cc.Pinyins[0].ToLower();
                         rtbeva += x.ToString() + "[" + '=' + temp + "]";
                     }
                 }catch(System.Exception) {
@@ -1590,7 +1588,7 @@ namespace elteNia.pages {
         private void soundSlider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e) {
             try {
                 var ts = System.TimeSpan.FromSeconds(this.soundSlider.Value);
-                this.mediaPlaer.Position = ts;
+                this.mediaPlayer.Position = ts;
                 this.curTime.Text = ts.ToString(@"hh\:mm\:ss");
             } catch {
                 
@@ -1644,11 +1642,11 @@ namespace elteNia.pages {
         /// reopens its file or music dialog.
         /// </summary>
         private void Button_Click_1(object sender, System.Windows.RoutedEventArgs e) {
-            int selInex = comboBoxBgType.SelectedIndex;
-            if(selInex == 8) {
+            int selIndex = comboBoxBgType.SelectedIndex;
+            if(selIndex == 8) {
                 comboBoxBgType.SelectedIndex = 6;
                 comboBoxBgType.SelectedIndex = 8;
-            } else if(selInex == 7) {
+            } else if(selIndex == 7) {
                 comboBoxBgType.SelectedIndex = 6;
                 comboBoxBgType.SelectedIndex = 7;
             }
@@ -1723,9 +1721,9 @@ namespace elteNia.pages {
             // then catches and returns null, and that is how plain prose is told apart from a
             // subtitle file.
             int splitIndex = v1.IndexOf("-->");
-            int searlNum = 0;
-            int.TryParse(index, out searlNum);
-            srt.Index = searlNum;
+            int serialNum = 0;
+            int.TryParse(index, out serialNum);
+            srt.Index = serialNum;
             string tempStart = v1.Substring(0, splitIndex).Trim();
             string tempEnd = v1.Substring(splitIndex + 3).Trim();
 
@@ -1918,7 +1916,7 @@ namespace elteNia.pages {
         /// 批量选中变色
         /// </summary>
         /// <param name="keywords"></param>
-        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<string> keywords, System.Windows.Media.SolidColorBrush black) {
+        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<string> keywords, System.Windows.Media.SolidColorBrush brush) {
             // Walks the text runs in order and, in each run, colours the first occurrence of the
             // first listed keyword that the run holds. Select moves the pointer past that match, and
             // the rest of the run is searched again from there for every keyword. A keyword split
@@ -1935,7 +1933,7 @@ namespace elteNia.pages {
                             System.Windows.Documents.TextPointer startpointer = pointer.GetPositionAtOffset(num);
                             System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(item.Length);
                             list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
-                            pointer = Select(item.Length, startpointer, endpointer, black);
+                            pointer = Select(item.Length, startpointer, endpointer, brush);
                             break;
                         }
                     }
@@ -1950,7 +1948,7 @@ namespace elteNia.pages {
         /// 批量选中变色
         /// </summary>
         /// <param name="keywords"></param>
-        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<elteNia.model.ReplaceTxt> keywords, System.Windows.Media.SolidColorBrush black) {
+        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(System.Collections.Generic.List<elteNia.model.ReplaceTxt> keywords, System.Windows.Media.SolidColorBrush brush) {
             System.Collections.Generic.List<System.Windows.Documents.TextRange> list = new System.Collections.Generic.List<System.Windows.Documents.TextRange>();
             for(System.Windows.Documents.TextPointer pointer = richTextBox.Document.ContentStart; pointer != null; pointer = pointer.GetNextContextPosition(System.Windows.Documents.LogicalDirection.Forward)) {
                 if(pointer.GetPointerContext(System.Windows.Documents.LogicalDirection.Forward) == System.Windows.Documents.TextPointerContext.Text) {
@@ -1963,7 +1961,7 @@ namespace elteNia.pages {
                             System.Windows.Documents.TextPointer startpointer = pointer.GetPositionAtOffset(num);
                             System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(item.Length);
                             list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
-                            pointer = Select(item.Length, startpointer, endpointer, black);
+                            pointer = Select(item.Length, startpointer, endpointer, brush);
                             break;
                         }
                     }
@@ -1979,7 +1977,7 @@ namespace elteNia.pages {
         /// 单个选中
         /// </summary>
         /// <param name="keyword"></param>
-        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(string keyword, System.Windows.Media.SolidColorBrush black) {
+        private System.Collections.Generic.List<System.Windows.Documents.TextRange> ChangeColor(string keyword, System.Windows.Media.SolidColorBrush brush) {
 
             System.Collections.Generic.List<System.Windows.Documents.TextRange> list = new System.Collections.Generic.List<System.Windows.Documents.TextRange>();
             for(System.Windows.Documents.TextPointer pointer = richTextBox.Document.ContentStart; pointer != null; pointer = pointer.GetNextContextPosition(System.Windows.Documents.LogicalDirection.Forward)) {
@@ -1991,7 +1989,7 @@ namespace elteNia.pages {
                         System.Windows.Documents.TextPointer startpointer = pointer.GetPositionAtOffset(num);
                         System.Windows.Documents.TextPointer endpointer = startpointer.GetPositionAtOffset(keyword.Length);
                         list.Add(new System.Windows.Documents.TextRange(startpointer, endpointer));
-                        pointer = Select(keyword.Length, startpointer, endpointer, black);
+                        pointer = Select(keyword.Length, startpointer, endpointer, brush);
                     }
                 }
             }
@@ -2002,24 +2000,24 @@ namespace elteNia.pages {
         /// The caret selection is used to apply the colour. The pointer after the match is returned
         /// so the scan continues beyond it.
         /// </summary>
-        private System.Windows.Documents.TextPointer Select(int length, System.Windows.Documents.TextPointer start, System.Windows.Documents.TextPointer end, System.Windows.Media.SolidColorBrush black) {
+        private System.Windows.Documents.TextPointer Select(int length, System.Windows.Documents.TextPointer start, System.Windows.Documents.TextPointer end, System.Windows.Media.SolidColorBrush brush) {
             System.Windows.Documents.TextSelection textselection = richTextBox.Selection;
             textselection.Select(start, end);
-            textselection.ApplyPropertyValue(System.Windows.Documents.TextElement.ForegroundProperty, black);
+            textselection.ApplyPropertyValue(System.Windows.Documents.TextElement.ForegroundProperty, brush);
             return end.GetNextContextPosition(System.Windows.Documents.LogicalDirection.Forward);
         }
 
         /// <summary>
-        /// now mirrors whether the popup is open. setFry clears it when it closes the popup after a
+        /// isPopupOpen mirrors whether the popup is open. setFry clears it when it closes the popup after a
         /// choice.
         /// </summary>
         private void FayinrenBtn_Click(object sender, System.Windows.RoutedEventArgs e) {
-            if(this.now) {
+            if(this.isPopupOpen) {
                 this.MyPopup.IsOpen = false;
-                this.now = false;
+                this.isPopupOpen = false;
             } else {
                 this.MyPopup.IsOpen = true;
-                this.now = true;
+                this.isPopupOpen = true;
             }
         }
 
