@@ -929,10 +929,10 @@ namespace elteNia.business
                 TextType = TextType.FindValue("text"),
                 VoiceId = VoiceId.FindValue(sname)
             };
-            Stream sss = amazonPollyClient.SynthesizeSpeech(synthesizeSpeechRequest).AudioStream;
+            Stream audioStream = amazonPollyClient.SynthesizeSpeech(synthesizeSpeechRequest).AudioStream;
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
             FileStream fs = new FileStream(path, FileMode.Create);
-            sss.CopyTo(fs);
+            audioStream.CopyTo(fs);
             fs.Flush();
             fs.Close();
             part.FileName = path;
@@ -1047,8 +1047,8 @@ namespace elteNia.business
             model2.sr = 16000;
             model.parameters = model2;
 
-            JdTTS chrome = new JdTTS(paramter.ServerKeyAndSecret);
-            chrome.Synthesis(model, path, part.Text);
+            JdTTS jdTTS = new JdTTS(paramter.ServerKeyAndSecret);
+            jdTTS.Synthesis(model, path, part.Text);
             part.FileName = path;
         }
 
@@ -1058,7 +1058,7 @@ namespace elteNia.business
         {
             // TLS 1.2 is forced for this request. The previous setting is restored only after the
             // call returns normally.
-            SecurityProtocolType oldOSVerions = ServicePointManager.SecurityProtocol;
+            SecurityProtocolType oldSecurityProtocol = ServicePointManager.SecurityProtocol;
             ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".wav";
@@ -1066,7 +1066,7 @@ namespace elteNia.business
             string text = part.Text.Trim();
 
             string sname = paramter.Voice_name.Replace("mc_", "");
-            string strings = "calm";
+            string style = "calm";
             float speed = paramter.Speed / 50f;
             // Pitch 50 gives 1.0. A non-blank emotion intensity replaces the pitch value here.
             float k = paramter.Pitch / 50f;
@@ -1079,16 +1079,16 @@ namespace elteNia.business
             // voice "abcd" with style "sad". A set emotion category then overrides the style.
             if (sname.LastIndexOf("_") > 3)
             {
-                strings = sname.Substring(sname.LastIndexOf("_") + 1);
+                style = sname.Substring(sname.LastIndexOf("_") + 1);
                 sname = sname.Substring(0, sname.LastIndexOf("_"));
             }
             if (paramter.emotion != null)
             {
-                strings = paramter.emotion.category;
+                style = paramter.emotion.category;
             }
-            MicrosoftTextToSpeech.tts(paramter.ServerKeyAndSecret, part.Text, path, sname, strings, speed, k);
+            MicrosoftTextToSpeech.tts(paramter.ServerKeyAndSecret, part.Text, path, sname, style, speed, k);
             part.FileName = path;
-            ServicePointManager.SecurityProtocol = oldOSVerions;
+            ServicePointManager.SecurityProtocol = oldSecurityProtocol;
         }
 
         private void ByteDance_T2S(KDXFText2SoundParamter paramter, Part part, int n)
@@ -1119,8 +1119,8 @@ namespace elteNia.business
             requestBody.audio_config = config;
 
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
-            ByteDanceTextTooVoice speechSougou = new ByteDanceTextTooVoice(skas);
-            speechSougou.Synthesis(requestBody, path);
+            ByteDanceTextTooVoice speechByteDance = new ByteDanceTextTooVoice(skas);
+            speechByteDance.Synthesis(requestBody, path);
             part.FileName = path;
         }
     }
