@@ -623,12 +623,6 @@ namespace elteNia.business
         {
             // This engine writes .wav, while the other iFlytek web paths write .mp3.
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".wav";
-            SynthParamter work_paramter = new SynthParamter();
-            work_paramter.content = part.Text;
-            work_paramter.ts = paramter.Pitch.ToString();
-            work_paramter.speed = paramter.Speed.ToString();
-            work_paramter.vid = paramter.Voice_name;
-            work_paramter.volume = paramter.Volume.ToString();
             KDXFT2S_Web.WebTTSWS(paramter, part, path);
             part.FileName = path;
         }
@@ -642,12 +636,6 @@ namespace elteNia.business
         private void KDXF_T2S_Web(KDXFText2SoundParamter paramter, Part part, int n)
         {
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
-            SynthParamter work_paramter = new SynthParamter();
-            work_paramter.content = part.Text;
-            work_paramter.ts = paramter.Pitch.ToString();
-            work_paramter.speed = paramter.Speed.ToString();
-            work_paramter.vid = paramter.Voice_name;
-            work_paramter.volume = paramter.Volume.ToString();
             KDXFT2S_Web.T2S(paramter, part, path);
             part.FileName = path;
         }
@@ -655,12 +643,6 @@ namespace elteNia.business
         private void Aloud_T2S(KDXFText2SoundParamter paramter, Part part, int n)
         {
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
-            SynthParamter work_paramter = new SynthParamter();
-            work_paramter.content = part.Text;
-            work_paramter.ts = paramter.Pitch.ToString();
-            work_paramter.speed = paramter.Speed.ToString();
-            work_paramter.vid = paramter.Voice_name;
-            work_paramter.volume = paramter.Volume.ToString();
             KDXFT2S_Web.T2S(paramter, part, path);
             part.FileName = path;
         }
