@@ -601,7 +601,6 @@ namespace elteNia.business
             // Not inverted as in the server path: Speed 50 gives 0.5.
             float speed = (float)Convert.ToDouble(paramter.Speed) / 100f;
             int volume = paramter.Volume;
-            string text = part.Text.Trim();
             // Both prefixes are stripped, because "speech_" voices also reach this method when a
             // key exists.
             string sname = paramter.Voice_name.Replace("speech2_", "").Replace("speech_", ""); ;
@@ -853,10 +852,6 @@ namespace elteNia.business
             int pitch_rate = (paramter.Pitch / 10 - 5) * 100;
             string sname = paramter.Voice_name.Replace("ali_", "");
 
-            ServerKeyAndSecret skas = new ServerKeyAndSecret();
-            skas.appKey = "";
-            skas.appId = "";
-            skas.secretKey = "";
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
             string text = part.Text;
 
@@ -1044,8 +1039,6 @@ namespace elteNia.business
             ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".wav";
-
-            string text = part.Text.Trim();
 
             string sname = paramter.Voice_name.Replace("mc_", "");
             string style = "calm";
