@@ -793,7 +793,7 @@ namespace elteNia.business
             int per = int.Parse(paramter.Voice_name.Replace("T_", ""));
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".wav";
 
-            var ResponseContent = TextToVoice.TTSNew(new SortedDictionary<string, object>(StringComparer.Ordinal)
+            TextToVoiceResponse response = TextToVoice.TTSNew(new SortedDictionary<string, object>(StringComparer.Ordinal)
             {
                 { "Version","2019-08-23"},
                 { "Action","TextToVoice"},
@@ -808,7 +808,7 @@ namespace elteNia.business
                 { "PrimaryLanguage",1},
                 { "SampleRate",16000},
                 { "Codec","wav"}
-            }, paramter.ServerKeyAndSecret); TextToVoiceResponse response = ResponseContent;
+            }, paramter.ServerKeyAndSecret);
             bool isSpecial = false;
             // Base64 length must be a multiple of 4. For example, a length of 10 gets two '='
             // appended, making 12.
