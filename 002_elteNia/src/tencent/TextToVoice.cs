@@ -51,13 +51,10 @@ namespace elteNia.tencent
 
             AaiClient client = new AaiClient(cred, "ap-beijing", clientProfile);
 
-            TextToVoiceRequest req = new TextToVoiceRequest();
-            req = TencentCloud.Common.AbstractModel.FromJsonString<TextToVoiceRequest>(Newtonsoft.Json.JsonConvert.SerializeObject(requestParams));
+            TextToVoiceRequest req = TencentCloud.Common.AbstractModel.FromJsonString<TextToVoiceRequest>(Newtonsoft.Json.JsonConvert.SerializeObject(requestParams));
 
 
-            TextToVoiceResponse resp = client.TextToVoice(req);
-
-            return resp;
+            return client.TextToVoice(req);
         }
 
 
