@@ -402,29 +402,28 @@ namespace elteNia.business
         /// </summary>
         private static Dictionary<string, string> getSynthParamter(KDXFText2SoundParamter paramter)
         {
-            string voice = "medium";
+            string speed = "medium";
             if (paramter.Speed <= 20)
             {
-                voice = "x-slow";
+                speed = "x-slow";
             }
             else if (paramter.Speed > 20 && paramter.Speed <= 40)
             {
-                voice = "slow";
+                speed = "slow";
             }
             else if (paramter.Speed > 40 & paramter.Speed <= 60)
             {
-                voice = "medium";
+                speed = "medium";
             }
             else if (paramter.Speed > 60 && paramter.Speed <= 80)
             {
-                voice = "fast";
+                speed = "fast";
             }
             else if (paramter.Speed > 80)
             {
-                voice = "x-fast";
+                speed = "x-fast";
             }
-            Dictionary<string, string> param = new Dictionary<string, string>() { { "vcn", paramter.Voice_name }, { "vol", (paramter.Volume / 10).ToString() }, { "spd", voice }, { "text_put", paramter.Ptext }, { "text_type", "cn" } };
-            return param;
+            return new Dictionary<string, string>() { { "vcn", paramter.Voice_name }, { "vol", (paramter.Volume / 10).ToString() }, { "spd", speed }, { "text_put", paramter.Ptext }, { "text_type", "cn" } };
         }
 
 
