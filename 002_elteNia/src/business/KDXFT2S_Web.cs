@@ -445,7 +445,6 @@ namespace elteNia.business
             System.IO.MemoryStream oStream = new System.IO.MemoryStream();
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             string boundary = "---------------" + DateTime.Now.Ticks.ToString("x");
-            byte[] beginBoundary = Encoding.ASCII.GetBytes("--" + boundary + "\r\n");
             byte[] endBoundary = Encoding.ASCII.GetBytes("--" + boundary + "--\r\n");
             request.Method = "POST";
             request.Timeout = timeOut;
