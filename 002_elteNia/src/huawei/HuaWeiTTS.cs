@@ -84,10 +84,10 @@ namespace elteNia.huawei {
             Signer signer = new Signer(); // API网关控制台上获取到的AppKey和AppSecret 
                 signer.Key = appid;
             signer.Secret = appkey;
-            string str = Properties.Settings.Default.HuaweiTtsUrl + "/v1/" + projectId + "/tts";
-            string str1 = JsonConvert.SerializeObject(requestBody);
-            HttpRequest req = new HttpRequest("POST",new Uri(str),null,null);
-            req.body = str1;
+            string url = Properties.Settings.Default.HuaweiTtsUrl + "/v1/" + projectId + "/tts";
+            string bodyJson = JsonConvert.SerializeObject(requestBody);
+            HttpRequest req = new HttpRequest("POST",new Uri(url),null,null);
+            req.body = bodyJson;
                 req.headers.Add("Content-Type","application/json");
             // The body is written to the HttpWebRequest that Sign returns, after signing.
             HttpWebRequest httpWebR = signer.Sign(req);
@@ -104,13 +104,13 @@ namespace elteNia.huawei {
                     SaveToFile(result,audioSaveFile);
                 }
             }catch(WebException wExc) {
-                HttpWebResponse httpWReponse = (HttpWebResponse)wExc.Response;
+                HttpWebResponse httpWResponse = (HttpWebResponse)wExc.Response;
 
                 // An error status's body is read like any other, so SaveToFile throws its error_code
                 // and error_msg; with no response at all the error itself is thrown.
-                if(httpWReponse != null) {
-                    using(httpWReponse)
-                    using(StreamReader streamReader = new StreamReader(httpWReponse.GetResponseStream())) {
+                if(httpWResponse != null) {
+                    using(httpWResponse)
+                    using(StreamReader streamReader = new StreamReader(httpWResponse.GetResponseStream())) {
                         SaveToFile(streamReader.ReadToEnd(),audioSaveFile);
                     }
                 } else {
