@@ -601,7 +601,6 @@ namespace elteNia.business
             // Not inverted as in the server path: Speed 50 gives 0.5.
             float speed = (float)Convert.ToDouble(paramter.Speed) / 100f;
             int volume = paramter.Volume;
-            string text = part.Text.Trim();
             // Both prefixes are stripped, because "speech_" voices also reach this method when a
             // key exists.
             string sname = paramter.Voice_name.Replace("speech2_", "").Replace("speech_", ""); ;
@@ -623,12 +622,6 @@ namespace elteNia.business
         {
             // This engine writes .wav, while the other iFlytek web paths write .mp3.
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".wav";
-            SynthParamter work_paramter = new SynthParamter();
-            work_paramter.content = part.Text;
-            work_paramter.ts = paramter.Pitch.ToString();
-            work_paramter.speed = paramter.Speed.ToString();
-            work_paramter.vid = paramter.Voice_name;
-            work_paramter.volume = paramter.Volume.ToString();
             KDXFT2S_Web.WebTTSWS(paramter, part, path);
             part.FileName = path;
         }
@@ -642,12 +635,6 @@ namespace elteNia.business
         private void KDXF_T2S_Web(KDXFText2SoundParamter paramter, Part part, int n)
         {
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
-            SynthParamter work_paramter = new SynthParamter();
-            work_paramter.content = part.Text;
-            work_paramter.ts = paramter.Pitch.ToString();
-            work_paramter.speed = paramter.Speed.ToString();
-            work_paramter.vid = paramter.Voice_name;
-            work_paramter.volume = paramter.Volume.ToString();
             KDXFT2S_Web.T2S(paramter, part, path);
             part.FileName = path;
         }
@@ -655,12 +642,6 @@ namespace elteNia.business
         private void Aloud_T2S(KDXFText2SoundParamter paramter, Part part, int n)
         {
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
-            SynthParamter work_paramter = new SynthParamter();
-            work_paramter.content = part.Text;
-            work_paramter.ts = paramter.Pitch.ToString();
-            work_paramter.speed = paramter.Speed.ToString();
-            work_paramter.vid = paramter.Voice_name;
-            work_paramter.volume = paramter.Volume.ToString();
             KDXFT2S_Web.T2S(paramter, part, path);
             part.FileName = path;
         }
@@ -812,7 +793,7 @@ namespace elteNia.business
             int per = int.Parse(paramter.Voice_name.Replace("T_", ""));
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".wav";
 
-            var ResponseContent = TextToVoice.TTSNew(new SortedDictionary<string, object>(StringComparer.Ordinal)
+            TextToVoiceResponse response = TextToVoice.TTSNew(new SortedDictionary<string, object>(StringComparer.Ordinal)
             {
                 { "Version","2019-08-23"},
                 { "Action","TextToVoice"},
@@ -827,7 +808,7 @@ namespace elteNia.business
                 { "PrimaryLanguage",1},
                 { "SampleRate",16000},
                 { "Codec","wav"}
-            }, paramter.ServerKeyAndSecret); TextToVoiceResponse response = ResponseContent;
+            }, paramter.ServerKeyAndSecret);
             bool isSpecial = false;
             // Base64 length must be a multiple of 4. For example, a length of 10 gets two '='
             // appended, making 12.
@@ -871,10 +852,6 @@ namespace elteNia.business
             int pitch_rate = (paramter.Pitch / 10 - 5) * 100;
             string sname = paramter.Voice_name.Replace("ali_", "");
 
-            ServerKeyAndSecret skas = new ServerKeyAndSecret();
-            skas.appKey = "";
-            skas.appId = "";
-            skas.secretKey = "";
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
             string text = part.Text;
 
@@ -929,10 +906,10 @@ namespace elteNia.business
                 TextType = TextType.FindValue("text"),
                 VoiceId = VoiceId.FindValue(sname)
             };
-            Stream sss = amazonPollyClient.SynthesizeSpeech(synthesizeSpeechRequest).AudioStream;
+            Stream audioStream = amazonPollyClient.SynthesizeSpeech(synthesizeSpeechRequest).AudioStream;
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
             FileStream fs = new FileStream(path, FileMode.Create);
-            sss.CopyTo(fs);
+            audioStream.CopyTo(fs);
             fs.Flush();
             fs.Close();
             part.FileName = path;
@@ -1047,8 +1024,8 @@ namespace elteNia.business
             model2.sr = 16000;
             model.parameters = model2;
 
-            JdTTS chrome = new JdTTS(paramter.ServerKeyAndSecret);
-            chrome.Synthesis(model, path, part.Text);
+            JdTTS jdTTS = new JdTTS(paramter.ServerKeyAndSecret);
+            jdTTS.Synthesis(model, path, part.Text);
             part.FileName = path;
         }
 
@@ -1058,15 +1035,13 @@ namespace elteNia.business
         {
             // TLS 1.2 is forced for this request. The previous setting is restored only after the
             // call returns normally.
-            SecurityProtocolType oldOSVerions = ServicePointManager.SecurityProtocol;
+            SecurityProtocolType oldSecurityProtocol = ServicePointManager.SecurityProtocol;
             ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".wav";
 
-            string text = part.Text.Trim();
-
             string sname = paramter.Voice_name.Replace("mc_", "");
-            string strings = "calm";
+            string style = "calm";
             float speed = paramter.Speed / 50f;
             // Pitch 50 gives 1.0. A non-blank emotion intensity replaces the pitch value here.
             float k = paramter.Pitch / 50f;
@@ -1079,16 +1054,16 @@ namespace elteNia.business
             // voice "abcd" with style "sad". A set emotion category then overrides the style.
             if (sname.LastIndexOf("_") > 3)
             {
-                strings = sname.Substring(sname.LastIndexOf("_") + 1);
+                style = sname.Substring(sname.LastIndexOf("_") + 1);
                 sname = sname.Substring(0, sname.LastIndexOf("_"));
             }
             if (paramter.emotion != null)
             {
-                strings = paramter.emotion.category;
+                style = paramter.emotion.category;
             }
-            MicrosoftTextToSpeech.tts(paramter.ServerKeyAndSecret, part.Text, path, sname, strings, speed, k);
+            MicrosoftTextToSpeech.tts(paramter.ServerKeyAndSecret, part.Text, path, sname, style, speed, k);
             part.FileName = path;
-            ServicePointManager.SecurityProtocol = oldOSVerions;
+            ServicePointManager.SecurityProtocol = oldSecurityProtocol;
         }
 
         private void ByteDance_T2S(KDXFText2SoundParamter paramter, Part part, int n)
@@ -1119,8 +1094,8 @@ namespace elteNia.business
             requestBody.audio_config = config;
 
             string path = "temp\\tts_sample" + System.Guid.NewGuid().ToString("N") + ".mp3";
-            ByteDanceTextTooVoice speechSougou = new ByteDanceTextTooVoice(skas);
-            speechSougou.Synthesis(requestBody, path);
+            ByteDanceTextTooVoice speechByteDance = new ByteDanceTextTooVoice(skas);
+            speechByteDance.Synthesis(requestBody, path);
             part.FileName = path;
         }
     }
