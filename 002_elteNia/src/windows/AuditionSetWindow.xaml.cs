@@ -25,7 +25,7 @@ namespace elteNia.windows {
     public partial class AuditionSetWindow : Window {
 
         
-        private MediaPlayer mediaPlaer;
+        private MediaPlayer mediaPlayer;
 
         private ObservableCollection<AuditionPerson> _li;
         private System.Windows.Data.ListCollectionView view;
@@ -447,12 +447,12 @@ namespace elteNia.windows {
                 }
                 // Only one sample plays at a time, so the previous player is stopped before a new
                 // one is made.
-                if (mediaPlaer != null) {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                if (mediaPlayer != null) {
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
                 string path = @"audition//" + ap.id + ".mp3";
                 // Resolves the sample path and rejects any id that would place the file outside
                 // the audition folder, such as one containing "..".
@@ -466,8 +466,8 @@ namespace elteNia.windows {
                 if (!File.Exists(path)) {
                     downLoadMediaFile(String.Format(Settings.Default.AudioSamplesUrl + "/%E8%AF%95%E5%90%AC/{0}.mp3", ap.id), path);
                 }
-                mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
             }
@@ -479,10 +479,10 @@ namespace elteNia.windows {
         }
         private void openHLink_Click(object sender, RoutedEventArgs e) {
             try {
-                if (mediaPlaer != null) {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                if (mediaPlayer != null) {
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
             } catch { }
         }
@@ -534,9 +534,9 @@ namespace elteNia.windows {
         private void Window_Closed(object sender, EventArgs e) {
             // The player is closed here to release the media. The stop link also closes it
             // before dropping the reference.
-            if (mediaPlaer != null) {
-                mediaPlaer.Stop();
-                mediaPlaer.Close();
+            if (mediaPlayer != null) {
+                mediaPlayer.Stop();
+                mediaPlayer.Close();
             }
         }
     }

@@ -47,7 +47,7 @@ namespace elteNia.windows
             }
         }
 
-        private System.Windows.Media.MediaPlayer mediaPlaer;
+        private System.Windows.Media.MediaPlayer mediaPlayer;
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
@@ -59,9 +59,9 @@ namespace elteNia.windows
 
                 // The player is created on the first click and reused, so each Open replaces the
                 // clip still playing.
-                if (mediaPlaer == null)
+                if (mediaPlayer == null)
                 {
-                    mediaPlaer = new System.Windows.Media.MediaPlayer();
+                    mediaPlayer = new System.Windows.Media.MediaPlayer();
                 }
                 // This relative path resolves against the working directory, and the audition
                 // folder must already exist for the download to write into it.
@@ -72,8 +72,8 @@ namespace elteNia.windows
                     // in the catch below.
                     downLoadMediaFile(Settings.Default.AudioSamplesUrl + "/%E8%AF%95%E5%90%AC/" + id + ".mp3", audioPath);
                 }
-                mediaPlaer.Open(new Uri(audioPath, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(audioPath, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             }
             catch (Exception e1)
             {
@@ -121,11 +121,11 @@ namespace elteNia.windows
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // The player is null until a voice has been clicked.
-            if (mediaPlaer != null)
+            if (mediaPlayer != null)
             {
-                mediaPlaer.Stop();
-                mediaPlaer.Close();
-                mediaPlaer = null;
+                mediaPlayer.Stop();
+                mediaPlayer.Close();
+                mediaPlayer = null;
             }
         }
 

@@ -12,7 +12,7 @@ namespace elteNia.windows
     /// </summary>
     public partial class BgMusicWindow : Window
     {
-        private System.Windows.Media.MediaPlayer mediaPlaer;
+        private System.Windows.Media.MediaPlayer mediaPlayer;
         public BgMusicWindow()
         {
             InitializeComponent();
@@ -26,12 +26,12 @@ namespace elteNia.windows
                 string path = getIdByName(name);
                 // One player is reused for every preview, so opening a new track replaces the one
                 // that was playing.
-                if (mediaPlaer == null)
+                if (mediaPlayer == null)
                 {
-                    mediaPlaer = new MediaPlayer();
+                    mediaPlayer = new MediaPlayer();
                 }
-                mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -76,11 +76,11 @@ namespace elteNia.windows
         {
             // Stop before dropping the reference so the preview does not keep sounding after the
             // window closes.
-            if (mediaPlaer != null)
+            if (mediaPlayer != null)
             {
-                mediaPlaer.Stop();
-                mediaPlaer.Close();
-                mediaPlaer = null;
+                mediaPlayer.Stop();
+                mediaPlayer.Close();
+                mediaPlayer = null;
             }
         }
     }

@@ -23,7 +23,7 @@ namespace elteNia.windows
     /// </summary>
     public partial class MoreAuditionWindow : Window
     {
-        private System.Windows.Media.MediaPlayer mediaPlaer;
+        private System.Windows.Media.MediaPlayer mediaPlayer;
         private ObservableCollection<AuditionPerson> _li;
         private System.Windows.Data.ListCollectionView view;
         private string _type="全部";
@@ -140,13 +140,13 @@ namespace elteNia.windows
                 }
 
                 // The previous player is stopped so two previews never overlap.
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
                 // Relative to the current directory; each voice is cached as audition/<id>.mp3 and
                 // fetched only on its first preview.
                 var path = "audition//" + audition.id + ".mp3";
@@ -157,8 +157,8 @@ namespace elteNia.windows
                     downLoadMediaFile(Settings.Default.MediaUrl + "/%E8%AF%95%E5%90%AC/" + audition.id + ".mp3", path);
                 }
 
-                mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -176,11 +176,11 @@ namespace elteNia.windows
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
             }
             catch
