@@ -431,7 +431,7 @@ namespace elteNia.windows {
             } catch (Exception ex) { }
         }
 
-        private void palyHLink_Click(object sender, RoutedEventArgs e) {
+        private void playHLink_Click(object sender, RoutedEventArgs e) {
             try {
                 AuditionPerson ap = dataGrid.SelectedItem as AuditionPerson;
 
@@ -477,7 +477,7 @@ namespace elteNia.windows {
                 client.DownloadFile(new Uri(url), name);
             }
         }
-        private void openHLink_Click(object sender, RoutedEventArgs e) {
+        private void stopHLink_Click(object sender, RoutedEventArgs e) {
             try {
                 if (mediaPlayer != null) {
                     mediaPlayer.Stop();

@@ -122,7 +122,7 @@ namespace elteNia.windows
             }
         }
 
-        private void palyHLink_Click(object sender, RoutedEventArgs e)
+        private void playHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace elteNia.windows
                 webClient.DownloadFile(new Uri(url), name);
             }
         }
-        private void openHLink_Click(object sender, RoutedEventArgs e)
+        private void stopHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
