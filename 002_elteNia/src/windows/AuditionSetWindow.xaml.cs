@@ -163,12 +163,12 @@ namespace elteNia.windows {
                 }
 
 
-                ResetSence(filter);
+                ResetScene(filter);
             } catch (Exception ex) {
             }
         }
 
-        private void ResetSence(String filter) {
+        private void ResetScene(String filter) {
             // The HashSet drops duplicate scenes, but its enumeration order is not guaranteed, so
             // the listed scene order can vary.
             HashSet<String> hs = new HashSet<string>();
@@ -194,11 +194,11 @@ namespace elteNia.windows {
                 ls.Add(cbix);
             }
 
-            senceComboBox.ItemsSource = null;
-            senceComboBox.ItemsSource = ls;
+            sceneComboBox.ItemsSource = null;
+            sceneComboBox.ItemsSource = ls;
             // Selecting index 0 raises SelectionChanged, which applies the provider filter with
             // all scenes.
-            senceComboBox.SelectedIndex = 0;
+            sceneComboBox.SelectedIndex = 0;
         }
 
         private void QueryTb_KeyDown(object sender, KeyEventArgs e) {
@@ -518,9 +518,9 @@ namespace elteNia.windows {
             } catch (Exception ex) { }
         }
         //场景过滤
-        private void senceComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void sceneComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
-                // Clearing ItemsSource in ResetSence raises this with no added item. The index
+                // Clearing ItemsSource in ResetScene raises this with no added item. The index
                 // then throws and the current filter stays until the new list's first item is
                 // selected.
                 ComboBoxItem cbNation = e.AddedItems[0] as ComboBoxItem;
