@@ -523,9 +523,9 @@ namespace elteNia.windows {
                 // Clearing ItemsSource in ResetScene raises this with no added item. The index
                 // then throws and the current filter stays until the new list's first item is
                 // selected.
-                ComboBoxItem cbNation = e.AddedItems[0] as ComboBoxItem;
-                string filter = cbNation.DataContext as string;
-                string filter2 = cbNation.Content as string;
+                ComboBoxItem sceneItem = e.AddedItems[0] as ComboBoxItem;
+                string filter = sceneItem.DataContext as string;
+                string filter2 = sceneItem.Content as string;
                 AuditionPersonFilter ff = new AuditionPersonFilter(filter, filter2);
                 view.Filter = ff.FilterItem;
             } catch (Exception ex) { }
