@@ -286,7 +286,7 @@ namespace elteNia.windows
                 string type= (sender as RadioButton).Content.ToString();
                 // Remembered so the search button and Enter key reuse the last chosen category.
                 _type = type;
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(type, keyword);
             }
             catch
@@ -295,12 +295,12 @@ namespace elteNia.windows
             }
         }
 
-        private void SerchBtn_Click(object sender, RoutedEventArgs e)
+        private void SearchBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 string type = _type;
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(type, keyword);
             }
             catch
@@ -338,13 +338,13 @@ namespace elteNia.windows
             view.Filter = new Predicate<object>(fl.FilterItem);
         }
 
-        private void SerchText_KeyDown(object sender, KeyEventArgs e)
+        private void SearchText_KeyDown(object sender, KeyEventArgs e)
         {
             try
             {
                 if (e.Key == Key.Return)
                 {
-                    SerchBtn_Click(null, null);
+                    SearchBtn_Click(null, null);
                 }
             }
             catch
