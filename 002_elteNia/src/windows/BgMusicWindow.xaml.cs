@@ -23,7 +23,7 @@ namespace elteNia.windows
             try
             {
                 String name = (sender as Button).Content.ToString();
-                string path = getIdByName(name);
+                string path = getPathByName(name);
                 // One player is reused for every preview, so opening a new track replaces the one
                 // that was playing.
                 if (mediaPlayer == null)
@@ -57,7 +57,7 @@ namespace elteNia.windows
         /// Returns column 2 of the first App.bg row whose column 0 equals the button caption, or an
         /// empty string when no row matches.
         /// </summary>
-        private String getIdByName(String content)
+        private String getPathByName(String content)
         {
             String path = String.Empty;
             for (int i = 0; i < App.bg.GetLength(0); i++)
