@@ -20,7 +20,7 @@ namespace elteNia.windows
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            remark = IdTBox.Text;
+            remark = RemarkTBox.Text;
             if (remark.Length > 30)
             {
                 MsgTBox.Text = "备注要求不能大于30字";
@@ -40,7 +40,7 @@ namespace elteNia.windows
         {
             if (!String.IsNullOrWhiteSpace(orderInfo))
             {
-                NameTBox.Text = orderInfo;
+                OrderInfoTBox.Text = orderInfo;
             }
         }
     }
