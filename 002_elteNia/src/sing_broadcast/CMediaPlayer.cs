@@ -191,7 +191,7 @@ namespace sing_broadcast
         /// 总时间  
         /// </summary>  
         /// <returns></returns>  
-        public Duration GetNatualDuration()
+        public Duration GetNaturalDuration()
         {
             return Players.NaturalDuration;
         }
