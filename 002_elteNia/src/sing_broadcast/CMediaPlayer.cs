@@ -76,9 +76,9 @@ namespace sing_broadcast
 
         private CMediaPlayer()
         {
-            Players = new System.Windows.Media.MediaPlayer();
-            Players.MediaEnded += OnNext;
-            Players.MediaFailed += OnNext;
+            Player = new System.Windows.Media.MediaPlayer();
+            Player.MediaEnded += OnNext;
+            Player.MediaFailed += OnNext;
         }
 
         void OnNext(object sender, EventArgs e)
@@ -89,7 +89,7 @@ namespace sing_broadcast
             }
         }
 
-        public System.Windows.Media.MediaPlayer Players;
+        public System.Windows.Media.MediaPlayer Player;
         /// <summary>
         /// 播放（在线）
         /// </summary>
@@ -101,8 +101,8 @@ namespace sing_broadcast
             {
                 string path = string.Empty;
                 path = MusicDownload(url, fileName);
-                Players.Open(new System.Uri(path));
-                Players.Play();
+                Player.Open(new System.Uri(path));
+                Player.Play();
             }
             catch
             {
@@ -120,9 +120,9 @@ namespace sing_broadcast
         {
             try
             {
-                Players.Pause();
-                Players.Open(new Uri(localPath, UriKind.RelativeOrAbsolute));
-                Players.Play();
+                Player.Pause();
+                Player.Open(new Uri(localPath, UriKind.RelativeOrAbsolute));
+                Player.Play();
             }
             catch
             {
@@ -137,7 +137,7 @@ namespace sing_broadcast
         /// </summary>
         public void ContinuePlay()
         {
-            Players.Play();
+            Player.Play();
         }
 
         /// <summary>  
@@ -145,14 +145,14 @@ namespace sing_broadcast
         /// </summary>  
         public void Pause()
         {
-            Players.Pause();
+            Player.Pause();
         }
         /// <summary>  
         ///停止  
         /// </summary>  
         public void Stop()
         {
-            Players.Stop();
+            Player.Stop();
         }
 
         /// <summary>
@@ -164,28 +164,28 @@ namespace sing_broadcast
         /// </summary>
         public void SetVolume(double volume)
         {
-            this.Players.Volume = volume;
+            this.Player.Volume = volume;
         }
         /// <summary>
         /// 设置静音
         /// </summary>
         public void SetMuted(bool isMuted)
         {
-            this.Players.IsMuted = isMuted;
+            this.Player.IsMuted = isMuted;
         }
         /// <summary>  
         /// 播放速率  
         /// </summary>  
         public void SetSpeedRatio(double speedRatio)
         {
-            Players.SpeedRatio = speedRatio;
+            Player.SpeedRatio = speedRatio;
         }
         /// <summary>  
         /// 时间进度条  
         /// </summary>  
         public void SetPosition(TimeSpan timeSpan)
         {
-            Players.Position = timeSpan;
+            Player.Position = timeSpan;
         }
         /// <summary>  
         /// 总时间  
@@ -193,7 +193,7 @@ namespace sing_broadcast
         /// <returns></returns>  
         public Duration GetNaturalDuration()
         {
-            return Players.NaturalDuration;
+            return Player.NaturalDuration;
         }
 
         /// <summary>  
@@ -201,7 +201,7 @@ namespace sing_broadcast
         /// </summary>  
         public TimeSpan GetCurrentPosition()
         {
-            return Players.Position;
+            return Player.Position;
         }
 
         /// <summary>
