@@ -229,11 +229,9 @@ namespace sing_broadcast
                 using (var ns = ((HttpWebResponse)WebRequest.Create(url).GetResponse()).GetResponseStream())
                 {
                     var bytes = new byte[1024];
-                    var osize = 0;
                     var size = ns.Read(bytes, 0, bytes.Length);
                     while (size > 0)
                     {
-                        osize += size;
                         fs.Write(bytes, 0, size);
                         size = ns.Read(bytes, 0, bytes.Length);
                     }
