@@ -41,8 +41,8 @@ namespace elteNia.control.help
                 // Text before the first "{" in the reply is dropped before parsing. With no "{"
                 // the Substring throws, and type and end time stay blank.
                 int index = result.IndexOf("{");
-                string abc = result.Substring(index);
-                Vip vip = JsonConvert.DeserializeObject<Vip>(abc);
+                string json = result.Substring(index);
+                Vip vip = JsonConvert.DeserializeObject<Vip>(json);
                 this.leixing.Text = vip.type;
                 this.shijian.Text = vip.endTime;
             }
