@@ -133,7 +133,7 @@ namespace elteNia.windows
                     Properties.Settings.Default.Version = vip.version;
                     Properties.Settings.Default.Save();
 
-                    LognBtn.IsEnabled = true;
+                    LoginBtn.IsEnabled = true;
                     msgTb.Text = "验证通过，请登录";
                 }
                 else
@@ -184,7 +184,7 @@ namespace elteNia.windows
             }
         }
 
-        private void LognBtn_Click(object sender, RoutedEventArgs e)
+        private void LoginBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
