@@ -362,12 +362,12 @@ namespace elteNia
                 e.Handled = true;
                 // With no link set, DataContext is null and ToString throws; the catch turns that
                 // click into a no-op.
-                string filePath = MsgTBlock.DataContext.ToString();
+                string link = MsgTBlock.DataContext.ToString();
                 Uri uri;
                 // Only absolute http or https addresses reach Process.Start, so the status line
                 // never launches a local file or program.
-                if (!string.IsNullOrWhiteSpace(filePath)
-                    && Uri.TryCreate(filePath.Trim(), UriKind.Absolute, out uri)
+                if (!string.IsNullOrWhiteSpace(link)
+                    && Uri.TryCreate(link.Trim(), UriKind.Absolute, out uri)
                     && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
                 {
                     Process.Start(uri.AbsoluteUri);
