@@ -25,7 +25,7 @@ namespace elteNia.windows {
     public partial class AuditionSetWindow : Window {
 
         
-        private MediaPlayer mediaPlaer;
+        private MediaPlayer mediaPlayer;
 
         private ObservableCollection<AuditionPerson> _li;
         private System.Windows.Data.ListCollectionView view;
@@ -163,12 +163,12 @@ namespace elteNia.windows {
                 }
 
 
-                ResetSence(filter);
+                ResetScene(filter);
             } catch (Exception ex) {
             }
         }
 
-        private void ResetSence(String filter) {
+        private void ResetScene(String filter) {
             // The HashSet drops duplicate scenes, but its enumeration order is not guaranteed, so
             // the listed scene order can vary.
             HashSet<String> hs = new HashSet<string>();
@@ -194,11 +194,11 @@ namespace elteNia.windows {
                 ls.Add(cbix);
             }
 
-            senceComboBox.ItemsSource = null;
-            senceComboBox.ItemsSource = ls;
+            sceneComboBox.ItemsSource = null;
+            sceneComboBox.ItemsSource = ls;
             // Selecting index 0 raises SelectionChanged, which applies the provider filter with
             // all scenes.
-            senceComboBox.SelectedIndex = 0;
+            sceneComboBox.SelectedIndex = 0;
         }
 
         private void QueryTb_KeyDown(object sender, KeyEventArgs e) {
@@ -431,7 +431,7 @@ namespace elteNia.windows {
             } catch (Exception ex) { }
         }
 
-        private void palyHLink_Click(object sender, RoutedEventArgs e) {
+        private void playHLink_Click(object sender, RoutedEventArgs e) {
             try {
                 AuditionPerson ap = dataGrid.SelectedItem as AuditionPerson;
 
@@ -447,12 +447,12 @@ namespace elteNia.windows {
                 }
                 // Only one sample plays at a time, so the previous player is stopped before a new
                 // one is made.
-                if (mediaPlaer != null) {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                if (mediaPlayer != null) {
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
                 string path = @"audition//" + ap.id + ".mp3";
                 // Resolves the sample path and rejects any id that would place the file outside
                 // the audition folder, such as one containing "..".
@@ -466,8 +466,8 @@ namespace elteNia.windows {
                 if (!File.Exists(path)) {
                     downLoadMediaFile(String.Format(Settings.Default.AudioSamplesUrl + "/%E8%AF%95%E5%90%AC/{0}.mp3", ap.id), path);
                 }
-                mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
             }
@@ -477,12 +477,12 @@ namespace elteNia.windows {
                 client.DownloadFile(new Uri(url), name);
             }
         }
-        private void openHLink_Click(object sender, RoutedEventArgs e) {
+        private void stopHLink_Click(object sender, RoutedEventArgs e) {
             try {
-                if (mediaPlaer != null) {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                if (mediaPlayer != null) {
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
             } catch { }
         }
@@ -518,14 +518,14 @@ namespace elteNia.windows {
             } catch (Exception ex) { }
         }
         //场景过滤
-        private void senceComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void sceneComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
-                // Clearing ItemsSource in ResetSence raises this with no added item. The index
+                // Clearing ItemsSource in ResetScene raises this with no added item. The index
                 // then throws and the current filter stays until the new list's first item is
                 // selected.
-                ComboBoxItem cbNation = e.AddedItems[0] as ComboBoxItem;
-                string filter = cbNation.DataContext as string;
-                string filter2 = cbNation.Content as string;
+                ComboBoxItem sceneItem = e.AddedItems[0] as ComboBoxItem;
+                string filter = sceneItem.DataContext as string;
+                string filter2 = sceneItem.Content as string;
                 AuditionPersonFilter ff = new AuditionPersonFilter(filter, filter2);
                 view.Filter = ff.FilterItem;
             } catch (Exception ex) { }
@@ -534,9 +534,9 @@ namespace elteNia.windows {
         private void Window_Closed(object sender, EventArgs e) {
             // The player is closed here to release the media. The stop link also closes it
             // before dropping the reference.
-            if (mediaPlaer != null) {
-                mediaPlaer.Stop();
-                mediaPlaer.Close();
+            if (mediaPlayer != null) {
+                mediaPlayer.Stop();
+                mediaPlayer.Close();
             }
         }
     }

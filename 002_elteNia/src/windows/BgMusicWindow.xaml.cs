@@ -12,7 +12,7 @@ namespace elteNia.windows
     /// </summary>
     public partial class BgMusicWindow : Window
     {
-        private System.Windows.Media.MediaPlayer mediaPlaer;
+        private System.Windows.Media.MediaPlayer mediaPlayer;
         public BgMusicWindow()
         {
             InitializeComponent();
@@ -23,15 +23,15 @@ namespace elteNia.windows
             try
             {
                 String name = (sender as Button).Content.ToString();
-                string path = getIdByName(name);
+                string path = getPathByName(name);
                 // One player is reused for every preview, so opening a new track replaces the one
                 // that was playing.
-                if (mediaPlaer == null)
+                if (mediaPlayer == null)
                 {
-                    mediaPlaer = new MediaPlayer();
+                    mediaPlayer = new MediaPlayer();
                 }
-                mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -57,7 +57,7 @@ namespace elteNia.windows
         /// Returns column 2 of the first App.bg row whose column 0 equals the button caption, or an
         /// empty string when no row matches.
         /// </summary>
-        private String getIdByName(String content)
+        private String getPathByName(String content)
         {
             String path = String.Empty;
             for (int i = 0; i < App.bg.GetLength(0); i++)
@@ -76,11 +76,11 @@ namespace elteNia.windows
         {
             // Stop before dropping the reference so the preview does not keep sounding after the
             // window closes.
-            if (mediaPlaer != null)
+            if (mediaPlayer != null)
             {
-                mediaPlaer.Stop();
-                mediaPlaer.Close();
-                mediaPlaer = null;
+                mediaPlayer.Stop();
+                mediaPlayer.Close();
+                mediaPlayer = null;
             }
         }
     }

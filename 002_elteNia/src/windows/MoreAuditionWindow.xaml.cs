@@ -23,7 +23,7 @@ namespace elteNia.windows
     /// </summary>
     public partial class MoreAuditionWindow : Window
     {
-        private System.Windows.Media.MediaPlayer mediaPlaer;
+        private System.Windows.Media.MediaPlayer mediaPlayer;
         private ObservableCollection<AuditionPerson> _li;
         private System.Windows.Data.ListCollectionView view;
         private string _type="全部";
@@ -122,7 +122,7 @@ namespace elteNia.windows
             }
         }
 
-        private void palyHLink_Click(object sender, RoutedEventArgs e)
+        private void playHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -140,13 +140,13 @@ namespace elteNia.windows
                 }
 
                 // The previous player is stopped so two previews never overlap.
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
                 // Relative to the current directory; each voice is cached as audition/<id>.mp3 and
                 // fetched only on its first preview.
                 var path = "audition//" + audition.id + ".mp3";
@@ -157,8 +157,8 @@ namespace elteNia.windows
                     downLoadMediaFile(Settings.Default.MediaUrl + "/%E8%AF%95%E5%90%AC/" + audition.id + ".mp3", path);
                 }
 
-                mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -172,15 +172,15 @@ namespace elteNia.windows
                 webClient.DownloadFile(new Uri(url), name);
             }
         }
-        private void openHLink_Click(object sender, RoutedEventArgs e)
+        private void stopHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
             }
             catch
@@ -286,7 +286,7 @@ namespace elteNia.windows
                 string type= (sender as RadioButton).Content.ToString();
                 // Remembered so the search button and Enter key reuse the last chosen category.
                 _type = type;
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(type, keyword);
             }
             catch
@@ -295,12 +295,12 @@ namespace elteNia.windows
             }
         }
 
-        private void SerchBtn_Click(object sender, RoutedEventArgs e)
+        private void SearchBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 string type = _type;
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(type, keyword);
             }
             catch
@@ -338,13 +338,13 @@ namespace elteNia.windows
             view.Filter = new Predicate<object>(fl.FilterItem);
         }
 
-        private void SerchText_KeyDown(object sender, KeyEventArgs e)
+        private void SearchText_KeyDown(object sender, KeyEventArgs e)
         {
             try
             {
                 if (e.Key == Key.Return)
                 {
-                    SerchBtn_Click(null, null);
+                    SearchBtn_Click(null, null);
                 }
             }
             catch
