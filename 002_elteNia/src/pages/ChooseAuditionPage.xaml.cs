@@ -29,7 +29,7 @@ namespace elteNia.pages
     /// </summary>
     public partial class ChooseAuditionPage : Page, IBasePage
     {
-        private MediaPlayer mediaPlaer;
+        private MediaPlayer mediaPlayer;
         private ObservableCollection<AuditionPerson> _li;
         private List<AuditionPerson> list;
         private ListCollectionView view;
@@ -377,11 +377,11 @@ namespace elteNia.pages
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
                     if (isClosePopup)
                     {
-                        mediaPlaer.Stop();
+                        mediaPlayer.Stop();
                     }
                 }
                 AuditionPerson fi = dataGrid.SelectedItem as AuditionPerson;
@@ -428,13 +428,13 @@ namespace elteNia.pages
                     return;
                 }
                 // Each preview gets a fresh MediaPlayer after the old one is stopped.
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
                 // Cached samples live under audition in the working directory, named by voice id.
                 string path = "audition//" + fi.id + ".mp3";
                 if (!File.Exists(path))
@@ -444,8 +444,8 @@ namespace elteNia.pages
                 }
                 else
                 {
-                    mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                    mediaPlaer.Play();
+                    mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                    mediaPlayer.Play();
                 }               
             }
             catch (System.Exception ee)
@@ -466,8 +466,8 @@ namespace elteNia.pages
                 {
                     client.DownloadFile(new Uri(url), filePath);
                 }
-                mediaPlaer.Open(new Uri(filePath, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(filePath, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             }
             catch (Exception ee)
             {
@@ -502,9 +502,9 @@ namespace elteNia.pages
                         Dispatcher.BeginInvoke(new Action(() => {
                             msg.Content = "...";
                             // Synthesis failed (path is null) or playback was stopped meanwhile.
-                            if (path == null || mediaPlaer == null) return;
-                            mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                            mediaPlaer.Play();
+                            if (path == null || mediaPlayer == null) return;
+                            mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                            mediaPlayer.Play();
                         }), DispatcherPriority.SystemIdle);
                         //临时文件转换为mp3并上传服务器，使用时从服务器下载．
                         if (!(path.EndsWith(".mp3", StringComparison.CurrentCultureIgnoreCase)))
@@ -574,11 +574,11 @@ namespace elteNia.pages
             try
             {
                 // Clearing the field makes the next preview build a new player.
-                if(mediaPlaer!=null)
+                if(mediaPlayer!=null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }          
             }
             catch
@@ -672,9 +672,9 @@ namespace elteNia.pages
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             // The player is stopped but kept, so a later load still holds the same instance.
-            if(mediaPlaer!=null)
+            if(mediaPlayer!=null)
             {
-                mediaPlaer.Stop();
+                mediaPlayer.Stop();
             }
         }
     }
