@@ -411,7 +411,7 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void palyHLink_Click(object sender, RoutedEventArgs e)
+        private void playHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -603,7 +603,7 @@ namespace elteNia.pages
             {
                 // Preview and selection each have their own try, so a failed preview still selects
                 // the voice.
-                palyHLink_Click(null, null);
+                playHLink_Click(null, null);
             }
             catch { }
             try
