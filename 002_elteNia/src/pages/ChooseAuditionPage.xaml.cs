@@ -569,7 +569,7 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void openHLink_Click(object sender, RoutedEventArgs e)
+        private void stopHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
