@@ -121,7 +121,7 @@ namespace elteNia.pages
                     {
                         string type = rb.Content.ToString();
                         _type = type;
-                        string keyword = SerchText.Text.Trim();
+                        string keyword = SearchText.Text.Trim();
                         filterData(type, keyword);
                         break;
                     }
@@ -244,7 +244,7 @@ namespace elteNia.pages
             {
                 string type = (sender as RadioButton).Content.ToString();
                 _type = type;
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(type, keyword);
             }
             catch
@@ -258,11 +258,11 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SerchBtn_Click(object sender, RoutedEventArgs e)
+        private void SearchBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(_type, keyword);
             }
             catch
@@ -350,14 +350,14 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SerchText_KeyDown(object sender, KeyEventArgs e)
+        private void SearchText_KeyDown(object sender, KeyEventArgs e)
         {
             try
             {
                 if (e.Key == Key.Enter)
                 {
                     // The search handler does not read its arguments, so nulls are passed.
-                    SerchBtn_Click(null, null);
+                    SearchBtn_Click(null, null);
                 }
             }
             catch
