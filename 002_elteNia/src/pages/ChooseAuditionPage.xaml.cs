@@ -556,8 +556,7 @@ namespace elteNia.pages
                 // FileName, and an empty part list makes First throw, which returns null.
                 param.setAllPart(fyrParam.getAllPart());
                 text2Sound.DoText2Sound(param);
-                String audioPath = param.getAllPart().First().FileName;
-                return audioPath;
+                return param.getAllPart().First().FileName;
             }
             catch (Exception)
             {
