@@ -42,7 +42,7 @@ namespace elteNia.pages
         private List<ComboBoxItem> bglist; // Background music
 
         private ObservableCollection<DubWork> _li;
-        MediaPlayer mediaPlaer;
+        MediaPlayer mediaPlayer;
         private Semaphore _s = new Semaphore(0, 1);
         string zdyInputFile;
         private bool isWbjy = false; // Background music loop
@@ -872,11 +872,11 @@ namespace elteNia.pages
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
             }
             catch { }
@@ -899,13 +899,13 @@ namespace elteNia.pages
                     return;
                 }
 
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
 
                 string dir = CheckAuditionPath("audition//" + dw.dubber);
                 if (!Directory.Exists(dir))
@@ -934,9 +934,9 @@ namespace elteNia.pages
                     downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
-                mediaPlaer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Volume = 1;
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Volume = 1;
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -1007,13 +1007,13 @@ namespace elteNia.pages
                 }
 
                 // The previous player is stopped so that two samples never play at once.
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
 
                 string dir = CheckAuditionPath("audition//" + dw.dubber);
                 if (!Directory.Exists(dir))
@@ -1045,9 +1045,9 @@ namespace elteNia.pages
                     downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
-                mediaPlaer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Volume = 1;
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Volume = 1;
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -1059,12 +1059,12 @@ namespace elteNia.pages
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
                     // Setting the player to null means the next 试听 creates a new one.
-                    mediaPlaer = null;
+                    mediaPlayer = null;
                 }
             }
             catch { }
