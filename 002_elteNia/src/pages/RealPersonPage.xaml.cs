@@ -868,7 +868,7 @@ namespace elteNia.pages
             }
         }
 
-        private void openHLink_Click(object sender, RoutedEventArgs e)
+        private void stopHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -882,7 +882,7 @@ namespace elteNia.pages
             catch { }
         }
 
-        private void palyHLink_Click(object sender, RoutedEventArgs e)
+        private void playHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
