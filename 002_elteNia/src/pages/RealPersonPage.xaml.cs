@@ -1318,7 +1318,7 @@ namespace elteNia.pages
                 // Selecting it first lets its SelectionChanged reload of the grid happen before
                 // the search results are bound below.
                 this.comboBoxFayinren.SelectedIndex = n - 1;
-                string keywords = this.serchTb.Text.Trim();
+                string keywords = this.searchTb.Text.Trim();
                 string url = "/selectWorks";
                 Dictionary<string, string> paramter = new Dictionary<string, string>();
                 paramter.Add("keywords", keywords);
@@ -1344,7 +1344,7 @@ namespace elteNia.pages
             }
         }
 
-        private void serchTb_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void searchTb_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
