@@ -319,21 +319,21 @@ namespace elteNia.pages
         {
             try
             {
-                KDXFText2SoundParamter ccip_ = new KDXFText2SoundParamter();
-                ccip_.Pitch = fyrParam.Pitch;
-                ccip_.Rdn = 2;
-                ccip_.Speed = fyrParam.Speed;
-                ccip_.Sample_rate = 16000;
-                ccip_.Text_encoding = "gb2312";
-                ccip_.Voice_name = fyrParam.Voice_name;
-                ccip_.Volume = fyrParam.Volume;
-                ccip_.Ptext = fyrParam.Ptext;
+                KDXFText2SoundParamter param = new KDXFText2SoundParamter();
+                param.Pitch = fyrParam.Pitch;
+                param.Rdn = 2;
+                param.Speed = fyrParam.Speed;
+                param.Sample_rate = 16000;
+                param.Text_encoding = "gb2312";
+                param.Voice_name = fyrParam.Voice_name;
+                param.Volume = fyrParam.Volume;
+                param.Ptext = fyrParam.Ptext;
                 string tempLocalFile = "tts_sample.wav";
 
                 Text2Sound _text = new Text2Sound();
-                ccip_.setAllPart(fyrParam.getAllPart());
+                param.setAllPart(fyrParam.getAllPart());
                 showMsg("开始配音...");
-                _text.DoText2Sound(ccip_);
+                _text.DoText2Sound(param);
 
                 showMsg("正在配音...");
                 //2.调用混音程序
@@ -348,11 +348,11 @@ namespace elteNia.pages
 
                 if (Environment.OSVersion.Version.Major >= 6)
                 {
-                    mixer.doMix(ccip_.getAllPart(), isWbjy, isNTimes);
+                    mixer.doMix(param.getAllPart(), isWbjy, isNTimes);
                 }
                 else
                 {
-                    mixer.doMix4XP(ccip_.getAllPart(), isWbjy, isNTimes);
+                    mixer.doMix4XP(param.getAllPart(), isWbjy, isNTimes);
                 }
                 showMsg("配音完成。");
             }
@@ -698,8 +698,8 @@ namespace elteNia.pages
                 paramter.Add("fyr", fyr);
                 paramter.Add("bgmusic", workName);
                 // The script is sent as Base64 of its UTF-8 bytes.
-                string ccip_4 = Convert.ToBase64String(Encoding.GetEncoding("utf-8").GetBytes(content1));
-                paramter.Add("content", ccip_4);
+                string base64Content = Convert.ToBase64String(Encoding.GetEncoding("utf-8").GetBytes(content1));
+                paramter.Add("content", base64Content);
                 paramter.Add("fyrYusu", "51");
                 paramter.Add("fyrYudiao", "51");
                 paramter.Add("fyrYinliang", "100");
