@@ -591,7 +591,7 @@ namespace elteNia.pages
                     workName = dw.name;
                 }
                 //作品分享列表的id，同时是oss的objectId
-                string oid = DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + getExtent();
+                string oid = DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + getExtension();
                 this._workId = oid;
 
                 //发音人的信息
@@ -761,7 +761,7 @@ namespace elteNia.pages
         /// 获取文件后缀
         /// </summary>
         /// <returns></returns>
-        private string getExtent()
+        private string getExtension()
         {
             try
             {
