@@ -302,7 +302,7 @@ namespace elteNia.pages
         // This gets the out put file name
         private string SelectSaveFile(object name, string extension)
         {
-            var currentDirectroy = Environment.CurrentDirectory;
+            var currentDirectory = Environment.CurrentDirectory;
             var sf = new SaveFileDialog();
             sf.FileName = Path.GetFileNameWithoutExtension("yixun配音");
             sf.Filter = extension;
@@ -311,7 +311,7 @@ namespace elteNia.pages
             {
                 file = sf.FileName;
             }
-            Environment.CurrentDirectory = currentDirectroy;
+            Environment.CurrentDirectory = currentDirectory;
             return file;
         }
 
@@ -1115,11 +1115,11 @@ namespace elteNia.pages
                 }
 
                 string file;
-                var currentDirectroy = Environment.CurrentDirectory;
+                var currentDirectory = Environment.CurrentDirectory;
                 file = FileDialogUtil.SelectSaveFile2(dw.name, "mp3文件|*.mp3");
                 // The save dialog can change the current directory. It is restored because the
                 // relative "audition" paths depend on it.
-                Environment.CurrentDirectory = currentDirectroy;
+                Environment.CurrentDirectory = currentDirectory;
                 if (string.IsNullOrEmpty(file))
                 {
                     return;
