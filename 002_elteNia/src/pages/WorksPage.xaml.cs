@@ -98,7 +98,7 @@ namespace elteNia.pages
 
                 if ("机器合成".Equals(select.Type))
                 {
-                    Process.Start((string)select.FileName);
+                    Process.Start(select.FileName);
                     return;
                 }
                 else if ("真人配音".Equals(select.Type))
@@ -108,7 +108,7 @@ namespace elteNia.pages
                         // Finished human recordings are cached as temp\<id>.mp3 relative to the
                         // current directory and downloaded from OssKey only when the file is
                         // absent.
-                        String path = "temp\\" + (String)select.FileName + ".mp3";
+                        String path = "temp\\" + select.FileName + ".mp3";
                         if (!File.Exists(path))
                         {
                             OperateHttpWeb.HttpDownload(select.OssKey, path);
@@ -205,10 +205,10 @@ namespace elteNia.pages
                     // again.
                     string ossKey = select.OssKey;
                     if(string.IsNullOrWhiteSpace(ossKey)){
-                        String path = ((string)select.FileName).Replace(".wav", ".mp3");
+                        String path = select.FileName.Replace(".wav", ".mp3");
                         if (!File.Exists(path))
                         {
-                            using (AudioFileReader reader = new AudioFileReader((string)select.FileName))
+                            using (AudioFileReader reader = new AudioFileReader(select.FileName))
                             {
                                 // Configure the encoder with the source file's information
                                 using (LameMP3FileWriter writer = new LameMP3FileWriter(path, reader.WaveFormat, LAMEPreset.ABR_128, null))
@@ -376,7 +376,7 @@ namespace elteNia.pages
                     if ("完成".Equals(select.Status))
                     {
                         // For human works the MP3 is put in temp\<id>.mp3 before the tab switch.
-                        String path = "temp\\" + (String)select.FileName + ".mp3";
+                        String path = "temp\\" + select.FileName + ".mp3";
                         if (!File.Exists(path))
                         {
                             OperateHttpWeb.HttpDownload(select.OssKey, path);
@@ -652,7 +652,7 @@ namespace elteNia.pages
                     // folder.
                     String tempCurpath = System.Environment.CurrentDirectory;
 
-                    string srcFile = (string)select.FileName;
+                    string srcFile = select.FileName;
 
                     string savePath = FileDialogUtil.SelectSaveFile("", "mp3文件|*.mp3|wav文件|*.wav");
                     System.Environment.CurrentDirectory = tempCurpath;
@@ -700,7 +700,7 @@ namespace elteNia.pages
                         String tempCurpath = System.Environment.CurrentDirectory;
                         // This absolute path names the same cache file as the relative
                         // temp\<id>.mp3 used elsewhere.
-                        String path = tempCurpath + "\\temp\\" + (String)select.FileName + ".mp3";
+                        String path = tempCurpath + "\\temp\\" + select.FileName + ".mp3";
                         String savePath = FileDialogUtil.SelectSaveFile("", "mp3文件|*.mp3");
                         System.Environment.CurrentDirectory = tempCurpath;
                         if (string.IsNullOrEmpty(savePath))
