@@ -317,8 +317,7 @@ namespace elteNia.pages
             }
             if (pos > -1)
             {
-                String tempfilename = bg_music.Substring(pos + 1);
-                return tempfilename;
+                return bg_music.Substring(pos + 1);
             }
             return bg_music;
         }
