@@ -454,7 +454,7 @@ namespace elteNia.pages
 
                 SQLiteDataReader reader = null;
 
-                string[] fileds = new string[] { "id",
+                string[] fields = new string[] { "id",
                                         "title",
                                         "type",
                                         "create_time",
@@ -479,14 +479,14 @@ namespace elteNia.pages
                     String[] _wheres_compares = new string[] { "!=" };
                     String[] _wheres_value = new string[] { "'dub'" };
 
-                    reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
+                    reader = SqLiteFactory.GetInstance().ReadTable("works", fields, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
                 }
                 else
                 {
                     String[] _wheres = new string[] { "type" };
                     String[] _wheres_compares = new string[] { "=" };
                     String[] _wheres_value = new string[] { "'" + type + "'" };
-                    reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
+                    reader = SqLiteFactory.GetInstance().ReadTable("works", fields, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
                 }
                 ObservableCollection<Works> li = new ObservableCollection<Works>();
                 // A NULL in any column read below makes GetString or GetInt32 throw. The catch
