@@ -29,7 +29,7 @@ namespace elteNia.pages
     /// </summary>
     public partial class ChooseAuditionPage : Page, IBasePage
     {
-        private MediaPlayer mediaPlaer;
+        private MediaPlayer mediaPlayer;
         private ObservableCollection<AuditionPerson> _li;
         private List<AuditionPerson> list;
         private ListCollectionView view;
@@ -121,7 +121,7 @@ namespace elteNia.pages
                     {
                         string type = rb.Content.ToString();
                         _type = type;
-                        string keyword = SerchText.Text.Trim();
+                        string keyword = SearchText.Text.Trim();
                         filterData(type, keyword);
                         break;
                     }
@@ -244,7 +244,7 @@ namespace elteNia.pages
             {
                 string type = (sender as RadioButton).Content.ToString();
                 _type = type;
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(type, keyword);
             }
             catch
@@ -258,11 +258,11 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SerchBtn_Click(object sender, RoutedEventArgs e)
+        private void SearchBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                string keyword = SerchText.Text.Trim();
+                string keyword = SearchText.Text.Trim();
                 filterData(_type, keyword);
             }
             catch
@@ -350,14 +350,14 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SerchText_KeyDown(object sender, KeyEventArgs e)
+        private void SearchText_KeyDown(object sender, KeyEventArgs e)
         {
             try
             {
                 if (e.Key == Key.Enter)
                 {
                     // The search handler does not read its arguments, so nulls are passed.
-                    SerchBtn_Click(null, null);
+                    SearchBtn_Click(null, null);
                 }
             }
             catch
@@ -377,11 +377,11 @@ namespace elteNia.pages
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
                     if (isClosePopup)
                     {
-                        mediaPlaer.Stop();
+                        mediaPlayer.Stop();
                     }
                 }
                 AuditionPerson fi = dataGrid.SelectedItem as AuditionPerson;
@@ -411,7 +411,7 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void palyHLink_Click(object sender, RoutedEventArgs e)
+        private void playHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -428,13 +428,13 @@ namespace elteNia.pages
                     return;
                 }
                 // Each preview gets a fresh MediaPlayer after the old one is stopped.
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
                 // Cached samples live under audition in the working directory, named by voice id.
                 string path = "audition//" + fi.id + ".mp3";
                 if (!File.Exists(path))
@@ -444,8 +444,8 @@ namespace elteNia.pages
                 }
                 else
                 {
-                    mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                    mediaPlaer.Play();
+                    mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                    mediaPlayer.Play();
                 }               
             }
             catch (System.Exception ee)
@@ -466,8 +466,8 @@ namespace elteNia.pages
                 {
                     client.DownloadFile(new Uri(url), filePath);
                 }
-                mediaPlaer.Open(new Uri(filePath, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(filePath, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Play();
             }
             catch (Exception ee)
             {
@@ -502,9 +502,9 @@ namespace elteNia.pages
                         Dispatcher.BeginInvoke(new Action(() => {
                             msg.Content = "...";
                             // Synthesis failed (path is null) or playback was stopped meanwhile.
-                            if (path == null || mediaPlaer == null) return;
-                            mediaPlaer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
-                            mediaPlaer.Play();
+                            if (path == null || mediaPlayer == null) return;
+                            mediaPlayer.Open(new Uri(path, UriKind.RelativeOrAbsolute));
+                            mediaPlayer.Play();
                         }), DispatcherPriority.SystemIdle);
                         //临时文件转换为mp3并上传服务器，使用时从服务器下载．
                         if (!(path.EndsWith(".mp3", StringComparison.CurrentCultureIgnoreCase)))
@@ -556,8 +556,7 @@ namespace elteNia.pages
                 // FileName, and an empty part list makes First throw, which returns null.
                 param.setAllPart(fyrParam.getAllPart());
                 text2Sound.DoText2Sound(param);
-                String audioPath = param.getAllPart().First().FileName;
-                return audioPath;
+                return param.getAllPart().First().FileName;
             }
             catch (Exception)
             {
@@ -569,16 +568,16 @@ namespace elteNia.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void openHLink_Click(object sender, RoutedEventArgs e)
+        private void stopHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 // Clearing the field makes the next preview build a new player.
-                if(mediaPlaer!=null)
+                if(mediaPlayer!=null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }          
             }
             catch
@@ -603,7 +602,7 @@ namespace elteNia.pages
             {
                 // Preview and selection each have their own try, so a failed preview still selects
                 // the voice.
-                palyHLink_Click(null, null);
+                playHLink_Click(null, null);
             }
             catch { }
             try
@@ -672,9 +671,9 @@ namespace elteNia.pages
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             // The player is stopped but kept, so a later load still holds the same instance.
-            if(mediaPlaer!=null)
+            if(mediaPlayer!=null)
             {
-                mediaPlaer.Stop();
+                mediaPlayer.Stop();
             }
         }
     }

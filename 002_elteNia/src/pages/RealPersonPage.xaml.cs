@@ -42,7 +42,7 @@ namespace elteNia.pages
         private List<ComboBoxItem> bglist; // Background music
 
         private ObservableCollection<DubWork> _li;
-        MediaPlayer mediaPlaer;
+        MediaPlayer mediaPlayer;
         private Semaphore _s = new Semaphore(0, 1);
         string zdyInputFile;
         private bool isWbjy = false; // Background music loop
@@ -302,7 +302,7 @@ namespace elteNia.pages
         // This gets the out put file name
         private string SelectSaveFile(object name, string extension)
         {
-            var currentDirectroy = Environment.CurrentDirectory;
+            var currentDirectory = Environment.CurrentDirectory;
             var sf = new SaveFileDialog();
             sf.FileName = Path.GetFileNameWithoutExtension("yixun配音");
             sf.Filter = extension;
@@ -311,7 +311,7 @@ namespace elteNia.pages
             {
                 file = sf.FileName;
             }
-            Environment.CurrentDirectory = currentDirectroy;
+            Environment.CurrentDirectory = currentDirectory;
             return file;
         }
 
@@ -319,21 +319,21 @@ namespace elteNia.pages
         {
             try
             {
-                KDXFText2SoundParamter ccip_ = new KDXFText2SoundParamter();
-                ccip_.Pitch = fyrParam.Pitch;
-                ccip_.Rdn = 2;
-                ccip_.Speed = fyrParam.Speed;
-                ccip_.Sample_rate = 16000;
-                ccip_.Text_encoding = "gb2312";
-                ccip_.Voice_name = fyrParam.Voice_name;
-                ccip_.Volume = fyrParam.Volume;
-                ccip_.Ptext = fyrParam.Ptext;
+                KDXFText2SoundParamter param = new KDXFText2SoundParamter();
+                param.Pitch = fyrParam.Pitch;
+                param.Rdn = 2;
+                param.Speed = fyrParam.Speed;
+                param.Sample_rate = 16000;
+                param.Text_encoding = "gb2312";
+                param.Voice_name = fyrParam.Voice_name;
+                param.Volume = fyrParam.Volume;
+                param.Ptext = fyrParam.Ptext;
                 string tempLocalFile = "tts_sample.wav";
 
                 Text2Sound _text = new Text2Sound();
-                ccip_.setAllPart(fyrParam.getAllPart());
+                param.setAllPart(fyrParam.getAllPart());
                 showMsg("开始配音...");
-                _text.DoText2Sound(ccip_);
+                _text.DoText2Sound(param);
 
                 showMsg("正在配音...");
                 //2.调用混音程序
@@ -348,11 +348,11 @@ namespace elteNia.pages
 
                 if (Environment.OSVersion.Version.Major >= 6)
                 {
-                    mixer.doMix(ccip_.getAllPart(), isWbjy, isNTimes);
+                    mixer.doMix(param.getAllPart(), isWbjy, isNTimes);
                 }
                 else
                 {
-                    mixer.doMix4XP(ccip_.getAllPart(), isWbjy, isNTimes);
+                    mixer.doMix4XP(param.getAllPart(), isWbjy, isNTimes);
                 }
                 showMsg("配音完成。");
             }
@@ -591,7 +591,7 @@ namespace elteNia.pages
                     workName = dw.name;
                 }
                 //作品分享列表的id，同时是oss的objectId
-                string oid = DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + getExtent();
+                string oid = DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + getExtension();
                 this._workId = oid;
 
                 //发音人的信息
@@ -698,8 +698,8 @@ namespace elteNia.pages
                 paramter.Add("fyr", fyr);
                 paramter.Add("bgmusic", workName);
                 // The script is sent as Base64 of its UTF-8 bytes.
-                string ccip_4 = Convert.ToBase64String(Encoding.GetEncoding("utf-8").GetBytes(content1));
-                paramter.Add("content", ccip_4);
+                string base64Content = Convert.ToBase64String(Encoding.GetEncoding("utf-8").GetBytes(content1));
+                paramter.Add("content", base64Content);
                 paramter.Add("fyrYusu", "51");
                 paramter.Add("fyrYudiao", "51");
                 paramter.Add("fyrYinliang", "100");
@@ -761,7 +761,7 @@ namespace elteNia.pages
         /// 获取文件后缀
         /// </summary>
         /// <returns></returns>
-        private string getExtent()
+        private string getExtension()
         {
             try
             {
@@ -868,21 +868,21 @@ namespace elteNia.pages
             }
         }
 
-        private void openHLink_Click(object sender, RoutedEventArgs e)
+        private void stopHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
             }
             catch { }
         }
 
-        private void palyHLink_Click(object sender, RoutedEventArgs e)
+        private void playHLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -899,13 +899,13 @@ namespace elteNia.pages
                     return;
                 }
 
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
 
                 string dir = CheckAuditionPath("audition//" + dw.dubber);
                 if (!Directory.Exists(dir))
@@ -934,9 +934,9 @@ namespace elteNia.pages
                     downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
-                mediaPlaer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Volume = 1;
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Volume = 1;
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -1007,13 +1007,13 @@ namespace elteNia.pages
                 }
 
                 // The previous player is stopped so that two samples never play at once.
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
-                    mediaPlaer = null;
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
+                    mediaPlayer = null;
                 }
-                mediaPlaer = new MediaPlayer();
+                mediaPlayer = new MediaPlayer();
 
                 string dir = CheckAuditionPath("audition//" + dw.dubber);
                 if (!Directory.Exists(dir))
@@ -1045,9 +1045,9 @@ namespace elteNia.pages
                     downLoadMediaFile(Settings.Default.DubMediaUrl + "/RealPerson/" + teacherName + "/" + dw.name, f);
                 }
 
-                mediaPlaer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
-                mediaPlaer.Volume = 1;
-                mediaPlaer.Play();
+                mediaPlayer.Open(new Uri(f, UriKind.RelativeOrAbsolute));
+                mediaPlayer.Volume = 1;
+                mediaPlayer.Play();
             }
             catch (Exception ex)
             {
@@ -1059,12 +1059,12 @@ namespace elteNia.pages
         {
             try
             {
-                if (mediaPlaer != null)
+                if (mediaPlayer != null)
                 {
-                    mediaPlaer.Stop();
-                    mediaPlaer.Close();
+                    mediaPlayer.Stop();
+                    mediaPlayer.Close();
                     // Setting the player to null means the next 试听 creates a new one.
-                    mediaPlaer = null;
+                    mediaPlayer = null;
                 }
             }
             catch { }
@@ -1115,11 +1115,11 @@ namespace elteNia.pages
                 }
 
                 string file;
-                var currentDirectroy = Environment.CurrentDirectory;
+                var currentDirectory = Environment.CurrentDirectory;
                 file = FileDialogUtil.SelectSaveFile2(dw.name, "mp3文件|*.mp3");
                 // The save dialog can change the current directory. It is restored because the
                 // relative "audition" paths depend on it.
-                Environment.CurrentDirectory = currentDirectroy;
+                Environment.CurrentDirectory = currentDirectory;
                 if (string.IsNullOrEmpty(file))
                 {
                     return;
@@ -1318,7 +1318,7 @@ namespace elteNia.pages
                 // Selecting it first lets its SelectionChanged reload of the grid happen before
                 // the search results are bound below.
                 this.comboBoxFayinren.SelectedIndex = n - 1;
-                string keywords = this.serchTb.Text.Trim();
+                string keywords = this.searchTb.Text.Trim();
                 string url = "/selectWorks";
                 Dictionary<string, string> paramter = new Dictionary<string, string>();
                 paramter.Add("keywords", keywords);
@@ -1344,7 +1344,7 @@ namespace elteNia.pages
             }
         }
 
-        private void serchTb_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void searchTb_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {

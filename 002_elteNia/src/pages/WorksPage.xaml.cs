@@ -98,7 +98,7 @@ namespace elteNia.pages
 
                 if ("机器合成".Equals(select.Type))
                 {
-                    Process.Start((string)select.FileName);
+                    Process.Start(select.FileName);
                     return;
                 }
                 else if ("真人配音".Equals(select.Type))
@@ -108,7 +108,7 @@ namespace elteNia.pages
                         // Finished human recordings are cached as temp\<id>.mp3 relative to the
                         // current directory and downloaded from OssKey only when the file is
                         // absent.
-                        String path = "temp\\" + (String)select.FileName + ".mp3";
+                        String path = "temp\\" + select.FileName + ".mp3";
                         if (!File.Exists(path))
                         {
                             OperateHttpWeb.HttpDownload(select.OssKey, path);
@@ -205,10 +205,10 @@ namespace elteNia.pages
                     // again.
                     string ossKey = select.OssKey;
                     if(string.IsNullOrWhiteSpace(ossKey)){
-                        String path = ((string)select.FileName).Replace(".wav", ".mp3");
+                        String path = select.FileName.Replace(".wav", ".mp3");
                         if (!File.Exists(path))
                         {
-                            using (AudioFileReader reader = new AudioFileReader((string)select.FileName))
+                            using (AudioFileReader reader = new AudioFileReader(select.FileName))
                             {
                                 // Configure the encoder with the source file's information
                                 using (LameMP3FileWriter writer = new LameMP3FileWriter(path, reader.WaveFormat, LAMEPreset.ABR_128, null))
@@ -317,8 +317,7 @@ namespace elteNia.pages
             }
             if (pos > -1)
             {
-                String tempfilename = bg_music.Substring(pos + 1);
-                return tempfilename;
+                return bg_music.Substring(pos + 1);
             }
             return bg_music;
         }
@@ -376,7 +375,7 @@ namespace elteNia.pages
                     if ("完成".Equals(select.Status))
                     {
                         // For human works the MP3 is put in temp\<id>.mp3 before the tab switch.
-                        String path = "temp\\" + (String)select.FileName + ".mp3";
+                        String path = "temp\\" + select.FileName + ".mp3";
                         if (!File.Exists(path))
                         {
                             OperateHttpWeb.HttpDownload(select.OssKey, path);
@@ -455,7 +454,7 @@ namespace elteNia.pages
 
                 SQLiteDataReader reader = null;
 
-                string[] fileds = new string[] { "id",
+                string[] fields = new string[] { "id",
                                         "title",
                                         "type",
                                         "create_time",
@@ -480,14 +479,14 @@ namespace elteNia.pages
                     String[] _wheres_compares = new string[] { "!=" };
                     String[] _wheres_value = new string[] { "'dub'" };
 
-                    reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
+                    reader = SqLiteFactory.GetInstance().ReadTable("works", fields, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
                 }
                 else
                 {
                     String[] _wheres = new string[] { "type" };
                     String[] _wheres_compares = new string[] { "=" };
                     String[] _wheres_value = new string[] { "'" + type + "'" };
-                    reader = SqLiteFactory.GetInstance().ReadTable("works", fileds, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
+                    reader = SqLiteFactory.GetInstance().ReadTable("works", fields, _wheres, _wheres_compares, _wheres_value, "order by create_time desc limit 0,100");
                 }
                 ObservableCollection<Works> li = new ObservableCollection<Works>();
                 // A NULL in any column read below makes GetString or GetInt32 throw. The catch
@@ -652,7 +651,7 @@ namespace elteNia.pages
                     // folder.
                     String tempCurpath = System.Environment.CurrentDirectory;
 
-                    string srcFile = (string)select.FileName;
+                    string srcFile = select.FileName;
 
                     string savePath = FileDialogUtil.SelectSaveFile("", "mp3文件|*.mp3|wav文件|*.wav");
                     System.Environment.CurrentDirectory = tempCurpath;
@@ -700,7 +699,7 @@ namespace elteNia.pages
                         String tempCurpath = System.Environment.CurrentDirectory;
                         // This absolute path names the same cache file as the relative
                         // temp\<id>.mp3 used elsewhere.
-                        String path = tempCurpath + "\\temp\\" + (String)select.FileName + ".mp3";
+                        String path = tempCurpath + "\\temp\\" + select.FileName + ".mp3";
                         String savePath = FileDialogUtil.SelectSaveFile("", "mp3文件|*.mp3");
                         System.Environment.CurrentDirectory = tempCurpath;
                         if (string.IsNullOrEmpty(savePath))
