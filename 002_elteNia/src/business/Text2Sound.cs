@@ -1,4 +1,3 @@
-using dub.tool;
 using System;
 using System.Collections.Generic;
 using System.Linq;
