@@ -692,7 +692,7 @@ namespace elteNia.pages
             sing_broadcast.Model.MusicInfoModel mim = aomw.SelectedMusicInfoModel;
             // The downloaded file's path becomes the item's value and is passed to the mixer as
             // the background file.
-            String file = sing_broadcast.CMediaPlayer.GetInstace().MusicDownload(mim.Url, mim.Id + mim.Name);
+            String file = sing_broadcast.CMediaPlayer.GetInstance().MusicDownload(mim.Url, mim.Id + mim.Name);
             List<ComboBoxItem> bgList = new List<ComboBoxItem>();
             ComboBoxItem bgcb = new ComboBoxItem();
             bgcb.Content = "--无背景音乐--";

@@ -399,7 +399,7 @@ namespace elteNia.pages
                 }
                 // dubPage_ comes from SetExtraData. If it was never set, this throws and the catch
                 // shows the exception message.
-                dubPage_.setFry(fi, isClosePopup);
+                dubPage_.setFyr(fi, isClosePopup);
             }
             catch (Exception ee)
             {

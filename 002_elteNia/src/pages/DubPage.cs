@@ -437,7 +437,7 @@ namespace elteNia.pages {
         /// Always returns null. Emotions are listed only when the voice's emotion field is
         /// non-empty, and the first is preselected.
         /// </summary>
-        internal object setFry(elteNia.model.AuditionPerson vfi, bool isClosePopup) {
+        internal object setFyr(elteNia.model.AuditionPerson vfi, bool isClosePopup) {
             try {
                 this._auditionPerson = vfi;
                 FyrTB.Text = vfi.name;
@@ -756,7 +756,7 @@ namespace elteNia.pages {
                     sing_broadcast.Model.MusicInfoModel musicInfoModel = musicWindow.SelectedMusicInfoModel;
                     // The downloaded file name becomes the item's DataContext, which
                     // transformBtn_Click passes on as the background file.
-                    string musicName = sing_broadcast.CMediaPlayer.GetInstace(0).MusicDownload(musicInfoModel.Url, musicInfoModel.Id + musicInfoModel.Name);
+                    string musicName = sing_broadcast.CMediaPlayer.GetInstance(0).MusicDownload(musicInfoModel.Url, musicInfoModel.Id + musicInfoModel.Name);
 
                     System.Windows.Controls.ComboBoxItem item1 = new System.Windows.Controls.ComboBoxItem();
                     item1.Content = musicInfoModel.Name;
@@ -2008,7 +2008,7 @@ namespace elteNia.pages {
         }
 
         /// <summary>
-        /// isPopupOpen mirrors whether the popup is open. setFry clears it when it closes the popup after a
+        /// isPopupOpen mirrors whether the popup is open. setFyr clears it when it closes the popup after a
         /// choice.
         /// </summary>
         private void FayinrenBtn_Click(object sender, System.Windows.RoutedEventArgs e) {
@@ -2022,7 +2022,7 @@ namespace elteNia.pages {
         }
 
         /// <summary>
-        /// The chooser page must implement IBasePage; it gets this page so it can call setFry.
+        /// The chooser page must implement IBasePage; it gets this page so it can call setFyr.
         /// </summary>
         private void chooseFyrFrame_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e) {
             (e.Content as IBasePage).SetExtraData(this);

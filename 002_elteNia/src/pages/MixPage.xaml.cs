@@ -99,7 +99,7 @@ namespace elteNia.pages
                 if (window.ShowDialog() == true)
                 {
                     MusicInfoModel music = window.SelectedMusicInfoModel;
-                    AddBg(music.Name, CMediaPlayer.GetInstace(0).MusicDownload(music.Url, music.Id + music.Name));
+                    AddBg(music.Name, CMediaPlayer.GetInstance(0).MusicDownload(music.Url, music.Id + music.Name));
                 }
             }
             else

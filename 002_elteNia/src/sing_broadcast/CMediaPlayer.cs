@@ -9,7 +9,7 @@ namespace sing_broadcast
     /// <summary>
     /// Holds up to three independent players, one per index, so different playback uses don't
     /// interrupt each other. Each wraps a WPF MediaPlayer, which belongs to the thread that created
-    /// it, so the first caller of GetInstace for an index fixes that thread.
+    /// it, so the first caller of GetInstance for an index fixes that thread.
     /// </summary>
     public class CMediaPlayer
     {
@@ -20,7 +20,7 @@ namespace sing_broadcast
         /// 三个MediaPlayer共用一个指令——精彩回看、evs快放等回放、专题双机。string.empty表示停止播放。
         /// </summary>
         /// <param name="i">0是精彩回看，1是慢放之类的回放，2是专题双机</param>
-        public static CMediaPlayer GetInstace(int i = 0)
+        public static CMediaPlayer GetInstance(int i = 0)
         {
             // Only indices 0, 1 and 2 are valid; any other value returns null. All three lazy
             // creations share one lock, and the second null check stops two racing callers from

@@ -31,7 +31,7 @@ namespace sing_broadcast.Pages
                 // Stops player 2 so a preview doesn't keep playing after the window closes. The
                 // selection is captured at close and is null if nothing is selected. Errors are
                 // swallowed so closing is never blocked.
-                CMediaPlayer.GetInstace(2).Stop();
+                CMediaPlayer.GetInstance(2).Stop();
                 SelectedMusicInfoModel = this.dg1.SelectedItem as MusicInfoModel;
             }
             catch

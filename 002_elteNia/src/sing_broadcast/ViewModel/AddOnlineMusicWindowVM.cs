@@ -68,7 +68,7 @@ namespace sing_broadcast.ViewModel
             MusicInfoModel music = window.dg1.SelectedItem as MusicInfoModel;
             if (music != null)
             {
-                CMediaPlayer.GetInstace(2).PlayRemote(music.Url, music.Id + music.Name);
+                CMediaPlayer.GetInstance(2).PlayRemote(music.Url, music.Id + music.Name);
             }
         }
 
